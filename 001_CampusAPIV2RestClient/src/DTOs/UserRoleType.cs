@@ -1,0 +1,23 @@
+using Campus.API.V2.RestClient.DTOs.Schedule;
+using Campus.Common.SharedHelpers.Extensions;
+using Campus.Common.SharedHelpers.Math;
+
+namespace Campus.API.V2.RestClient.DTOs
+{
+    /// <summary>
+    /// User role type
+    /// </summary>
+    public enum UserRoleType
+    {
+        /// <summary>
+        /// The numbering is implicit, from Unknown 0 to SuperAdmin 5. GetRoleToken sends it as a
+        /// number ("d" format), so inserting a member shifts what the server receives.
+        /// </summary>
+        Unknown,
+        Teacher,
+        Student,
+        Parent,
+        Admin,
+        SuperAdmin
+    }
+}

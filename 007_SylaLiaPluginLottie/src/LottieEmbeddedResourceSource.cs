@@ -1,0 +1,30 @@
+using Com.Aghajari.Rlottie;
+using Campus.Common.SharedHelpers;
+
+namespace SylaLia.Plugin.Lottie
+{
+    /// <summary>
+    /// Loads the animation JSON from a resource embedded in the assembly of TypeFromAssembly.
+    /// </summary>
+    public class LottieEmbeddedResourceSource : LottieSource
+    {
+        /// <summary>
+        /// Stored in Value, so the same empty-name check applies.
+        /// </summary>
+        public string ResourceName
+        {
+            get => Value;
+            set => Value = value;
+        }
+
+        public object TypeFromAssembly { get; set; }
+
+        /// <summary>
+        /// The JSON text is read each time an animation is built, sized to Width by Height.
+        /// </summary>
+        internal override AXrLottieDrawable GetAnimation() =>
+            AXrLottie.CreateFromJson(Helpers.EmbeddedResourceProvider.LoadTextFile(ResourceName, TypeFromAssembly)
+                                    , ResourceName, Width, Height, true, false);
+
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Campus.API.V2.RestClient.DTOs.Schedule;
+using SylaLia.V2.Models;
+using SylaLia.V2.ViewModels.Questions.Answers;
+
+namespace SylaLia.V2.ViewModels.Questions
+{
+    /// <summary>
+    /// Video question taken during a test; all behaviour comes from the base class.
+    /// </summary>
+    public class VideoQuestion : ParticipatingQuestionItemBase
+    {
+        public VideoQuestion(int number,
+            TestQuestion question,
+            ICacheItemInfo cacheItemInfo,
+            Func<IQuestionItem, ICacheItemInfo, IAnswerParticipatingStrategy> answerStrategyFactory,
+            Func<ICommentAttachmentInfo, ICacheItemInfo, ICommentAttachments> commentAttachmentsFactory)
+        : base(number, question, cacheItemInfo, answerStrategyFactory, commentAttachmentsFactory)
+        { }
+    }
+}

@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+
+namespace SylaLia.V2.Views.Controls
+{
+    public partial class PanelScrollContentLayout : PanelLayout
+    {
+        public PanelScrollContentLayout()
+        {
+            InitializeComponent();
+            // Must follow InitializeComponent, which assigns scrollCompensationGrid; the spacer
+            // row scrolls with the content.
+            BottomCompensationGridWireUp = scrollCompensationGrid;
+        }
+        
+        protected override ContentView ContentContainer => contentContainer;
+    }
+}
