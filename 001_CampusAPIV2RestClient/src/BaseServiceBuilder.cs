@@ -17,6 +17,12 @@ namespace Campus.API.V2.RestClient
         /// </summary>
         public static JsonSerializerOptions JsonOptions { get => jsonOptions ??= GetDefaultOptions(); }
 
+        /// <summary>
+        /// The API host (scheme, host and port, no trailing slash) that the app's HttpClient and the
+        /// test tracker connect to; the start sets it.
+        /// </summary>
+        public static string MainBaseUrl { get; set; }
+
         public T Get<T>(HttpClient client) where T : IRestService
         {
             // A client with no base address cannot resolve the relative routes, so it is rejected
@@ -33,7 +39,7 @@ namespace Campus.API.V2.RestClient
             };
             // Success responses yield no exception; any other status becomes an exception built
             // from the response, using these same settings.
-            settings.ExceptionFactory = message => (message.IsSuccessStatusCode) ? Task.FromResult<Exception>(null) : CreateExceptionAsync(message, settings);
+            settings.ExceptionFactory = message => (message.IsSuccessStatusCode) ? new ValueTask<Exception>((Exception)null) : new ValueTask<Exception>(CreateExceptionAsync(message, settings));
 
             return RestService.For<T>(client, settings);
         }

@@ -12,6 +12,6 @@ namespace Campus.API.V2.RestClient
         internal const string Authorization = "Authorization";
         internal const string AuthorizationScheme = "Bearer";
 
-        internal static readonly int PriorExpirationInterval = TimeSpan.FromDays(7).Seconds;
+        internal static readonly int PriorExpirationInterval = (int)TimeSpan.FromDays(7).TotalSeconds;
     }
 }

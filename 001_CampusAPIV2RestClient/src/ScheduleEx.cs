@@ -1,6 +1,6 @@
 using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
-using Microsoft.IdentityModel.Tokens;
+using Campus.Common.SharedHelpers.Extensions;
 using System.Collections.Generic;
 using static Campus.API.V2.RestClient.DTOs.Schedule.CommonScheduleEventType;
 

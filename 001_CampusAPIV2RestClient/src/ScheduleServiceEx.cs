@@ -37,7 +37,7 @@ namespace Campus.API.V2.RestClient
             // returned.
             var dateTime = scheduleResponse.Data.IsAllEmpty
                             ? fromDate
-                            : scheduleResponse.Data.BoundaryDate(ToEventType(scheduleType), fromDate, limit, forward);
+                            : scheduleResponse.Data.BoundaryDate(scheduleType.ToEventType(), fromDate, limit, forward);
 
             var lookupResult = new DefaultResponse<DateTimeOffset>() { Data = dateTime };
             return lookupResult;
@@ -86,21 +86,21 @@ namespace Campus.API.V2.RestClient
                      | CommonScheduleType.Homework;
             }
 
-            var eventType = ToEventType(type);
+            var eventType = type.ToEventType();
 
             if (eventType.HasFlag(CommonScheduleEventType.Homework))
             {
-                result.HomeworkFilter = new SubtypeFilter() { SubTypes = ToHomeworkTypes(type).Select(x => (int)x).ToArray() };
+                result.HomeworkFilter = new SubtypeFilter() { SubTypes = type.ToHomeworkTypes().Select(x => (int)x).ToArray() };
             }
 
             if (eventType.HasFlag(CommonScheduleEventType.Lesson))
             {
-                result.LessonFilter = new SubtypeFilter() { SubTypes = ToLessonTypes(type).Select(x => (int)x).ToArray() };
+                result.LessonFilter = new SubtypeFilter() { SubTypes = type.ToLessonTypes().Select(x => (int)x).ToArray() };
             }
 
             if (eventType.HasFlag(CommonScheduleEventType.Test))
             {
-                result.TestFilter = new SubtypeFilter() { SubTypes = ToTestTypes(type).Select(x => (int)x).ToArray() };
+                result.TestFilter = new SubtypeFilter() { SubTypes = type.ToTestTypes().Select(x => (int)x).ToArray() };
             }
 
             // Empty arrays become null so no empty filter is sent.

@@ -26,13 +26,13 @@ namespace Campus.API.V2.RestClient.Custom
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public class TokenTypeAttribute : PropertyAttribute
+    public class TokenTypeAttribute : Attribute
     {
         /// <summary>
         /// Stored as a Refit request property under TokenTypePropertyKey, so the chosen token type
         /// travels with the request.
         /// </summary>
-        public TokenTypeAttribute(Token.TokenType type) : base(TokenTypePropertyKey)
+        public TokenTypeAttribute(Token.TokenType type)
         {
             Type = type;
         }
@@ -47,9 +47,9 @@ namespace Campus.API.V2.RestClient.Custom
     /// TokenRefreshPropertyKey.
     /// </summary>
     [AttributeUsage(AttributeTargets.Method)]
-    public class TokenRefreshAttribute : PropertyAttribute
+    public class TokenRefreshAttribute : Attribute
     {
-        public TokenRefreshAttribute() : base(TokenRefreshPropertyKey)
+        public TokenRefreshAttribute()
         {
         }
 
@@ -81,7 +81,7 @@ namespace Campus.API.V2.RestClient.Custom
 
     public class GetWithAttribute : OptionsHttpMethodAttribute
     {
-        public GetWithAttribute(string path, Token.TokenType tokenType, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
+        public GetWithAttribute(string path, Token.TokenType tokenType = Token.TokenType.Role, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
         {
         }
 
@@ -94,7 +94,7 @@ namespace Campus.API.V2.RestClient.Custom
 
     public class PostWithAttribute : OptionsHttpMethodAttribute
     {
-        public PostWithAttribute(string path, Token.TokenType tokenType, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
+        public PostWithAttribute(string path, Token.TokenType tokenType = Token.TokenType.Role, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
         {
         }
 
@@ -103,7 +103,7 @@ namespace Campus.API.V2.RestClient.Custom
 
     public class PutWithAttribute : OptionsHttpMethodAttribute
     {
-        public PutWithAttribute(string path, Token.TokenType tokenType, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
+        public PutWithAttribute(string path, Token.TokenType tokenType = Token.TokenType.Role, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
         {
         }
 
@@ -112,7 +112,7 @@ namespace Campus.API.V2.RestClient.Custom
 
     public class PatchWithAttribute : OptionsHttpMethodAttribute
     {
-        public PatchWithAttribute(string path, Token.TokenType tokenType, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
+        public PatchWithAttribute(string path, Token.TokenType tokenType = Token.TokenType.Role, bool isTokenRefresh = false) : base(path, tokenType, isTokenRefresh)
         {
         }
 
@@ -145,14 +145,13 @@ namespace Campus.API.V2.RestClient.Custom
     }
 
     [AttributeUsage(AttributeTargets.Parameter)]
-    public class FormatAttribute : QueryAttribute
+    public class FormatAttribute : Attribute
     {
         /// <summary>
-        /// Empty delimiter and prefix, so only the format string given here applies to the query
-        /// value.
+        /// Only the format string given here applies to the query value (see UrlParameterFormatter).
         /// </summary>
-        public FormatAttribute(string stringFormat) : base(string.Empty, string.Empty, stringFormat)
-        {
-        }
+        public FormatAttribute(string stringFormat) => StringFormat = stringFormat;
+
+        public string StringFormat { get; }
     }
 }

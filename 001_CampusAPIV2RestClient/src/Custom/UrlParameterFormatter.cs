@@ -15,6 +15,7 @@ namespace Campus.API.V2.RestClient.Custom
                {
                    DateTime dateTime => UnixDateTimeConverter.ToUnixTimeMs(dateTime).ToString(),
                    DateTimeOffset dateTimeOffset => dateTimeOffset.ToUnixTimeMilliseconds().ToString(),
+                   IFormattable formattable when attributeProvider?.GetCustomAttributes(typeof(FormatAttribute), true) is [FormatAttribute format, ..] => formattable.ToString(format.StringFormat, null),
                    _ => base.Format(parameterValue, attributeProvider, type)
                };
     }

@@ -1,6 +1,5 @@
 using System.Text.Json.Serialization;
 
-using Campus.API.V2.RestClient.DTOs.Common;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 
 namespace Campus.API.V2.RestClient.DTOs

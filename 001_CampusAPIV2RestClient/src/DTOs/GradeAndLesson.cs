@@ -1,4 +1,3 @@
-using Campus.API.V2.RestClient.DTOs.Common;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 
 namespace Campus.API.V2.RestClient.DTOs
@@ -10,6 +9,6 @@ namespace Campus.API.V2.RestClient.DTOs
     {
         public LessonData Lesson { get; set; }
 
-        public override PastEvent PastEvent => Lesson;
+        public override PastEvent PastEvent => (LessonPastEvent)Lesson;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Campus.API.V2.RestClient.DTOs.Common;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 
 namespace Campus.API.V2.RestClient.DTOs

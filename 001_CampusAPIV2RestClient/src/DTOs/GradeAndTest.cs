@@ -1,7 +1,6 @@
 using System;
 using System.Text.Json.Serialization;
 
-using Campus.API.V2.RestClient.DTOs.Common;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 
 namespace Campus.API.V2.RestClient.DTOs

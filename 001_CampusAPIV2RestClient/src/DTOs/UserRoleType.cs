@@ -1,6 +1,5 @@
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.Common.SharedHelpers.Extensions;
-using Campus.Common.SharedHelpers.Math;
 
 namespace Campus.API.V2.RestClient.DTOs
 {

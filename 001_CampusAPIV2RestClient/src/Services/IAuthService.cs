@@ -39,7 +39,7 @@ namespace Campus.API.V2.RestClient.Services
         /// <summary>
         /// Refresh role token for token replacing
         /// </summary>
-        [PostWith( "/refreshRoleToken", tokenType:TokenType.Role, refreshTokenOnRequest:true)]
+        [PostWith( "/refreshRoleToken", tokenType:TokenType.Role, isTokenRefresh:true)]
         Task<DefaultResponse<TokenModel>> RefreshRoleToken();
     }
 }

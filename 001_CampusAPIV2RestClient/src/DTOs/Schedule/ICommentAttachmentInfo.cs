@@ -24,3 +24,13 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         ExtendedFileInfo[] Attachments { get; }
     }
 }
+
+namespace Campus.API.V2.RestClient.DTOs.Schedule
+{
+    /// <summary>
+    /// Marks a model that carries a comment and attachments, so CommentAttachmentsInfoEx.SelectFrom applies to it.
+    /// </summary>
+    public interface ICommentAttachmentModel
+    {
+    }
+}

@@ -1,5 +1,4 @@
 using Campus.Common.SharedHelpers.Extensions;
-using Campus.Common.SharedHelpers.Math;
 
 namespace Campus.API.V2.RestClient.DTOs.Schedule
 {

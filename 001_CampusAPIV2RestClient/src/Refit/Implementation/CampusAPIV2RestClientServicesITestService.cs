@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Campus.Common.SharedHelpers;
 using Refit;
 using Campus.API.V2.RestClient;
-using Campus.API.V2.RestClient.Converters;
 using Campus.API.V2.RestClient.Custom;
 using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.Services;

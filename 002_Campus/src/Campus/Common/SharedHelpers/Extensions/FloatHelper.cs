@@ -9,7 +9,7 @@ namespace Campus.Common.SharedHelpers.Extensions
         /// <summary>
         /// Null and negative values become 0, and values above 100 become 100.
         /// </summary>
-        public static float ValidatePercent(float? val) => val is null || val < 0 ? 0 : val > 100 ? 100 : (float)val!;
+        public static float ValidatePercent(this float? val) => val is null || val < 0 ? 0 : val > 100 ? 100 : (float)val!;
 
         /// <summary>
         /// Counts values within 0.0001 of each other as equal.

@@ -12,11 +12,11 @@ namespace Campus.Common.SharedHelpers.Helpers.PeriodicContainer
         /// <summary>
         /// Registers async action that should be periodically executed on specfied interval
         /// </summary>
-        IPeriodicAction Register(TimeSpan interval, Func<Task> action, bool performOnMainThread);
+        IPeriodicAction Register(TimeSpan interval, Func<Task> action, bool autorun = true, bool performOnMainThread = false);
 
         /// <summary>
         /// Registers sync action that should be periodically executed on specfied interval
         /// </summary>
-        IPeriodicAction Register(TimeSpan interval, Action action, bool performOnMainThread);
+        IPeriodicAction Register(TimeSpan interval, Action action, bool autorun = true, bool performOnMainThread = false);
     }
 }
