@@ -128,7 +128,7 @@ namespace Campus.API.V2.RestClient
         /// </summary>
         public static LessonType[] ToLessonTypes(this CommonScheduleType type)
         {
-            if (!type.HasFlag(CommonScheduleType.Homework)) return null;
+            if (!type.HasFlag(CommonScheduleType.Lesson)) return null;
 
             var list = new List<LessonType>();
 

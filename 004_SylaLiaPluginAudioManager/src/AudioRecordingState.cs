@@ -9,5 +9,7 @@ namespace SylaLia.Plugin.AudioManager
         Recording,
         Recorded,
         Error,
+        // The app (SylaLia.V2 AudioRecorder) names the finished state Stopped: the same state as Recorded.
+        Stopped = Recorded,
     }
 }

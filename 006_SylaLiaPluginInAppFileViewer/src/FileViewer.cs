@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+#if __ANDROID__
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
@@ -13,12 +14,15 @@ using SylaLia.Plugin.InAppFileViewer;
 using Java.IO;
 using Environment = System.Environment;
 using Uri = Android.Net.Uri;
+#endif
 
 namespace SylaLia.Plugin.InAppFileViewer
 {
-    public static class FileViewer
+    public static partial class FileViewer
     {
+#if __ANDROID__
         private static global::Android.Content.Context _context;
+#endif
         public static IDisposable OpenPdf(string filePath, string fileName)
         {
             return PlatformOpenPdf(filePath, fileName);
@@ -30,6 +34,7 @@ namespace SylaLia.Plugin.InAppFileViewer
         private static Exception AlreadyOpenException => 
             new Exception("The PDF File viewer is already running at the moment");
 
+#if __ANDROID__
         public static void Init(global::Android.Content.Context context)
         {
             // Init must be called before OpenPdf, because the launch uses this context.
@@ -61,6 +66,7 @@ namespace SylaLia.Plugin.InAppFileViewer
                 });
             });
         }
+#endif
     }
     internal class FileViewerDispose : IDisposable
     {

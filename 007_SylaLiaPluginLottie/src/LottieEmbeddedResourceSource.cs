@@ -1,5 +1,5 @@
 using Com.Aghajari.Rlottie;
-using Campus.Common.SharedHelpers;
+using Helpers = Campus.Common.SharedHelpers.Helpers;
 
 namespace SylaLia.Plugin.Lottie
 {
@@ -23,7 +23,7 @@ namespace SylaLia.Plugin.Lottie
         /// The JSON text is read each time an animation is built, sized to Width by Height.
         /// </summary>
         internal override AXrLottieDrawable GetAnimation() =>
-            AXrLottie.CreateFromJson(Helpers.EmbeddedResourceProvider.LoadTextFile(ResourceName, TypeFromAssembly)
+            AXrLottie.CreateFromJson(Helpers.EmbeddedResourceProvider.LoadTextFile(ResourceName, (System.Type)TypeFromAssembly)
                                     , ResourceName, Width, Height, true, false);
 
     }

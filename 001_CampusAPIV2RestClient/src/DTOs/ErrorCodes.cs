@@ -11,6 +11,11 @@ namespace Campus.API.V2.RestClient.DTOs
         Unknown = 0,
 
         /// <summary>
+        /// Set by the client when it cannot process a response; the server never sends it
+        /// </summary>
+        ClientProcessingError = -1,
+
+        /// <summary>
         /// Request is not multipart
         /// </summary>
         RequestNotMultipart = -1100,

@@ -41,5 +41,10 @@ namespace Campus.API.V2.RestClient.DTOs
         /// File type GIF
         /// </summary>
         Gif,
+
+        /// <summary>
+        /// A stored file that is not shown as an attachment
+        /// </summary>
+        StoredFile,
     }
 }

@@ -17,6 +17,10 @@ namespace Campus.API.V2.RestClient.DTOs
         Student,
         Parent,
         Admin,
-        SuperAdmin
+        SuperAdmin,
+        /// <summary>
+        /// Applied locally only; no role token is requested for it.
+        /// </summary>
+        Incognito
     }
 }

@@ -28,6 +28,11 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         /// <summary>
         /// Teacher discarded student homework. This State set for all participants if Homework deleted.
         /// </summary>
-        Discarded = 4
+        Discarded = 4,
+
+        /// <summary>
+        /// Homework submission was cancelled
+        /// </summary>
+        Cancelled = 5
     }
 }

@@ -38,6 +38,14 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         /// </summary>
         Offline = 1 << 5,
         /// <summary>
+        /// Common subtype kept off the home screen
+        /// </summary>
+        HsOut = 1 << 6,
+        /// <summary>
+        /// Common drop-in subtype, kept out of the tests widget
+        /// </summary>
+        DropIn = 1 << 7,
+        /// <summary>
         /// Common live test subtype
         /// </summary>
         Live = 1 << 8,
@@ -57,5 +65,9 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         /// Common extra (date out of regular schedule range) homework subtype
         /// </summary>
         Extra = 1 << 12,
+        /// <summary>
+        /// Common meal subtype
+        /// </summary>
+        Meal = 1 << 13,
     }
 }

@@ -46,5 +46,10 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         /// Puzzle answer - old school puzzle is deprecated since API 2.11, deprecated since API 2.11 
         /// </summary>
         Puzzle = 7,
+
+        /// <summary>
+        /// Open code answer, taken with the camera
+        /// </summary>
+        OpenCodeQuestionTest = 8,
     }
 }
