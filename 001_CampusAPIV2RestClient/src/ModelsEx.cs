@@ -11,6 +11,21 @@ namespace Campus.API.V2.RestClient
         /// </summary>
         public static bool IsDefaultIdModel(this IdModel idModel) => idModel.IsDefault() || idModel.Id.IsDefaultStruct();
 
+        /// <summary>
+        /// All roles in one sequence, each typed by the list it came in.
+        /// </summary>
+        public static System.Collections.Generic.IEnumerable<UserOrganizationRole> Convert(this AvailableRoles roles)
+        {
+            foreach (var (list, type) in new[] { (roles?.Students, UserRoleType.Student), (roles?.Teachers, UserRoleType.Teacher), (roles?.Parents, UserRoleType.Parent), (roles?.Admins, UserRoleType.Admin), (roles?.SuperAdmins, UserRoleType.SuperAdmin) })
+            {
+                foreach (var role in list ?? System.Array.Empty<UserOrganizationRole>())
+                {
+                    role.RoleType = type;
+                    yield return role;
+                }
+            }
+        }
+
         public static bool IsUnknown(this TestQuestion question)
             => question.IsDefault() || question.QuestionType == TestQuestionType.Unknown || question.AnswerType == TestAnswerType.Unknown;
 
