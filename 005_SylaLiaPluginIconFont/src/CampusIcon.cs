@@ -2,7 +2,8 @@ namespace SylaLia.Plugin.IconFont
 {
     /// <summary>
     /// Each value is the glyph code in the icon font, so a value must match the font file, not just
-    /// stay unique. Codes run in steps of one from 59392 to 59678, except that 59638 is unused.
+    /// stay unique. Codes run in steps of one from 59392 to 59678, except that 59638 is unused;
+    /// codes from 59679 on are blank placeholders.
     /// Names ending in 1 are separate glyphs that share a base name, not aliases.
     /// </summary>
     public enum CampusIcon
@@ -589,9 +590,45 @@ namespace SylaLia.Plugin.IconFont
 
         ReportCircuit1 = 59677,
 
-        /// <summary>
-        /// Highest code; a new glyph takes the code the font assigns to it.
-        /// </summary>
         ReportFilled1 = 59678,
+
+        // The app's names below have no glyph in the bundled font yet; their codes draw blank
+        // until the font gains them, and then take the codes it assigns.
+
+        ArrowRight = 59679,
+
+        AttachFile = 59680,
+
+        Campus = 59681,
+
+        CancelCircle = 59682,
+
+        Chalkboard = 59683,
+
+        ChevronDown = 59684,
+
+        ChevronRightCircle = 59685,
+
+        Clock = 59686,
+
+        Code = 59687,
+
+        Download = 59688,
+
+        File = 59689,
+
+        FileDocument = 59690,
+
+        FileLost = 59691,
+
+        Food = 59692,
+
+        Logo = 59693,
+
+        Menu = 59694,
+
+        Video = 59695,
+
+        VideoOutline = 59696,
     }
 }

@@ -9,16 +9,16 @@ namespace SylaLia.V2
     public static class AttachmentEx
     {
         /// <summary>
-        /// Only Document, Audio and Image map to an upload type; any new answer type throws until
+        /// Only Attachment, Voice and Photo map to an upload type; any new answer type throws until
         /// given a mapping here.
         /// </summary>
         public static SubmitType ToSubmitType(this TestAnswerType answerType)
         {
             switch (answerType)
             {
-                case TestAnswerType.Document: return SubmitType.Attachment;
-                case TestAnswerType.Audio: return SubmitType.Voice;
-                case TestAnswerType.Image: return SubmitType.Image;
+                case TestAnswerType.Attachment: return SubmitType.Attachment;
+                case TestAnswerType.Voice: return SubmitType.Voice;
+                case TestAnswerType.Photo: return SubmitType.Image;
                 default:
                     throw new ArgumentOutOfRangeException(
                         $"Implement special submit type and attachment creator for type {answerType}!");

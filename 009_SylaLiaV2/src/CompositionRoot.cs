@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
+using System.Threading.Tasks;
 using Campus.API.V2.RestClient;
 using Campus.API.V2.RestClient.Custom;
 using Campus.API.V2.RestClient.DTOs;
@@ -75,8 +76,12 @@ namespace SylaLia.V2
 		#region Registrations
 		private static void RegisterRest()
 		{
-			// One HttpClient is shared by every API service registered below.
-			container.RegisterDelegate(context => new HttpClient(), Reuse.Singleton);
+			// One HttpClient is shared by every API service registered below; its handler attaches
+			// the current token, and its address is the API host setting.
+			container.RegisterDelegate(context => new HttpClient(new RestClientHandler(_ => Task.FromResult(context.Resolve<ITokenProvider>().AuthorizationToken)))
+			{
+				BaseAddress = new Uri(BaseServiceBuilder.MainBaseUrl ??= Constants.Url.ApiHost)
+			}, Reuse.Singleton);
 			container.Register<BaseServiceBuilder>(Reuse.Singleton);
 			container.RegisterApiService<IAuthService>();
 			container.RegisterApiService<IGroupService>();

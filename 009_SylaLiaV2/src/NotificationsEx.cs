@@ -43,7 +43,7 @@ namespace SylaLia.V2
         public static OSNotification Stub(
             string id = null,
             NotifyEventType notifyEventType = NotifyEventType.New,
-            ScheduleEventType scheduleEventType = ScheduleEventType.Default,
+            ScheduleEventType scheduleEventType = ScheduleEventType.Unknown,
             int scheduleSubType = 1)
         {
             id = id ?? Guid.NewGuid().ToString();

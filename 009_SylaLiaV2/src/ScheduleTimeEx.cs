@@ -31,34 +31,34 @@ namespace SylaLia.V2
 		}
 
 		/// <summary>
-		/// Relies on enum ordering: everything before UpcomingTodayIdle or from Past onward is
+		/// Relies on enum ordering: everything before UpcomingToday or from WasYesterday onward is
 		/// idle.
 		/// </summary>
-		public static bool IsIdle(this ScheduleTimeState state) => state < ScheduleTimeState.UpcomingTodayIdle || state >= ScheduleTimeState.Past;
+		public static bool IsIdle(this ScheduleTimeState state) => state < ScheduleTimeState.UpcomingToday || state >= ScheduleTimeState.WasYesterday;
 
 		public static bool IsInRarePeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.UpcomingTodayIdle && state < ScheduleTimeState.UpcomingTodayBeforeLive ||
-				state >= ScheduleTimeState.LiveIdle && state < ScheduleTimeState.Past;
+				state >= ScheduleTimeState.UpcomingToday && state < ScheduleTimeState.Upcoming ||
+				state >= ScheduleTimeState.HasPassed && state < ScheduleTimeState.WasYesterday;
 		}
 
 		public static bool IsInSecondsPeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.UpcomingTodayBeforeLive && state < ScheduleTimeState.LiveIdle;
+				state >= ScheduleTimeState.Upcoming && state < ScheduleTimeState.HasPassed;
 		}
 
 		public static bool IsInFuturePeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.Future && state < ScheduleTimeState.UpcomingTodayIdle;
+				state >= ScheduleTimeState.InFuture && state < ScheduleTimeState.UpcomingToday;
 		}
 
 		public static bool IsInUpcomingTodayPeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.UpcomingTodayIdle && state < ScheduleTimeState.UpcomingTodayLive;
+				state >= ScheduleTimeState.UpcomingToday && state < ScheduleTimeState.CanJoin;
 		}
 
 		public static bool IsInFutureOrLivePeriod(this ScheduleTimeState state) => IsInFuturePeriod(state) || IsInUpcomingTodayOrLivePeriod(state);
@@ -68,25 +68,25 @@ namespace SylaLia.V2
 		public static bool IsInEventPeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.UpcomingTodayBeforeLive && state < ScheduleTimeState.LiveIdle;
+				state >= ScheduleTimeState.Upcoming && state < ScheduleTimeState.HasPassed;
 		}
 
 		public static bool IsInLivePeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.UpcomingTodayLive && state < ScheduleTimeState.LiveIdle;
+				state >= ScheduleTimeState.CanJoin && state < ScheduleTimeState.HasPassed;
 		}
 
 		public static bool IsInCanJoinPeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.UpcomingTodayLive && state < ScheduleTimeState.LiveTimeEnd;
+				state >= ScheduleTimeState.CanJoin && state < ScheduleTimeState.IsEnding;
 		}
 
 		public static bool IsInOngoingPeriod(this ScheduleTimeState state)
 		{
 			return
-				state >= ScheduleTimeState.LiveOngoing && state < ScheduleTimeState.LiveIdle;
+				state >= ScheduleTimeState.Started && state < ScheduleTimeState.HasPassed;
 		}
 
 		public static bool IsScopedIn(this ScheduleTimeState state, FilterTimeState filterState)
@@ -94,11 +94,11 @@ namespace SylaLia.V2
 			// None means no filter and lets every state through.
 			if (filterState == FilterTimeState.None) return true;
 			if (filterState.HasFlag(FilterTimeState.Live) && state.IsInLivePeriod()) return true;
-			// Upcoming includes all states up to and including UpcomingTodayBeforeLive, so future
+			// Upcoming includes all states up to and including Upcoming, so future
 			// days count too.
-			if (filterState.HasFlag(FilterTimeState.Upcoming) && state <= ScheduleTimeState.UpcomingTodayBeforeLive) return true;
-			// Past starts at LiveIdle, so it overlaps nothing in the live range.
-			if (filterState.HasFlag(FilterTimeState.Past) && state >= ScheduleTimeState.LiveIdle) return true;
+			if (filterState.HasFlag(FilterTimeState.Upcoming) && state <= ScheduleTimeState.Upcoming) return true;
+			// Past starts at HasPassed, so it overlaps nothing in the live range.
+			if (filterState.HasFlag(FilterTimeState.Past) && state >= ScheduleTimeState.HasPassed) return true;
 			return false;
 		}
 

@@ -26,7 +26,7 @@ namespace SylaLia.V2
                 case TestType.Mock:             return Localize.MockTest;
                 case TestType.Online:           return Localize.OnlineTest;
                 case TestType.Offline:          return Localize.OfflineTest;
-                case TestType.Live:             return Localize.LiveTest;
+                case TestType.LiveTest:         return Localize.LiveTest;
                 case TestType.OfflineSubmittable: return Localize.OfflineSubmittableTest;
                 case TestType.OnlineHomeworklike: return Localize.OnlineHomeworklikeTest;
             }
@@ -76,12 +76,12 @@ namespace SylaLia.V2
                 case CommonScheduleSubtype.Submittable:                     return Localize.Submittable;
                 // Combined subtypes are joined from single words in this fixed order with one
                 // space, not taken from their own resource strings.
-                case CommonScheduleSubtype.OfflineSubmittable:              return Localize.Offline + " " + Localize.Submittable;
+                case CommonScheduleSubtype.Offline | CommonScheduleSubtype.Submittable: return Localize.Offline + " " + Localize.Submittable;
                 case CommonScheduleSubtype.Homeworklike:                    return Localize.Homeworklike;
-                case CommonScheduleSubtype.OnlineHomeworklike:              return Localize.Online + " " + Localize.Homeworklike;
+                case CommonScheduleSubtype.Online | CommonScheduleSubtype.Homeworklike: return Localize.Online + " " + Localize.Homeworklike;
                 case CommonScheduleSubtype.Extra:                           return Localize.Extra;
-                case CommonScheduleSubtype.ExtraOnline:                     return Localize.Extra + " " + Localize.Online;
-                case CommonScheduleSubtype.ExtraOffline:                    return Localize.Extra + " " + Localize.Offline;
+                case CommonScheduleSubtype.Extra | CommonScheduleSubtype.Online: return Localize.Extra + " " + Localize.Online;
+                case CommonScheduleSubtype.Extra | CommonScheduleSubtype.Offline: return Localize.Extra + " " + Localize.Offline;
                 // Unlike the enums above, unmatched values fall back to a label here instead of
                 // throwing, so ListNames over flag values never throws.
                 default:                                                    return unknownAsAll ? Localize.All : Localize.Unknown;
@@ -177,7 +177,7 @@ namespace SylaLia.V2
         /// Any state outside the four active ones counts as finished, so a new ParticipateState
         /// member will be treated as completed or error unless it is added to this list.
         /// </summary>
-        public static bool IsCompletedOrError(this ParticipateState state) => state != ParticipateState.InProgress && state != ParticipateState.AllQuestionsAnswered && state != ParticipateState.WaitingJoin && state != ParticipateState.None;
+        public static bool IsCompletedOrError(this ParticipateState state) => state != ParticipateState.InProgress && state != ParticipateState.AllQuestionsAnswered && state != ParticipateState.WaitingJoin && state != ParticipateState.NotStarted;
         /// <summary>
         /// isMock only matters for Completed, where a mock test may be retaken.
         /// </summary>
@@ -202,25 +202,25 @@ namespace SylaLia.V2
 
         internal static IEnumerable<QuestionStatus> ActiveStatuses()
         {
-            yield return QuestionStatus.InProgress;
+            yield return QuestionStatus.Active;
         }
         internal static IEnumerable<QuestionStatus> InProgressStatuses()
         {
-            yield return QuestionStatus.PreInProgress;
-            yield return QuestionStatus.InProgress;
+            yield return QuestionStatus.Visited;
+            yield return QuestionStatus.Active;
         }
         /// <summary>
-        /// PreInProgress is in progress but not active. Only InProgress is active.
+        /// Visited is in progress but not active. Only Active is active.
         /// </summary>
         public static bool IsActive(this QuestionStatus status) => ActiveStatuses().Contains(status);
         public static bool IsInProgress(this QuestionStatus status) => InProgressStatuses().Contains(status);
-        public static bool IsExecuted(this QuestionStatus status) => status == QuestionStatus.Completed || status == QuestionStatus.Invalid || status == QuestionStatus.EndedWithError;
-        public static bool IsCheckedByTeacher(this QuestionStatus status) => status == QuestionStatus.CheckedByTeacher || status == QuestionStatus.Confirmed;
+        public static bool IsExecuted(this QuestionStatus status) => status >= QuestionStatus.Answered;
+        public static bool IsCheckedByTeacher(this QuestionStatus status) => status == QuestionStatus.NotValidByTeacher || status == QuestionStatus.ValidByTeacher;
         /// <summary>
-        /// CheckedByTeacher counts as not valid and also as checked by teacher, so the two checks
+        /// NotValidByTeacher counts as not valid and also as checked by teacher, so the two checks
         /// overlap.
         /// </summary>
-        public static bool IsNotValid(this QuestionStatus status) => status == QuestionStatus.Invalid || status == QuestionStatus.CheckedByTeacher;
+        public static bool IsNotValid(this QuestionStatus status) => status == QuestionStatus.AutoCheckNotValid || status == QuestionStatus.NotValidByTeacher;
 
         public static void CheckIfHigherAndSet(this ViewModels.Questions.QuestionItemBase question, QuestionStatus requestedStatus)
         {
@@ -250,9 +250,9 @@ namespace SylaLia.V2
         {
             var test = eventInfo as Campus.API.V2.RestClient.DTOs.Schedule.TestData;
             if (test == null) return true;
-            // Picture and open code answers need the camera. NotNullAndAny lets a test with null
+            // Photo and open code answers need the camera. NotNullAndAny lets a test with null
             // Questions pass with no prompt.
-            if (test.Questions.NotNullAndAny(q => q.AnswerType == TestAnswerType.Picture || q.AnswerType == TestAnswerType.OpenCodeQuestionTest))
+            if (test.Questions.NotNullAndAny(q => q.AnswerType == TestAnswerType.Photo || q.AnswerType == TestAnswerType.OpenCodeQuestionTest))
             {
                 if (!await permissionsService.CheckAndRequestCameraAsync(true))
                 {
@@ -260,7 +260,7 @@ namespace SylaLia.V2
                     return false;
                 }
             }
-            if (test.Questions.NotNullAndAny(q => q.AnswerType == TestAnswerType.SpeakingSingleWord))
+            if (test.Questions.NotNullAndAny(q => q.AnswerType == TestAnswerType.Voice))
             {
                 if (!await permissionsService.CheckAndRequestMicAsync(true))
                 {
@@ -269,6 +269,22 @@ namespace SylaLia.V2
                 }
             }
             return true;
+        }
+    }
+
+    public static class ErrorCodesEx
+    {
+        /// <summary>
+        /// A message for the user, or null when the code has none of its own.
+        /// </summary>
+        public static string GetUserMessage(this ErrorCodes code)
+        {
+            switch (code)
+            {
+                case ErrorCodes.TestAlreadySubmitted: return Localize.TestAlreadySubmitted;
+                case ErrorCodes.TestAlreadyOver:      return Localize.TestAlreadyOver;
+                default:                              return null;
+            }
         }
     }
 

@@ -92,6 +92,9 @@ namespace SylaLia.V2
     /// </summary>
     void Add(System.IDisposable disposable);
   }
+  public interface IScopeDisposer : System.IDisposable
+  {
+  }
 }
 namespace SylaLia.V2.Common
 {
@@ -172,6 +175,9 @@ namespace SylaLia.V2.Models
     /// The item is held as raw bytes under its key.
     /// </summary>
     byte[] Data { get; set; }
+  }
+  public interface ICachedItemModel
+  {
   }
   public interface IDateInterval
   {
@@ -503,12 +509,25 @@ namespace SylaLia.V2.Services
     /// The returned IDisposable belongs to the caller, who must dispose it. The bool is returned
     /// next to it in the tuple.
     /// </summary>
-    System.Threading.Tasks.Task<(System.IDisposable, bool)> OpenAsync(Campus.API.V2.RestClient.DTOs.ExtendedFileInfo fileInfo);
+    System.Threading.Tasks.Task<(System.IDisposable disposable, bool isDataOpened)> OpenAsync(Campus.API.V2.RestClient.DTOs.ExtendedFileInfo fileInfo);
     System.Threading.Tasks.Task<SylaLia.V2.Models.Cache.FileCacheStatus> Delete(Campus.API.V2.RestClient.DTOs.ExtendedFileInfo fileInfo);
   }
   public interface IGlobalService
   {
     void Start();
+  }
+  public interface IAppStartupService
+  {
+    void Start();
+  }
+  public interface IUserResource
+  {
+  }
+  public interface IRoleResource
+  {
+  }
+  public interface IAvailableRoleResource
+  {
   }
   public interface IIntervalSource<TKey, TItem, TItemVm> : System.IObservable<SylaLia.V2.Models.DateTimeInterval>, SylaLia.V2.Services.ItemsCache.IIntervalLoadingState, System.IDisposable where TKey : System.IEquatable<TKey> where TItem : Campus.API.V2.RestClient.DTOs.IItemModel<TKey> where TItemVm : SylaLia.V2.ViewModels.IVmFor<TItem>
   {

@@ -7,6 +7,10 @@ using Campus.API.V2.RestClient.DTOs;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IAverageGradesIntervalSource : IIntervalSource<Guid, AverageGradesItemModel, AverageCourseGradesItemVm>
+    {
+    }
+
     /// <summary>
     /// Interval view over average grades. Because the full source keeps every item, the interval
     /// has no filtering effect.

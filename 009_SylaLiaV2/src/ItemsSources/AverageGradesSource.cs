@@ -4,10 +4,13 @@ using System;
 using SylaLia.V2.Models;
 using SylaLia.V2.Services;
 using SylaLia.V2.ViewModels;
-using SylaLia.V2.Services.ItemsProvider;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IAverageGradesSource : IItemsSource<Guid, AverageGradesItemModel, AverageCourseGradesItemVm>
+    {
+    }
+
     /// <summary>
     /// Feeds average grades. These are not tied to dates.
     /// </summary>

@@ -6,12 +6,14 @@ using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.Models;
 using SylaLia.V2.Repositories;
 using SylaLia.V2.Services;
-using SylaLia.V2.Services.ItemsProvider;
-using SylaLia.V2.Services.Requests;
 using SylaLia.V2.ViewModels;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IEventsGradesSource : IItemsSource<Guid, EventGradeData, EventGradeItemVm>
+    {
+    }
+
     public class EventsGradesSource : ItemsSource<Guid, EventGradeData, EventGradeItemVm>, IEventsGradesSource
     {
         public EventsGradesSource(IItemsRepository<Guid, EventGradeData> repository, Func<EventGradeData, EventGradeItemVm> transformFunc) 

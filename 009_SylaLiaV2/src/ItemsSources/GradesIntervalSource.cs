@@ -6,6 +6,10 @@ using SylaLia.V2.ViewModels;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IGradesIntervalSource : IIntervalSource<Guid, EventGradeData, EventGradeItemVm>
+    {
+    }
+
     /// <summary>
     /// Interval view over event grades. Filtering uses the start-or-end test in EventsGradesSource.
     /// </summary>

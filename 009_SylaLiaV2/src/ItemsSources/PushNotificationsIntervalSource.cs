@@ -6,6 +6,10 @@ using SylaLia.V2.ViewModels.Notifications;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IPushNotificationsIntervalSource : IIntervalSource<Guid, PushNotificationData, PushNotificationItemVm>
+    {
+    }
+
     /// <summary>
     /// Interval view over push notifications, filtered by when each one was received.
     /// </summary>

@@ -4,10 +4,13 @@ using SylaLia.V2.Services;
 using SylaLia.V2.ViewModels.Notifications;
 using Campus.Common.SharedHelpers.Extensions;
 using System;
-using SylaLia.V2.Services.ItemsProvider;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IPushNotificationsSource : IItemsSource<Guid, PushNotificationData, PushNotificationItemVm>
+    {
+    }
+
     /// <summary>
     /// Feeds push notifications. Items are matched to a range by their receive time, not by the
     /// event time.

@@ -1,19 +1,20 @@
 using Campus.API.V2.RestClient;
 using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
-using SylaLia.V2.Migrations;
 using SylaLia.V2.Models;
 using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Repositories;
 using SylaLia.V2.Services;
-using SylaLia.V2.Services.ItemsProvider;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Services.Requests;
 
 using System;
 
 namespace SylaLia.V2.ItemsSources
 {
+    public interface IUserScheduleSource : IItemsSource<Guid, ScheduleEventData, IScheduleTimeItem>
+    {
+    }
+
     public class ScheduleItemsSource : ItemsSource<Guid, ScheduleEventData, IScheduleTimeItem>, IUserScheduleSource
     {
         private readonly ICachedItemsProvider<Guid, SubjectData> subjectsCache;

@@ -79,7 +79,7 @@ namespace SylaLia.V2.Repositories
                 Grade = "M+",
                 Name = "Mock grade name",
                 StudentId = Guid.Empty,
-                Type = GradeType.CumulativeGrade,
+                Type = GradeType.Percent,
                 Mark = random.NextDouble(),
             };
         }

@@ -242,7 +242,7 @@ namespace SylaLia.V2.Services
                 if (token.IsDefault())
                 {
                     // A token that could not be parsed is reported as a client-side error.
-                    return (ErrorCodes) ErrorCodes.ClientProcessingError;
+                    return ErrorCodes.ClientProcessingError;
                 }
 
                 this.tokenProvider.AuthorizationToken = token;

@@ -8,7 +8,6 @@ using SylaLia.Plugin.AudioManager;
 using SylaLia.V2.Models;
 using SylaLia.V2.ViewModels;
 using Campus.API.V2.RestClient.Token;
-using SylaLia.V2.Resources;
 using Refit;
 using Campus.Common.SharedHelpers.Models;
 using ReactiveMarbles.ObservableEvents;
@@ -172,8 +171,8 @@ namespace SylaLia.V2.Services
         }
 
         /// <summary>
-        /// Authentication dominates: unauthenticated wins even when ready. Not ready yields Error
-        /// only when an error exists and nothing is busy, otherwise Busy.
+        /// Authentication dominates: unauthenticated wins even when ready. Not ready yields
+        /// InitializationError only when an error exists and nothing is busy, otherwise PendingInitialization.
         /// </summary>
         private SyncStatus ToStatus(bool isError, bool isReady, bool isBusy, bool isAuth)
         {
@@ -181,7 +180,7 @@ namespace SylaLia.V2.Services
             {
                 (_, false) => SyncStatus.Unauthenticated,
                 (true, _) => SyncStatus.Ready,
-                _ => isError && !isBusy ? SyncStatus.Error : SyncStatus.Busy
+                _ => isError && !isBusy ? SyncStatus.InitializationError : SyncStatus.PendingInitialization
             };
             logger.Information("AppStatus: {{isAuth:{IsAuth}, isError:{IsError}, isBusy:{IsBusy}, isReady:{IsReady}}} => {Status}", isAuth, isError, isBusy, isReady, status);
             return status;

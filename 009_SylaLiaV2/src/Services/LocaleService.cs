@@ -176,4 +176,18 @@ namespace SylaLia.V2.Services
             return "en";
         }
     }
+
+    public static class LocalizeConst
+    {
+        /// <summary>
+        /// The language part of a culture name, e.g. "uk" for "uk-UA"; null or short names pass as they are.
+        /// </summary>
+        public static string GetFirstTwoLetter(string cultureName)
+            => cultureName == null || cultureName.Length < 2 ? cultureName : cultureName.Substring(0, 2).ToLowerInvariant();
+
+        /// <summary>
+        /// A platform locale such as "en_US" written the .NET way, "en-US".
+        /// </summary>
+        public static string GetDotNetName(this string platformLocale) => platformLocale.Replace('_', '-');
+    }
 }

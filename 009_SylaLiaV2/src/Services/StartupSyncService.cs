@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Campus.Common.SharedHelpers;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Infrastructure.Logging;
 using Campus.Common.SharedHelpers.Models;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -219,7 +218,7 @@ namespace SylaLia.V2.Services
 
             // A default or None role is success with nothing to sync, so a user with no role is
             // not offered retry.
-            if (role.IsDefault() || role.RoleType == UserRoleType.None)
+            if (role.IsDefault() || role.RoleType == UserRoleType.Unknown)
                 return true;
 
             roleCts = new CancellationTokenSource(roleResourcesCancellationDelay);

@@ -22,11 +22,11 @@ namespace SylaLia.V2.Util
             // Utf8JsonReader is a struct, so this copy advances independently of the reader passed
             // in.
             var readerClone = reader;
-            var roleType = UserRoleType.None;
+            var roleType = UserRoleType.Unknown;
             var storedDepth = readerClone.CurrentDepth;
             // Stops at the first RoleType property or at the end of this object; a missing
             // property leaves None and falls back to the base type.
-            while (roleType == UserRoleType.None && !IsFinished(storedDepth, ref readerClone))
+            while (roleType == UserRoleType.Unknown && !IsFinished(storedDepth, ref readerClone))
             {
                 readerClone.Read();
                 if (readerClone.TokenType == JsonTokenType.PropertyName)

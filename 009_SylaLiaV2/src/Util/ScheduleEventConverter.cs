@@ -18,11 +18,11 @@ namespace SylaLia.V2.Util
             JsonSerializerOptions options)
         {
             var readerClone = reader;
-            var type = ScheduleEventType.None;
+            var type = ScheduleEventType.Unknown;
             var storedDepth = readerClone.CurrentDepth;
             // The scan stops at the end of the object that started at storedDepth, so Type
             // properties in nested objects after it are never reached.
-            while (type == ScheduleEventType.None && !IsFinished(storedDepth, ref readerClone))
+            while (type == ScheduleEventType.Unknown && !IsFinished(storedDepth, ref readerClone))
             {
                 readerClone.Read();
                 // we are interesting only in a moment when we meet a property and its type equals concrete type

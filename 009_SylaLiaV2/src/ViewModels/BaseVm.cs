@@ -9,6 +9,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Splat;
 using Serilog;
+using ILogger = Serilog.ILogger;
 
 namespace SylaLia.V2.ViewModels
 {

@@ -130,7 +130,7 @@ namespace SylaLia.V2.ViewModels
                                                                                switch (result)
                                                                                {
                                                                                    // wrong code
-                                                                                   case ErrorCodes.UserOrPasswordIsInvalid:
+                                                                                   case ErrorCodes.SmsCodeIncorrect:
                                                                                        CodeStatus = UserCodeValidationStatus.NotValid;
 
                                                                                        // request new code in case of entering code is incorrect
@@ -145,7 +145,7 @@ namespace SylaLia.V2.ViewModels
                                                                                        // below, so a wrong code never reaches the Valid or
                                                                                        // AuthorizationError paths.
                                                                                        return;
-                                                                                   case ErrorCodes.VerificationCodeExpired:
+                                                                                   case ErrorCodes.SmsCodeNotFound:
                                                                                        CanReset = true;
                                                                                        break;
                                                                                }

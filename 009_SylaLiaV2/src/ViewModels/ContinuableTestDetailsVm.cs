@@ -130,7 +130,7 @@ namespace SylaLia.V2.ViewModels
                         // Any failed or cancelled file keeps the cache state as it was, so the
                         // download can be offered again.
                         var areAllCached =
-                            results.All(s => s != FileCacheStatus.Failed && s != FileCacheStatus.Cancelled);
+                            results.All(s => s != FileCacheStatus.Error && s != FileCacheStatus.Cancelled);
                         if (areAllCached)
                         {
                             Item.Status.CacheState = CacheState.Cached;
@@ -148,8 +148,8 @@ namespace SylaLia.V2.ViewModels
             {
                 Logger.Debug("{Status}", Item.Status);
 
-                // Self-assessment tests have no grade, so no grade request is made for them.
-                if (!Item.Type.Is(CommonScheduleType.TestSelfAssessment))
+                // Mock tests have no grade, so no grade request is made for them.
+                if (!Item.Type.Is(CommonScheduleType.Mock))
                 {
                     initHelper.Setup(() => GetGrade(Item), grade => Grade = grade, () => { }, RxApp.TaskpoolScheduler);
                 }
@@ -223,7 +223,7 @@ namespace SylaLia.V2.ViewModels
             
             // Check data received
             var allQuestionsUnknown =
-                data.Questions.IsNullOrAll(q => ModelsEx.IsUnknown(q) || ModelsEx.IsUnsupported(q, Item.Type.Is(CommonScheduleType.TestSelfAssessment)));
+                data.Questions.IsNullOrAll(q => ModelsEx.IsUnknown(q) || ModelsEx.IsUnsupported(q, Item.Type.Is(CommonScheduleType.Mock)));
             // When every question is unknown or unsupported, or there are none, the test is
             // flagged invalid and testFiles keeps its earlier value.
             if (allQuestionsUnknown)
@@ -294,8 +294,8 @@ namespace SylaLia.V2.ViewModels
 
             switch (pastEvent.CheckStatus)
             {
-                case TestCheckStatus.Succeed:
-                case TestCheckStatus.Failed:
+                case TestCheckStatus.AutoChecked:
+                case TestCheckStatus.CheckedByTeacher:
                     return await RequestAsync(() =>
                         gradeService.GetGrade(
                             pastEvent.Id,

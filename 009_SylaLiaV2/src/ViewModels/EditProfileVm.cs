@@ -81,8 +81,8 @@ namespace SylaLia.V2.ViewModels
           {
             var selectedPhoto = await mediaService.PickJpgAvatar();
             // An empty or cancelled pick leaves any earlier pending photo in place.
-            if (selectedPhoto.bytes.NotNullAndAny())
-              this.NewPhotoRaw = selectedPhoto.bytes;
+            if (selectedPhoto.Data.NotNullAndAny())
+              this.NewPhotoRaw = selectedPhoto.Data;
           })
         };
 
@@ -207,7 +207,7 @@ namespace SylaLia.V2.ViewModels
 
     private async Task ApplyPhotoChanges()
     {
-      var fileType = FileType.Jpeg;
+      var fileType = FileType.Jpg;
       var ext = fileType.GetExtension();
 
       var fileRequest = new StoredFileInfoData
@@ -222,12 +222,12 @@ namespace SylaLia.V2.ViewModels
 
       // Any status other than Done leaves NewPhotoRaw set, so the photo stays pending and Save
       // remains enabled for a retry.
-      if (fileResult.status != FileUploadStatus.Done)
+      if (fileResult.Status != FileUploadStatus.Done)
       {
         return;
       }
 
-      var user = await this.RequestAsync(async () => await this.userService.UpdateAvatar(fileResult.fileInfo.Id));
+      var user = await this.RequestAsync(async () => await this.userService.UpdateAvatar(fileResult.FileInfo.Id));
 
       if (!user.IsDefault())
       {
@@ -267,7 +267,7 @@ namespace SylaLia.V2.ViewModels
 
     [Reactive] public Gender? CurrentGender { get; set; }
 
-    public Gender[] Genders { get; } = {Gender.NotPresented, Gender.Female, Gender.Male};
+    public Gender[] Genders { get; } = {Gender.Unknown, Gender.Female, Gender.Male};
 
     public ReactiveCommand<Unit, Unit> ChangeUserPictureCommand { get; }
 

@@ -21,7 +21,7 @@ using ReactiveUI.Fody.Helpers;
 namespace SylaLia.V2.ViewModels
 {
     /// <summary>
-    /// One graded event; opening it goes to task or test details or test results, or warns about an
+    /// One graded event; opening it goes to homework details or test results, or warns about an
     /// absence.
     /// </summary>
     public class EventGradeItemVm : BaseItemVm, IVmFor<EventGradeData>, IWidgetItem, IVisitUpdatableItem
@@ -52,8 +52,7 @@ namespace SylaLia.V2.ViewModels
                 visitUpdater.Visit(this);
 
                 switch (EventType) {
-                    case ScheduleEventType.Task:
-                    case ScheduleEventType.Test:
+                    case ScheduleEventType.Homework:
 
                         // Uses the schedule item already loaded when found; otherwise builds one
                         // from event data fetched by type and id.
@@ -78,7 +77,7 @@ namespace SylaLia.V2.ViewModels
 
                         break;
 
-                    case ScheduleEventType.TestResult:
+                    case ScheduleEventType.Test:
 
                         // The double await yields the pushed page's view model, which is filled in
                         // after the push.

@@ -8,7 +8,6 @@ using System.Reactive.Linq;
 using System.Reactive.Concurrency;
 using SylaLia.V2.Services.Permissions;
 using DynamicData;
-using Campus.API.V2.RestClient.DTOs.AuthInfo;
 using Serilog.Core;
 using Campus.Common.SharedHelpers.Extensions;
 using Xamarin.Essentials;
@@ -17,7 +16,7 @@ namespace SylaLia.V2.ViewModels
 {
     /// <summary>
     /// Side-menu overlay; the account-dependent entries stay disabled until synchronization reaches
-    /// AccountLoaded.
+    /// Ready.
     /// </summary>
     public class HomeMenuOverlayVm : BaseOverlayVm
     {
@@ -51,11 +50,11 @@ namespace SylaLia.V2.ViewModels
                     .DisposeWith(d);
             });
 
-            // The cast to uint compares by enum order, so every status from AccountLoaded onward
+            // The cast to uint compares by enum order, so every status from Ready onward
             // counts as ready. Publish shares one upstream subscription among the five commands
             // that gate on it.
             var ready = appStateMaintainer.SynchronizationStatusObservable
-                .Select(x => (uint) x >= (uint) SyncStatus.AccountLoaded)
+                .Select(x => (uint) x >= (uint) SyncStatus.Ready)
                 .DistinctUntilChanged()
                 .Publish();
 

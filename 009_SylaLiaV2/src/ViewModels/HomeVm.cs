@@ -17,7 +17,6 @@ using DynamicData.Binding;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Campus.Common.SharedHelpers.Extensions;
-using Campus.API.V2.RestClient.DTOs.AuthInfo;
 using DryIoc;
 using Rg.Plugins.Popup.Pages;
 using Campus.Common.SharedHelpers.Resources;
@@ -180,10 +179,10 @@ namespace SylaLia.V2.ViewModels
                 }
             );
 
-            // Runs once, at the first status at or past AccountLoaded; later drops below it do not
+            // Runs once, at the first status at or past Ready; later drops below it do not
             // undo the wiring.
             appStateMaintainer.SynchronizationStatusObservable
-                .Where(x => (uint) x >= (uint) SyncStatus.AccountLoaded)
+                .Where(x => (uint) x >= (uint) SyncStatus.Ready)
                 .Take(1)
                 .ToSignal()
                 .Subscribe(_ =>

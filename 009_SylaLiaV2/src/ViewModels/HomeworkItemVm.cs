@@ -1,5 +1,4 @@
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Models.ICS;
 using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.ItemsCache;

@@ -54,9 +54,9 @@ namespace SylaLia.V2.ViewModels
 
             InitializeCommand = ReactiveCommand.CreateFromTask(Initialize);
 
-            // Fintegration events can never be submitted through the overlay. Other types need
+            // Offline homework can never be submitted through the overlay. Other types need
             // both the live period and the CanSubmit state.
-            var canSubmit = Item.Type.Is(CommonScheduleType.FintegrationEvent)
+            var canSubmit = Item.Type.Is(CommonScheduleType.Offline)
                 ? Observable.Return(false)
                 : Observable.CombineLatest(
                     this.WhenAnyValue(p => p.Item.TimeState).Select(s => s.IsInLivePeriod()),
@@ -79,13 +79,13 @@ namespace SylaLia.V2.ViewModels
                     .Subscribe(ValidateWith);
             }, canSubmit);
 
-            // The offline window covers every time state from OverlayActive through
-            // PastSubmitAllowed, inclusive. This relies on the ordering of the enum values.
-            var canSubmitOffline = Item.Type.Is(CommonScheduleType.LtiPlatformActivity)
+            // The offline window covers every time state from Started through
+            // HasPassed, inclusive. This relies on the ordering of the enum values.
+            var canSubmitOffline = Item.Type.Is(CommonScheduleType.Online)
                 ? Observable.Return(false)
                 : Observable.CombineLatest(
                     this.WhenAnyValue(p => p.Item.TimeState)
-                        .Select(s => s >= ScheduleTimeState.OverlayActive && s <= ScheduleTimeState.PastSubmitAllowed),
+                        .Select(s => s >= ScheduleTimeState.Started && s <= ScheduleTimeState.HasPassed),
                     this.WhenAnyValue(p => p.Item.Status.SubmitState).Select(s => s == SubmitState.CanSubmit),
                     (x1, x2) => x1 && x2);
             SubmitOfflineCommand = ReactiveCommand.CreateFromObservable(() =>
@@ -127,14 +127,14 @@ namespace SylaLia.V2.ViewModels
                 .Select(x => x.First())
                 .ToPropertyEx(this, x => x.Grade);
 
-            // A fintegration event shows the whole grades block. Any other type shows only the
+            // Offline homework shows the whole grades block. Any other type shows only the
             // first grade, so at most one of these two flags is true.
             _ = gradesObservable
-                .Select(x => x && Item.Type.Common.HasFlag(CommonScheduleType.FintegrationEvent))
+                .Select(x => x && Item.Type.Common.HasFlag(CommonScheduleType.Offline))
                 .ToPropertyEx(this, x => x.ShowGradesBlock);
 
             _ = gradesObservable
-                .Select(x => x && !Item.Type.Common.HasFlag(CommonScheduleType.FintegrationEvent))
+                .Select(x => x && !Item.Type.Common.HasFlag(CommonScheduleType.Offline))
                 .ToPropertyEx(this, x => x.ShowSingleGrade);
 
             // Evaluating means submitted with no grades yet. Once any grade arrives, the
@@ -251,7 +251,7 @@ namespace SylaLia.V2.ViewModels
 
             if (homeworks.IsNullOrEmpty())
             {
-                Item.Status.Apply(AppliedHomeworkStatus.Null);
+                Item.Status.Apply(AppliedHomeworkStatus.Unknown);
                 return;
             }
 

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using SylaLia.Core.Extensions;
-using SylaLia.V2.Db;
 using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Models.Test;
 using SylaLia.V2.Services;

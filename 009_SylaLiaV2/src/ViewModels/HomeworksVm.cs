@@ -71,7 +71,7 @@ namespace SylaLia.V2.ViewModels
                                 IOverlayPresenter                               overlayPresenter,
                                 Func<ScheduleFilter, ScheduleFilter, ScheduleFilterOverlayVm> filterVmFactory)
             : base(scheduleSourceFactory, scheduleService, overlayPresenter, filterVmFactory, 
-                   ScheduleFilterEx.WithSubtype(ScheduleFilter.Default, CommonScheduleType.ExtraHomework))
+                   ScheduleFilterEx.WithSubtype(ScheduleFilter.Default, CommonScheduleType.Homework | CommonScheduleType.Extra))
         {
             Title = Localize.ExtraHomeworks;
 

@@ -59,9 +59,9 @@ namespace SylaLia.V2.ViewModels
                     }
 
                     // Задание axUp для ЦДО
-                    if (Data?.VcsType == VcsType.FtmAxup)
+                    if (Data?.VcsType == VcsType.Campus)
                     {
-                        // The axUp link opens inside the app on a pushed page. Every other link
+                        // The Campus link opens inside the app on a pushed page. Every other link
                         // goes to the system launcher.
                         await NavigationService.Navigate(NavigationRequest<LessonVcsVm>.Push(() => Task.FromResult(vcsVmFactory(VcsUri))));
                     }

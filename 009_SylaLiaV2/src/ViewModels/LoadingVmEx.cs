@@ -29,7 +29,7 @@ namespace SylaLia.V2.ViewModels
                                 return LoadingDataState.Initializing;
 
                             case RepositoryState.StartPolling:
-                            case RepositoryState.Polling when itemsState == CacheItemsState.None:
+                            case RepositoryState.Polling when itemsState == CacheItemsState.Intact:
                                 return LoadingDataState.Loading;
 
                             case RepositoryState.Polling when itemsState == CacheItemsState.NoItems:

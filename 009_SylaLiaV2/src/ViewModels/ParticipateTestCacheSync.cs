@@ -5,6 +5,7 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using Campus.API.V2.RestClient.DTOs.Schedule;
 using SylaLia.V2.Models;
 using SylaLia.V2.Models.Test;
 using SylaLia.V2.Services;

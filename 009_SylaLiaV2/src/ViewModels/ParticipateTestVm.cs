@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Campus.API.V2.RestClient.DTOs.Requests;
 using Campus.API.V2.RestClient.Services;
 using SylaLia.Plugin.AudioManager;
 using SylaLia.V2.Models;

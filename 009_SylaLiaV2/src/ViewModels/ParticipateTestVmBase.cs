@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
@@ -15,7 +16,7 @@ using Campus.API.V2.RestClient.Services;
 using Campus.Common.SharedHelpers.Extensions;
 using Campus.Common.SharedHelpers.Helpers;
 using SylaLia.Plugin.AudioManager;
-using SylaLia.V2.Helpers;
+using SylaLia.V2.Models;
 using SylaLia.V2.Models.Classroom;
 using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Models.Test;
@@ -35,7 +36,7 @@ using Xamarin.Essentials;
 namespace SylaLia.V2.ViewModels
 {
     public abstract class ParticipateTestVmBase<TItem>
-        : FactoryVm, IClassroomEvent<TItem>
+        : FactoryVm, IClassroomEvent<TItem>, IQuestionsProcessing
         where TItem : TestItemVm
     {
         #region Primary
@@ -191,7 +192,7 @@ namespace SylaLia.V2.ViewModels
             // Questions that are unknown or unsupported for this schedule type are skipped before
             // numbering. Numbers are 1-based and have no gaps; AsOrdered keeps them in the source
             // order even though creation runs in parallel.
-            Questions = Item.Data.Questions.Where(q => !q.IsUnknown() && !q.IsUnsupported(Item.Type.Is(CommonScheduleType.Quiz)))
+            Questions = Item.Data.Questions.Where(q => !q.IsUnknown() && !q.IsUnsupported(Item.Type.Is(CommonScheduleType.Mock)))
                 .AsParallel()
                 .AsOrdered()
                 .Select((q, i) => questionItemVmFactory.Invoke(i + 1, q, Item))
@@ -262,7 +263,7 @@ namespace SylaLia.V2.ViewModels
                 .Take(1);
 
             var subsTime = this.WhenAnyValue(p => p.Item.Status.SubmitState)
-                .Where(ts => ts != SubmitState.NA)
+                .Where(ts => ts != SubmitState.Intact)
                 .Select(_ => true)
                 .Take(1);
 
@@ -323,7 +324,7 @@ namespace SylaLia.V2.ViewModels
 
             measure.Dump("cacheSync.Init UpdateQuestionsFromCache");
 
-            cacheSync.StartSync(Item.Type.Is(CommonScheduleType.Survey));
+            cacheSync.StartSync(Item.Type.Is(CommonScheduleType.Live));
 
             measure.Dump("cacheSync.Init cacheSync.StartSync");
 
@@ -370,7 +371,7 @@ namespace SylaLia.V2.ViewModels
             {
                 // The local cache is cleared on any error. It is also cleared after success. When
                 // no response comes back, Guid.Empty is returned to the caller.
-                if (error != ErrorCodes.None)
+                if (error != ErrorCodes.Unknown)
                 {
                     await cacheSync.Сlear();
                 }

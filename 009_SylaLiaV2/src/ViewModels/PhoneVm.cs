@@ -57,7 +57,7 @@ namespace SylaLia.V2.ViewModels
                         // Advances to the code-entry stage only on HTTP 200.
                         AuthStage = AuthorizationStage.Code;
                     }
-                    else if (response.Error?.Code == ErrorCodes.REQUEST_REGISTER_NUMBER_NOT_FOUND)
+                    else if (response.Error?.Code == ErrorCodes.UserDoesntExist)
                     {
                         // Only the not-found error shows a dialog; any other failure leaves the
                         // stage unchanged with no message.

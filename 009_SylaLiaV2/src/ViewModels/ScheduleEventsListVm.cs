@@ -215,11 +215,11 @@ namespace SylaLia.V2.ViewModels
 			// An empty selection or None in a filter part means that part matches everything; type
 			// parts match on any shared flag.
 			return vm =>
-				(filter.Type.ToSubType() == CommonScheduleSubtype.None || (filter.Type.ToSubType() & vm.Type.Common.ToSubType()) != 0) &&
-				(filter.Type.ToEventType() == CommonScheduleEventType.None || (filter.Type.ToEventType() & vm.Type.Common.ToEventType()) != 0) &&
+				(filter.Type.ToSubType() == CommonScheduleSubtype.Undefined || (filter.Type.ToSubType() & vm.Type.Common.ToSubType()) != 0) &&
+				(filter.Type.ToEventType() == CommonScheduleEventType.Undefined || (filter.Type.ToEventType() & vm.Type.Common.ToEventType()) != 0) &&
 				(filter.SubjectIds.Length == 0 || this.IsSubjectIdEqual((TItemVm)vm, filter.SubjectIds)) &&
 				(filter.TeacherIds.Length == 0 || filter.TeacherIds.Contains(vm.TeacherId)) &&
-				(filter.State == TimeScope.All || vm.TimeState.IsScopedIn(filter.State));
+				vm.TimeState.IsScopedIn(filter.State);
 		}
 	}
 }

@@ -9,7 +9,6 @@ using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.Models;
-using SylaLia.V2.Pages;
 using SylaLia.V2.Services;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

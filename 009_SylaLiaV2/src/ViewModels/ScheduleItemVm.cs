@@ -39,15 +39,13 @@ namespace SylaLia.V2.ViewModels
         {
             get
             {
-                // Only lessons, homework and exams get a widget. Administrative, other and any
-                // unknown event types map to Ignore.
+                // Only lessons, homework and tests get a widget. Any unknown event type maps to
+                // Ignore.
                 return Type.ScheduleEventType switch
                        {
                                ScheduleEventType.Lesson => WidgetType.Lesson,
                                ScheduleEventType.Homework => WidgetType.Homework,
-                               ScheduleEventType.Exam => WidgetType.Test,
-                               ScheduleEventType.Administrative => WidgetType.Ignore,
-                               ScheduleEventType.Other => WidgetType.Ignore,
+                               ScheduleEventType.Test => WidgetType.Test,
                                _ => WidgetType.Ignore
                        };
             }

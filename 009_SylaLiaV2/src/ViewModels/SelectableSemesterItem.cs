@@ -2,7 +2,6 @@ using ReactiveUI;
 using System.Reactive.Disposables;
 using Xamarin.Forms;
 
-using SylaLia.V2.Reactive;
 using SylaLia.V2.Services;
 
 namespace SylaLia.V2.ViewModels

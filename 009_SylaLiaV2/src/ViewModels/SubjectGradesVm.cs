@@ -14,7 +14,6 @@ using Campus.API.V2.RestClient.Services;
 using Campus.Common.SharedHelpers.Extensions;
 using Campus.Common.SharedHelpers.Resources;
 using SylaLia.V2.ItemsSources;
-using SylaLia.V2.Messages;
 using SylaLia.V2.Models;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.ItemsCache;
@@ -92,9 +91,9 @@ namespace SylaLia.V2.ViewModels
 
             TypeItems = new[]
             {
-                new ScheduleTypeItem(ScheduleEventType.CommonExam),
-                new ScheduleTypeItem(ScheduleEventType.Lecture),
-                new ScheduleTypeItem(ScheduleEventType.PracticalWork)
+                new ScheduleTypeItem(ScheduleEventType.Test),
+                new ScheduleTypeItem(ScheduleEventType.Lesson),
+                new ScheduleTypeItem(ScheduleEventType.Homework)
             };
             // Indexes outside TypeItems are ignored, so a bad SelectedTabIndex leaves
             // SelectedScheduleType unchanged and never throws.
@@ -106,7 +105,7 @@ namespace SylaLia.V2.ViewModels
             // Every tab change rewrites Filter with the subtype of that tab. Filter then pushes a
             // new predicate, and the cache is filtered again.
             this.WhenAnyValue(x => x.SelectedScheduleType)
-                .Select(x => Filter.WithSubtype(x.Convert()))
+                .Select(x => Filter.WithSubtype((CommonScheduleType)x.Convert()))
                 .Subscribe(x => Filter = x);
 
             LoadGradesCommand = ReactiveCommand.CreateFromTask(LoadGrades);
@@ -117,7 +116,7 @@ namespace SylaLia.V2.ViewModels
             // finished.
             ShowFilterCommand = ReactiveCommand.CreateFromObservable(() => Observable.FromAsync(() => overlayPresenter
                 .Show(() => Task.Run(()
-                            => filterVmFactory(Filter, DefaultFilter.WithSubtype(SelectedScheduleType.Convert())
+                            => filterVmFactory(Filter, DefaultFilter.WithSubtype((CommonScheduleType)SelectedScheduleType.Convert())
                                 .WithSubjectId(SubjectId)))))
                 .Select(x => x.HidingSignal.Take(1).Select(_ => x.ChangedFilter))
                 .Switch());
@@ -242,7 +241,7 @@ namespace SylaLia.V2.ViewModels
         {
             // Tabs are searched from last to first, so the last tab that has grades is selected.
             // When no tab has grades, the first tab is selected.
-            var defaultTab = TypeItems.Reverse().FirstOrDefault(tab => grades.Any(x => x.EventType == tab.Type));
+            var defaultTab = TypeItems.AsEnumerable().Reverse().FirstOrDefault(tab => grades.Any(x => x.EventType == tab.Type));
             SelectedTabIndex = defaultTab.IsDefault() ? 0 : TypeItems.IndexOf(defaultTab);
         }
 
@@ -282,7 +281,7 @@ namespace SylaLia.V2.ViewModels
             return item =>
             {
                 // An Undefined type matches every item. Otherwise the flag sets must overlap. For
-                // example, a filter type of Lecture|PracticalWork matches an item of type Lecture.
+                // example, a filter type of Lesson|Homework matches an item of type Lesson.
                 var typeMatch = filter.Type.ToEventType() == CommonScheduleEventType.Undefined ||
                                 (filter.Type.ToEventType() & item.EventType.Convert()) != CommonScheduleEventType.Undefined;
                 var intervalMatch = true;

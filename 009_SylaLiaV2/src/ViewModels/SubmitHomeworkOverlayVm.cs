@@ -6,7 +6,6 @@ using System.Reactive.Linq;
 using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.API.V2.RestClient.Services;
-using Campus.Common.SharedHelpers.ExtendedLogger;
 using Campus.Common.SharedHelpers.Extensions;
 using Campus.Common.SharedHelpers.Resources;
 using SylaLia.V2.Models;
@@ -38,12 +37,12 @@ namespace SylaLia.V2.ViewModels
             // Ensures the comment is never null, so the request always carries a string.
             Comment ??= string.Empty;
 
-            // Submission is allowed once the attachments reach at least Loaded or the comment is
+            // Submission is allowed once the attachments reach at least Submitted or the comment is
             // non-empty. Publish shares one subscription between the command's can-execute and any
             // other subscriber; it stays cold until Connect.
             var isCompleted = this
                 .WhenAnyValue(p => p.SubmitAttachments.State, p => p.Comment)
-                .Select(t => t.Item1 >= SubmitAttachmentState.Loaded || 
+                .Select(t => t.Item1 >= SubmitAttachmentState.Submitted || 
                              !String.IsNullOrEmpty(t.Item2))
                 .Publish();
 

@@ -134,9 +134,9 @@ public class TestDetailsVm : FactoryVm
                 return data;
             }
 
-            // Grades are only fetched for tests that are not assessments, and only once while
+            // Grades are only fetched for tests that are not mock tests, and only once while
             // Grade is still unset.
-            if (!Item.Type.Is(CommonScheduleType.Assessment)
+            if (!Item.Type.Is(CommonScheduleType.Mock)
              && Grade.IsDefault())
             {
                 initHelper.Setup(() => GetGrade(Item), v => Grade = v, () => { }, RxApp.TaskpoolScheduler);
@@ -165,7 +165,7 @@ public class TestDetailsVm : FactoryVm
 
         // When there are no questions, or every question is unknown or unsupported, the test is
         // flagged invalid. The file list and cache state are then left unchanged.
-        if (data.Questions.IsNullOrAll(q => q.IsUnknown() || q.IsUnsupported(Item.Type.Is(CommonScheduleType.Assessment))))
+        if (data.Questions.IsNullOrAll(q => q.IsUnknown() || q.IsUnsupported(Item.Type.Is(CommonScheduleType.Mock))))
         {
             Item.Status.InvalidData = true;
             return;
@@ -248,8 +248,8 @@ public class TestDetailsVm : FactoryVm
         // grade.
         switch (grade.CheckStatus)
         {
-            case TestCheckStatus.UnverifiedWithScore:
-            case TestCheckStatus.VerifiedWithScore:
+            case TestCheckStatus.AutoChecked:
+            case TestCheckStatus.CheckedByTeacher:
                 return await RequestAsync(() => gradeService.GetGrade(grade.Id, item.SubjectId, ResolveService<IAccountService>().CurrentRole.Id));
             default:
                 return null;

@@ -115,7 +115,7 @@ namespace SylaLia.V2.ViewModels
                 return false;
             }
 
-            return status.ParticipateState.CanParticipate(Type.Is(CommonScheduleType.ParticipateTest)) &&
+            return status.ParticipateState.CanParticipate(Type.Is(CommonScheduleType.Mock)) &&
                    CanJoinWithSubmitState(status.SubmitState) &&
                    (СanJoinWithTimeState(timeState) || status.ParticipateState == ParticipateState.CanContinue);
         }

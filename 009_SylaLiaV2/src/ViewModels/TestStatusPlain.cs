@@ -54,7 +54,7 @@ namespace SylaLia.V2.ViewModels
         public SubmitState SubmitState { get; private set; }
 
         /// <summary>
-        /// Repairs a restored status: a state at or below Completed becomes Actual when there is no
+        /// Repairs a restored status: a state at or below Completed becomes NotStarted when there is no
         /// participation data or it has a completion time, otherwise InProgress, and resets
         /// submission to Intact.
         /// </summary>
@@ -63,7 +63,7 @@ namespace SylaLia.V2.ViewModels
             if (ParticipateState <= ParticipateState.Completed)
             {
                 ParticipateState = participateTestData.IsDefault() || participateTestData.CompletedAt != null ?
-                    ParticipateState.Actual : 
+                    ParticipateState.NotStarted : 
                     ParticipateState.InProgress;
                 SubmitState = SubmitState.Intact;
             }

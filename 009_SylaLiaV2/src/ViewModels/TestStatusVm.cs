@@ -1,7 +1,6 @@
 using System.Reactive.Linq;
 using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.Models.Test;
-using SylaLia.V2.ViewModels.Schedule;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 

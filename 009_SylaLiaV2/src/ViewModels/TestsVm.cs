@@ -6,7 +6,6 @@ using Campus.Common.SharedHelpers.Resources;
 using SylaLia.V2.ItemsSources;
 using SylaLia.V2.Models;
 using SylaLia.V2.Services.OverlayPresenter;
-using SylaLia.V2.ViewModels.Schedule;
 
 namespace SylaLia.V2.ViewModels
 {

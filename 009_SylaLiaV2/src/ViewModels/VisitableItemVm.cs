@@ -2,6 +2,10 @@ using SylaLia.V2.Models.Schedule;
 
 namespace SylaLia.V2.ViewModels
 {
+    public interface IVisitableItem : IScheduleId
+    {
+    }
+
     public interface IVisitUpdatableItem : IVisitableItem, IScheduleId
     {
         bool IsVisited { get; set; }

@@ -29,4 +29,11 @@ namespace SylaLia.V2.ViewModels
         NoItems,
         HasItems
     }
+
+    /// <summary>
+    /// A view model of which the navigation stack holds at most one.
+    /// </summary>
+    public interface IUniqueInStack
+    {
+    }
 }

@@ -14,6 +14,10 @@ using ReactiveUI;
 
 namespace SylaLia.V2.ViewModels
 {
+    public interface IWidgetGroupInitializer
+    {
+    }
+
     /// <summary>
     /// Placeholder item that seeds each widget group, so a card exists before any real item for its
     /// type arrives.

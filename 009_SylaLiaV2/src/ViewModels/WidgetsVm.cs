@@ -10,7 +10,6 @@ using System.Reactive.Linq;
 using ReactiveUI;
 using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
-using Campus.API.V2.RestClient.DTOs.StudentAverageGrade;
 using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.Models;
 using SylaLia.V2.Models.Schedule;
@@ -45,7 +44,7 @@ namespace SylaLia.V2.ViewModels
                 .StartWithItem(WidgetGroupInitializer.Homework, WidgetGroupInitializer.Homework.Key)
                 .Merge(eventsGradesSource.Source.Cast(i => (IWidgetItem)i)
                     .StartWithItem(WidgetGroupInitializer.Grade, WidgetGroupInitializer.Grade.Key))
-                .Filter(x => !x.IsDefault() && x.WidgetType != WidgetType.None)
+                .Filter(x => !x.IsDefault() && x.WidgetType != WidgetType.Ignore)
                 .Batch(TimeSpan.FromMilliseconds(1000), RxApp.TaskpoolScheduler)
                 .Group(x => x.WidgetType)
                 .Transform(WidgetVmFactory)

@@ -6,6 +6,7 @@ using SylaLia.V2.Services;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views.Backdrop;
 using SylaLia.V2.Views.Layouts;
+using SylaLia.V2.Views.Overlays;
 using ReactiveMarbles.ObservableEvents;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

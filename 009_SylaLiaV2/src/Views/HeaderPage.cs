@@ -122,7 +122,7 @@ namespace SylaLia.V2.Views
                  {
                      // Going back online shows a positive toast for one second; going offline uses
                      // the toast's default duration.
-                     var toast = connectivity ? new ToastRequest(Localize.Connected, ToastType.Positive, TimeSpan.FromSeconds(1)) : new ToastRequest(Localize.NoInternet);
+                     var toast = connectivity ? new ToastRequest(Localize.Connected, ToastType.Positive, TimeSpan.FromSeconds(1)) : new ToastRequest(Localize.NoInternet, ToastType.Negative);
                      ShowToast(toast);
                  }).DisposeWith(d);
 

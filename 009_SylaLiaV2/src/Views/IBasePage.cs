@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using SylaLia.V2.ViewModels;
+using ReactiveUI;
 using Xamarin.Forms;
 
 namespace SylaLia.V2.Views
@@ -10,5 +11,13 @@ namespace SylaLia.V2.Views
     public interface IBasePage
     {
         Task OnPoppedFromStack();
+    }
+
+    /// <summary>
+    /// A page bound to its view model; pages are registered as IViewFor of it.
+    /// </summary>
+    public interface IBasePage<TVm> : IBasePage, IViewFor<TVm>
+        where TVm : class
+    {
     }
 }

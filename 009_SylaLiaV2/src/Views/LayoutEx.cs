@@ -179,7 +179,7 @@ namespace SylaLia.V2.Views
 
         public static FlowDirection FlowDirection => IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
 
-        public static bool IsAboutEquals(double first, double second)
+        public static bool IsAboutEquals(this double first, double second)
         {
             // A relative tolerance, so near 0 only exact equality passes.
             var tolerance = Math.Max(Math.Abs(first), Math.Abs(second)) * 1E-15;

@@ -4,6 +4,7 @@ using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views.Controls;
 using SylaLia.V2.Views.Layouts;
+using SylaLia.V2.Views.Overlays;
 using ReactiveMarbles.ObservableEvents;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Interfaces.Animations;

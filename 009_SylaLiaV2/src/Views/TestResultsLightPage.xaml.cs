@@ -5,6 +5,7 @@ using SylaLia.V2.ViewModels.Questions;
 using SylaLia.V2.Views.Backdrop;
 using SylaLia.V2.Views.Controls;
 using SylaLia.V2.Views.Layouts;
+using SylaLia.V2.Views.Overlays;
 using ReactiveUI;
 using System;
 using System.Linq;

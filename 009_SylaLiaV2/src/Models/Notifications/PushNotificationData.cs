@@ -104,7 +104,7 @@ namespace SylaLia.V2.Models.Notifications
                     {
                         ScheduleEventType.Test => ((TestType) result).Localized(),
                         ScheduleEventType.Homework => ((HomeworkType) result).Localized(),
-                        ScheduleEventType.Meeting => ((LessonType) result).Localized(),
+                        ScheduleEventType.Lesson => ((LessonType) result).Localized(),
                         _ => string.Empty
                     }
                     : string.Empty;

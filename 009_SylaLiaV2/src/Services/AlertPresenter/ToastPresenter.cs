@@ -1,6 +1,5 @@
 using System;
 using SylaLia.Plugin.IconFont;
-using SylaLia.V2.ReactiveUI.ViewModels;
 using SylaLia.V2.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;

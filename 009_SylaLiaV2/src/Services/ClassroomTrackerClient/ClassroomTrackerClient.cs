@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Campus.API.V2.RestClient;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.Core.Common;
-using SylaLia.V2.Common.Constants;
 using SylaLia.V2.Models.Classroom;
 using SylaLia.V2.Models.Schedule;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -152,7 +150,7 @@ namespace SylaLia.V2.Services.ClassroomTrackerClient
 
         public async Task<bool> Send(TrackerEventType eventType, ITrackEventMetadata metadata = null, CancellationToken ct = default)
         {
-            if (eventType == TrackerEventType.Undefined || _lifetime.IsDisposed)
+            if (eventType == TrackerEventType.Unknown || _lifetime.IsDisposed)
             {
                 return false;
             }

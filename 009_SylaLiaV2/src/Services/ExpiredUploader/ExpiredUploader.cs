@@ -59,9 +59,9 @@ namespace SylaLia.V2.Services.ExpiredUploader
         {
             try
             {
-                // Only items of type Test are handled; other cached items stay in the cache
+                // Only online tests are handled; other cached items stay in the cache
                 // untouched.
-                var testItems = (await testCache.GetAllAsync()).VerifyAndCollectToArray(t => t.TestType == TestType.Test);
+                var testItems = (await testCache.GetAllAsync()).VerifyAndCollectToArray(t => t.TestType == TestType.Online);
 
                 if (testItems.IsNullOrEmpty())
                     return;
@@ -96,8 +96,8 @@ namespace SylaLia.V2.Services.ExpiredUploader
                     response = await apiHandler.TryRequestAsync(ct => testService.Submit(item));
 
                     // The item leaves the cache on success or on a known server error; an
-                    // Undefined error or no error at all keeps it for a retry on the next call.
-                    if (response.IsSuccessful || response.Error is not null && response.Error.Code != ErrorCodes.Undefined)
+                    // Unknown error or no error at all keeps it for a retry on the next call.
+                    if (response.IsSuccessful || response.Error is not null && response.Error.Code != ErrorCodes.Unknown)
                     {
                         await testCache.Remove(item);
 

@@ -40,13 +40,13 @@ namespace SylaLia.V2.Services.FileCache {
         volatile int _droppedCount = 0;
 
         /// <summary>
-        /// Misc lives under the platform cache directory; tests, lessons and homework live under
+        /// Unknown lives under the platform cache directory; tests, lessons and homework live under
         /// the documents folder. The order matters, because the first entry becomes the default
         /// directory.
         /// </summary>
         static readonly IReadOnlyDictionary<ScheduleEventType, string> cacheDirectories
             = new Dictionary<ScheduleEventType, string>{
-                { ScheduleEventType.Misc,    Path.Combine(cacheDirectory, "Misc") },
+                { ScheduleEventType.Unknown, Path.Combine(cacheDirectory, "Misc") },
                 { ScheduleEventType.Test,    Path.Combine(documentsDirectory, "Tests") },
                 { ScheduleEventType.Lesson,  Path.Combine(documentsDirectory, "Lessons") },
                 { ScheduleEventType.Homework, Path.Combine(documentsDirectory, "Homeworks") }
@@ -264,7 +264,7 @@ namespace SylaLia.V2.Services.FileCache {
 
             // Returns false without throwing when there is no record, the type is unknown, or the
             // file is missing. Unlike CheckIfCachedAndValid, this does not remove a stale record.
-            if (file.IsDefault() || file.Type == FileType.Undefined || !localFileService.Exists(file))
+            if (file.IsDefault() || file.Type == FileType.Unknown || !localFileService.Exists(file))
                 return (Disposable.Empty, false);
 
             IDisposable disposable = null;
@@ -282,8 +282,8 @@ namespace SylaLia.V2.Services.FileCache {
                     case FileType.Pdf:
                         disposable = FileViewer.OpenPdf(file.LocalPath,file.OriginalFilename);
                         break;
-                    case FileType.M4a:
-                    case FileType.Mp3:
+                    case FileType.AudioM4A:
+                    case FileType.AudioMP3:
                         await OpenAudioAsync(file);
                         break;
                 }
@@ -339,7 +339,7 @@ namespace SylaLia.V2.Services.FileCache {
             var directoryPathToWrite = defaultDirectory;
 
             if (!cacheItemInfo.IsDefault() &&
-                cacheItemInfo.Type.ScheduleEventType != ScheduleEventType.Undefined
+                cacheItemInfo.Type.ScheduleEventType != ScheduleEventType.Unknown
                 && !cacheItemInfo.Id.IsDefaultStruct())
             {
                 //save to subdirectory of special event type

@@ -92,7 +92,7 @@ namespace SylaLia.V2.Services.FileUpload
             }
         }
 
-        public async Task<(FileUploadStatus status, Guid id, string fileName)> UploadFromFilePicker(CancellationToken cancellationToken = default)
+        public async Task<(FileUploadStatus Status, Guid TempId, string ImagePath)> UploadFromFilePicker(CancellationToken cancellationToken = default)
         {
             try
             {

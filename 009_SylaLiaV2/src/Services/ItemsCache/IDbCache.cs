@@ -39,7 +39,7 @@ namespace SylaLia.V2.Services.ItemsCache
         /// Returns a pair of counts for the batch; which element means what is set by the
         /// implementation.
         /// </summary>
-        Task<(int, int)> AddOrUpdate(IEnumerable<TItem> items);
+        Task<(int Added, int Updated)> AddOrUpdate(IEnumerable<TItem> items);
         Task<bool> AddOrUpdate(TItem item);
 
         Task<bool> Remove(TKey key);

@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Diagnostic;
 using SylaLia.V2.Services.OverlayPresenter;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views;

@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Linq;
 using Campus.API.V2.RestClient.Token;
-using SylaLia.Data.Constants;
 using SylaLia.V2.Services.PlatformServices;
 using SylaLia.V2.ViewModels;
 using Serilog;

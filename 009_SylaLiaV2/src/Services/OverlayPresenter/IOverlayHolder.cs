@@ -21,6 +21,10 @@ namespace SylaLia.V2.Services.OverlayPresenter
         Func<Task<TVm>> ViewModelFactory { get; }
     }
 
+    public interface IOverlayPresentationRequest<TVm, THolderVm> : IOverlayPresentationRequest<TVm> where TVm : IBaseVm where THolderVm : class, IBaseVm
+    {
+    }
+
     /// <summary>
     /// Keeps a stack of overlays inside one page.
     /// </summary>

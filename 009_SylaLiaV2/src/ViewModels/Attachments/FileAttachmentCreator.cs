@@ -17,7 +17,6 @@ using SylaLia.V2.ViewModels.Questions;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Essentials;
-using SylaLia.V2.Helpers;
 using Campus.Common.SharedHelpers.Extensions;
 using Campus.Common.SharedHelpers.Resources;
 

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using SylaLia.V2.Models;
 using SylaLia.V2.Models.Test;
 using SylaLia.V2.ViewModels.Questions;
-using SylaLia.V2.ViewModels.Schedule;
 using Campus.Common.SharedHelpers.Extensions;
 using DynamicData;
 using DynamicData.Binding;

@@ -9,8 +9,7 @@ using System.Threading.Tasks;
 using Campus.Common.SharedHelpers.Extensions;
 using ReactiveUI;
 using Serilog;
-using SylaLia.V2.Constants;
-using SylaLia.V2.LogHelpers;
+using static SylaLia.V2.Constants;
 using SylaLia.V2.Models;
 using SylaLia.V2.Models.Notifications;
 using SylaLia.V2.Models.Schedule;
@@ -24,7 +23,6 @@ using Campus.Common.SharedHelpers.Resources;
 using Campus.API.V2.RestClient.DTOs;
 using static Campus.Common.SharedHelpers.Extensions.DefaultEx;
 using static SylaLia.V2.TestsEx;
-using SylaLia.V2.IO;
 
 namespace SylaLia.V2.ViewModels.Classroom
 {
@@ -445,7 +443,7 @@ namespace SylaLia.V2.ViewModels.Classroom
                 {
                     // Upload failures count toward the retry limit of 3. Any other error uses up
                     // the allowance right away, so leaving becomes possible at once.
-                    if (error == ErrorCodes.UploadAttachmentFailed)
+                    if (error == ErrorCodes.FileUploadFailed)
                     {
                         finalizationAttempt++;
                     }

@@ -69,7 +69,7 @@ namespace SylaLia.V2.ViewModels.Classroom
                         var confirmOverlayVm = confirmOverlayVmFactory();
                         confirmOverlayVm.Title = Localize.WantToFinishTest;
                         // The only-once notice is left out for mock test participation.
-                        confirmOverlayVm.Description = $"{Localize.ResultsWillBeUploaded}{(!Schedule.Type.Is(CommonScheduleType.MockTestParticipate) ? $" {Localize.CanSubmitResultsOnlyOnce}" : string.Empty)}";
+                        confirmOverlayVm.Description = $"{Localize.ResultsWillBeUploaded}{(!Schedule.Type.Is(CommonScheduleType.Mock) ? $" {Localize.CanSubmitResultsOnlyOnce}" : string.Empty)}";
                         confirmOverlayVm.ConfirmButtonTitle = Localize.Yes;
                         confirmOverlayVm.CancelButtonTitle = Localize.No;
                         // Take(1) runs finalization at most once per overlay, even if confirm

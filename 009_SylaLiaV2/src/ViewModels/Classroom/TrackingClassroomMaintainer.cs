@@ -118,13 +118,13 @@ namespace SylaLia.V2.ViewModels.Classroom
                 .Subscribe(a => trackerClient.Ping(pingInterval))
                 .DisposeWith(SubscribesLifetime);
 
-            // Submit outcome is reported once: the first state at or past SubmitInProgress
+            // Submit outcome is reported once: the first state at or past Submitting
             // decides. Only Submitted counts as success, and any other state reports an error.
             this.WhenAnyValue(p => p.Schedule.Status.SubmitState)
-                .Where(s => s >= SubmitState.SubmitInProgress)
+                .Where(s => s >= SubmitState.Submitting)
                 .Take(1)
                 .Select(s => s == SubmitState.Submitted)
-                .Subscribe(async s => trackerClient.Send(s ? TrackerEventType.SubmitCompleted : TrackerEventType.SubmitError))
+                .Subscribe(async s => trackerClient.Send(s ? TrackerEventType.Completed : TrackerEventType.SubmitError))
                 .DisposeWith(SubscribesLifetime);
 
             joinRequestTCS = new TaskCompletionSource<bool>();
@@ -180,7 +180,7 @@ namespace SylaLia.V2.ViewModels.Classroom
             // "Already submitted" marks the results as submitted instead of setting an error
             // state. Only a student still waiting to join is also rejected and loses the session
             // subscriptions.
-            if (error.Error.Code == TrackerErrorCode.StudentAlreadySubmittedResult)
+            if (error.Error.Code == Campus.API.V2.RestClient.DTOs.ErrorCodes.TestAlreadySubmitted)
             {
                 if (Schedule.Status.ParticipateState == ParticipateState.WaitingJoin)
                 {

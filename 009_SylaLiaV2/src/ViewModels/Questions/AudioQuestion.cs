@@ -44,7 +44,7 @@ namespace SylaLia.V2.ViewModels.Questions
 			// With no audio attachment, a mock audio file stands in so the player and download
 			// command can still be built.
 			if (attachment.IsDefault())
-				attachment = ExtendedFileInfo.Mock(FileType.Audio);
+				attachment = ExtendedFileInfo.Mock(FileType.AudioMP3);
 			
 			var questionAttachmentVm = attachmentVmFactory(attachment, CacheItemInfo);
 			// Downloading the recording runs the attachment's save command, exposed to the player
@@ -60,7 +60,7 @@ namespace SylaLia.V2.ViewModels.Questions
 				{
 					logger.Debug("questionAttachmentVm State: {State}", x);
 				})
-				.Where(x => x >= AttachmentState.Downloaded)
+				.Where(x => x >= AttachmentState.Cached)
 				.Take(1)
 				.SelectMany(x => questionAttachmentVm.GetCachedItem())
 				.Do(x =>

@@ -81,6 +81,14 @@ namespace SylaLia.V2.ViewModels.Questions
         Services.Media.AudioPlayer AudioPlayer { get; }
     }
 
+    public interface ITextQuestion
+    {
+    }
+
+    public interface IImageQuestion
+    {
+    }
+
     /// <summary>
     /// A question shown with its results and the teacher's comment.
     /// </summary>

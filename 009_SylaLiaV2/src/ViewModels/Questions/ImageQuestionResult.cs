@@ -9,7 +9,6 @@ using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.Models;
 using SylaLia.V2.Models.Cache;
-using SylaLia.V2.Models.Extensions;
 using SylaLia.V2.Services.OverlayPresenter;
 using SylaLia.V2.ViewModels.Attachments;
 using SylaLia.V2.ViewModels.Questions.Answers;

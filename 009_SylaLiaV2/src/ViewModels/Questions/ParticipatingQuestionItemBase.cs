@@ -56,7 +56,7 @@ namespace SylaLia.V2.ViewModels.Questions
 				{
 					if (selected)
 					{
-						this.CheckIfHigherAndSet (QuestionStatus.Progress);
+						this.CheckIfHigherAndSet (QuestionStatus.Active);
 						// Each selection gets its own lifetime for the answer watcher and the
 						// answer activation, disposed on deselect and also tied to Lifetime.
 						selectedStateLifetime = new CompositeDisposable ()
@@ -71,16 +71,16 @@ namespace SylaLia.V2.ViewModels.Questions
 									return;
 								}
 
-								// Clearing an answer moves Answered back to Progress directly;
-								// other states only drop to Progress through
+								// Clearing an answer moves Answered back to Active directly;
+								// other states only drop to Active through
 								// CheckIfLowerAndDowngrade.
 								if (Status == QuestionStatus.Answered)
 								{
-									Status = QuestionStatus.Progress;
+									Status = QuestionStatus.Active;
 									return;
 								}
 
-								this.CheckIfLowerAndDowngrade (QuestionStatus.Progress);
+								this.CheckIfLowerAndDowngrade (QuestionStatus.Active);
 							})
 							.DisposeWith (selectedStateLifetime);
 
@@ -89,10 +89,10 @@ namespace SylaLia.V2.ViewModels.Questions
 						return;
 					}
 
-					// Deselecting stops watching the answer, and the status is raised to New only
-					// if it is below New.
+					// Deselecting stops watching the answer, and the status is raised to Visited only
+					// if it is below Visited.
 					selectedStateLifetime?.Dispose ();
-					this.CheckIfHigherAndSet (QuestionStatus.New);
+					this.CheckIfHigherAndSet (QuestionStatus.Visited);
 				})
 				.DisposeWith (Lifetime);
 		}

@@ -123,7 +123,7 @@ namespace SylaLia.V2.ViewModels.Questions
 		/// null counts as false.
 		/// </summary>
 		protected string GetAllAnswersRequired (bool? allAnswersRequired, TestAnswerType type)
-			=> type != TestAnswerType.MultipleAnswers || !allAnswersRequired.GetValueOrDefault ()
+			=> type != TestAnswerType.MultipleSelect || !allAnswersRequired.GetValueOrDefault ()
 				? string.Empty
 				: $". {Localize.AllAnswersRequired}";
 

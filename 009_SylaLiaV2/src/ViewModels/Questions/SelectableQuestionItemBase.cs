@@ -51,8 +51,8 @@ namespace SylaLia.V2.ViewModels.Questions
         public virtual void SetSelected()
         {
             Selected = true;
-            if (Status < QuestionStatus.Selected)
-                Status = QuestionStatus.Selected;
+            if (Status < QuestionStatus.Active)
+                Status = QuestionStatus.Active;
             
             OnSelectionChanged(true);            
         }

@@ -414,7 +414,14 @@ namespace SylaLia.V2.Views.Fabs {
 
         #endregion
 
-        protected abstract void       SetPosition();
+        /// <summary>
+        /// Rests just below the screen at the chosen edge; activation slides it up into view.
+        /// </summary>
+        protected virtual void SetPosition() {
+            AbsoluteLayout.SetLayoutFlags(this, AbsoluteLayoutFlags.XProportional);
+            AbsoluteLayout.SetLayoutBounds(this, new Rectangle(Position == FabPosition.Left ? 0 : 1, LayoutEx.Height,
+                AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+        }
         protected abstract void       WireupCommand();
         protected abstract void       SetupReadyForShow();
     }

@@ -134,8 +134,8 @@ namespace SylaLia.V2.Views.Fabs {
 		{
 			// Aborting first lets a show interrupt a running hide; the hide's finished callback
 			// then sees cancellation and skips its reset.
-			if(AnimationIsRunning(fabAnimationToken))
-				AbortAnimation(fabAnimationToken);
+			if(this.AnimationIsRunning(fabAnimationToken))
+				this.AbortAnimation(fabAnimationToken);
 			var anim = new Animation();
 			// An empty list is replaced by the defaults once and kept, so later calls reuse that
 			// snapshot even if HideOnDeactivation or TranslationY change afterwards.
@@ -156,8 +156,8 @@ namespace SylaLia.V2.Views.Fabs {
 
 		public virtual void Deactivate()
 		{
-			if(AnimationIsRunning(fabAnimationToken))
-				AbortAnimation(fabAnimationToken);
+			if(this.AnimationIsRunning(fabAnimationToken))
+				this.AbortAnimation(fabAnimationToken);
 			var anim = new Animation();
 			// Same one-time fallback as activation; the defaults list is filtered when it is first
 			// read.

@@ -54,5 +54,21 @@ namespace SylaLia.V2.Views.Fabs {
 			// Buttons rest at partial opacity, not fully transparent, before they are shown again.
 			Opacity = 0.2;
 		}
+
+		/// <summary>
+		/// Stacks the items Spacing apart and rests the stack just below the screen at the
+		/// chosen edge, as single fabs do.
+		/// </summary>
+		protected override void SetupLayout()
+		{
+			(Content as StackLayout)?.Children.Clear();
+			var stack = new StackLayout { Spacing = Spacing };
+			foreach (var item in Items)
+				stack.Children.Add(item);
+			Content = stack;
+			AbsoluteLayout.SetLayoutFlags(this, AbsoluteLayoutFlags.XProportional);
+			AbsoluteLayout.SetLayoutBounds(this, new Rectangle(Position == FabPosition.Left ? 0 : 1, LayoutEx.Height,
+				AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
+		}
 	}
 }

@@ -135,6 +135,19 @@ namespace SylaLia.V2.Views.Layouts
         public bool HasShownOverlays => OverlayStack?.Any(o => o.IsShown()) == true;
 
         /// <summary>
+        /// Removes every overlay at once, without animation, and lifts the dimming.
+        /// </summary>
+        public void Cleanup()
+        {
+            foreach (var overlay in OverlayStack.ToList())
+            {
+                RemoveOverlay(overlay);
+            }
+            overlayBackgroundLayer.Opacity = 0;
+            ReleaseOverlayBlock();
+        }
+
+        /// <summary>
         /// Read before this overlay leaves the Shown state, so a count of 1 means this is the last
         /// shown overlay and the dimming should fade out.
         /// </summary>

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
-using SylaLia.V2.Constants;
+using static SylaLia.V2.Constants;
 using SylaLia.V2.Views.Backdrop;
 using SylaLia.V2.Views.Layouts;
 using SylaLia.V2.Views.Overlays;

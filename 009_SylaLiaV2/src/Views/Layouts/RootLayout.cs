@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Constants;
+using static SylaLia.V2.Constants;
 using SylaLia.V2.Services.OverlayPresenter;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views.Fabs;
@@ -40,7 +40,7 @@ namespace SylaLia.V2.Views.Layouts
           Children.Add(overlayHolderLayout, new Rectangle(0, 0, LayoutEx.Width, LayoutEx.Height));
       }
 
-       public void AddOrReplaceInMain(View view, Rectangle rectangle, AbsoluteLayoutFlags layoutFlags)
+       public void AddOrReplaceInMain(View view, Rectangle rectangle, AbsoluteLayoutFlags layoutFlags = AbsoluteLayoutFlags.None)
        {
            mainLayout.AddOrReplace(view, rectangle, layoutFlags);
        }

@@ -7,6 +7,7 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using SylaLia.V2.ViewModels.Notifications;
 using SylaLia.V2.Views.Layouts;
+using SylaLia.V2.Views.Overlays;
 using ReactiveMarbles.ObservableEvents;
 using ReactiveUI;
 using Xamarin.Essentials;

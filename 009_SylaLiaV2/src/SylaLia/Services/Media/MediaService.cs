@@ -41,7 +41,7 @@ namespace SylaLia.Services.Media
             this.overlayPresenter = overlayPresenter;
         }
 
-        public async Task<(byte[] image, FileType type)> PickJpgAvatar(CancellationToken ct)
+        public async Task<(byte[] Data, FileType Type)> PickJpgAvatar(CancellationToken ct)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace SylaLia.Services.Media
             return default;
         }
 
-        public async Task<(byte[] image, FileType type)> PickImage(CancellationToken ct = default)
+        public async Task<(byte[] Data, FileType Type)> PickImage(CancellationToken ct = default)
         {
             try
             {
@@ -112,7 +112,7 @@ namespace SylaLia.Services.Media
             return default;
         }
 
-        public async Task<(byte[] image, FileType type)> TakeImage()
+        public async Task<(byte[] Data, FileType Type)> TakeImage()
         {
             try
             {
@@ -143,7 +143,7 @@ namespace SylaLia.Services.Media
             return default;
         }
 
-        public async Task<(byte[] image, FileType type)> GetJpgFromInAppCamera(CancellationToken ct = default)
+        public async Task<(byte[] Data, FileType Type)> GetJpgFromInAppCamera(CancellationToken ct = default)
         {
             // A denied camera permission returns an empty result without showing the overlay.
             var granted = await this.permissions.CheckAndRequestCameraAsync();
@@ -177,7 +177,7 @@ namespace SylaLia.Services.Media
             return (image, FileType.Jpg);
         }
 
-        public async Task<(byte[] file, FileType type)> PickFile(FilePickerFileType[] types, CancellationToken ct)
+        public async Task<(byte[] Data, FileType Type)> PickFile(FilePickerFileType[] types, CancellationToken ct)
         {
             try
             {

@@ -39,6 +39,6 @@ namespace SylaLia.V2.ViewModels.Questions.Answers
 
         public abstract IDisposable Activate();
 
-        public abstract void UpdateFromCache(AnsweredQuestionPlain cacheItem);
+        public abstract override void UpdateFromCache(AnsweredQuestionPlain cacheItem);
     }
 }

@@ -8,7 +8,6 @@ using System.Reactive.Linq;
 using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.Common.SharedHelpers.Extensions;
-using Campus.Common.SharedHelpers.Logging;
 using SylaLia.V2.Models;
 using SylaLia.V2.ViewModels.Attachments;
 using DynamicData;
@@ -50,7 +49,7 @@ namespace SylaLia.V2.ViewModels.Questions.Answers
 			// Only photo and file answers carry submitted files; for other answer types
 			// Attachments is left null.
 			if (questionResult.AppliedQuestion.Question.AnswerType == TestAnswerType.Photo ||
-			    questionResult.AppliedQuestion.Question.AnswerType == TestAnswerType.File)
+			    questionResult.AppliedQuestion.Question.AnswerType == TestAnswerType.Attachment)
 			{
 				if (questionResult.AppliedQuestion.SubmittedAttachments.NotNullAndAny ())
 				{

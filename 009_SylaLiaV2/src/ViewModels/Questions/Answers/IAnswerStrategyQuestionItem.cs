@@ -11,7 +11,7 @@ namespace SylaLia.V2.ViewModels.Questions.Answers
     public interface IAnswerStrategy
     {
         bool GetAnswered();
-        TestAnswer GetAnswer();
+        TestAnswerItem GetAnswer();
 
         /// <summary>
         /// Fills the answer from a question that was already applied.

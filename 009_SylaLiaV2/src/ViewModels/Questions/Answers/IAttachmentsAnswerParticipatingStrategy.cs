@@ -9,4 +9,8 @@ namespace SylaLia.V2.ViewModels.Questions.Answers
     {
         ISubmitAttachments SubmitAttachments { get; }
     }
+
+    public interface IAttachmentsAnswerStrategy : IAnswerStrategy
+    {
+    }
 }

@@ -9,4 +9,12 @@ namespace SylaLia.V2.ViewModels.Questions.Answers
     {
         IReadOnlyCollection<SelectableTextAnswer> Answers { get; }
     }
+
+    public interface ISingleSelectionAnswerStrategy : IChoicesAnswerStrategy
+    {
+    }
+
+    public interface IMultiSelectionAnswerStrategy : IChoicesAnswerStrategy
+    {
+    }
 }

@@ -1,0 +1,9 @@
+namespace SylaLia.V2.Views.Questions.Answers
+{
+    /// <summary>
+    /// Marks the views that show a question's answer.
+    /// </summary>
+    public interface IAnswerView
+    {
+    }
+}
