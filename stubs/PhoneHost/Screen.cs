@@ -1,0 +1,263 @@
+// Stand-in for the phone's touch screen: what a platform would draw and take as touches, as text. It sends pages
+// Appearing/Disappearing as the Forms platform does, shows alerts and action sheets, and lists the visible
+// texts, entries, buttons and list items (from their templates and data), numbered for tap and type.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using TouchEffect;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace PhoneHost
+{
+    public class Screen
+    {
+        private readonly Phone phone;
+        private readonly List<AlertArguments> alerts = new List<AlertArguments>();
+        private readonly List<ActionSheetArguments> sheets = new List<ActionSheetArguments>();
+        private readonly ConditionalWeakTable<BindableObject, Dictionary<object, View>> itemViews = new ConditionalWeakTable<BindableObject, Dictionary<object, View>>();
+        private List<Shown> shown = new List<Shown>();
+        private Page visible;
+
+        public Screen(Phone phone)
+        {
+            this.phone = phone;
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (_, a) => alerts.Add(a));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (_, a) => sheets.Add(a));
+        }
+
+        /// <summary>One line of the screen: the element, what it is, and the list item it stands in, if any.</summary>
+        private record Shown(Element Element, string Text, Action Touch = null);
+
+        /// <summary>The page on top: the last modal page, else the navigation stack's current page.</summary>
+        public Page TopPage
+        {
+            get
+            {
+                var main = Application.Current?.MainPage;
+                var page = main?.Navigation.ModalStack.LastOrDefault() ?? main;
+                while (page is IPageContainer<Page> container && container.CurrentPage != null && container.CurrentPage != page) page = container.CurrentPage;
+                return page;
+            }
+        }
+
+        /// <summary>Sends Disappearing to the page that left the top and Appearing to the new one.</summary>
+        public void AfterEachAction()
+        {
+            var top = TopPage;
+            if (top == visible) return;
+            var old = visible;
+            visible = top;
+            old?.SendDisappearing();
+            top?.SendAppearing();
+        }
+
+        public string Show()
+        {
+            AfterEachAction();
+            shown = new List<Shown>();
+            var text = new StringBuilder();
+            var page = TopPage;
+            text.AppendLine($"== {page?.GetType().Name} {page?.Title}".TrimEnd());
+            if (page != null) Visit(page, 0);
+            foreach (var popup in PopupNavigation.Instance.PopupStack)
+            {
+                Add(popup, 0, $"-- popup {popup.GetType().Name}", () => popup.SendBackgroundClick());
+                Visit(popup, 1);
+            }
+
+            foreach (var alert in alerts.ToList())
+            {
+                Add(null, 0, $"-- alert {alert.Title} {alert.Message}".TrimEnd());
+                if (alert.Accept != null) Add(null, 1, $"button \"{alert.Accept}\"", () => Answer(alert, true));
+                if (alert.Cancel != null) Add(null, 1, $"button \"{alert.Cancel}\"", () => Answer(alert, false));
+            }
+
+            foreach (var sheet in sheets.ToList())
+            {
+                Add(null, 0, $"-- action sheet {sheet.Title}".TrimEnd());
+                foreach (var button in new[] { sheet.Destruction }.Concat(sheet.Buttons ?? Enumerable.Empty<string>()).Append(sheet.Cancel).Where(x => x != null))
+                {
+                    Add(null, 1, $"button \"{button}\"", () => { sheets.Remove(sheet); sheet.SetResult(button); });
+                }
+            }
+
+            if (phone.LoadingDialog.ShownText is string loading) Add(null, 0, $"-- loading {loading}".TrimEnd());
+
+            for (var i = 0; i < shown.Count; i++) text.AppendLine($"{i + 1,3}. {shown[i].Text}");
+            return text.ToString();
+        }
+
+        private void Answer(AlertArguments alert, bool accepted)
+        {
+            alerts.Remove(alert);
+            alert.SetResult(accepted);
+        }
+
+        private void Add(Element element, int depth, string text, Action touch = null) => shown.Add(new Shown(element, new string(' ', depth * 2) + text, touch));
+
+        private void Visit(Element element, int depth, Action itemTouch = null)
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return;
+
+            var line = Describe(element);
+            var touch = TouchOf(element);
+            if (line != null || touch != null)
+            {
+                Add(element, depth, line ?? $"tap {element.GetType().Name}", touch ?? itemTouch);
+                depth++;
+            }
+
+            switch (element)
+            {
+                case ItemsView items:
+                    VisitItems(items, items.ItemsSource, items.ItemTemplate, (items as GroupableItemsView)?.IsGrouped == true ? (items as GroupableItemsView).GroupHeaderTemplate : null, depth, item => Select(items, item));
+                    return;
+                case ListView list:
+                    VisitItems(list, list.ItemsSource, list.ItemTemplate, list.IsGroupingEnabled ? list.GroupHeaderTemplate : null, depth, item => Select(list, item));
+                    return;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                Visit(child, depth, itemTouch);
+            }
+        }
+
+        private void VisitItems(BindableObject owner, IEnumerable source, DataTemplate template, DataTemplate groupTemplate, int depth, Action<object> select)
+        {
+            if (source == null || template == null) return;
+            var views = itemViews.GetOrCreateValue(owner);
+            foreach (var item in source.Cast<object>().ToList())
+            {
+                if (groupTemplate != null && item is IEnumerable group)
+                {
+                    if (ItemView(views, owner, ("header", item), groupTemplate, item) is View header) Visit(header, depth);
+                    foreach (var inner in group.Cast<object>().ToList())
+                    {
+                        if (ItemView(views, owner, inner, template, inner) is View view) Visit(view, depth, () => select(inner));
+                    }
+                }
+                else if (ItemView(views, owner, item, template, item) is View view)
+                {
+                    Add(view, depth, "item", () => select(item));
+                    Visit(view, depth + 1, () => select(item));
+                }
+            }
+        }
+
+        /// <summary>The view a list shows for an item: its template's content, bound to the item, made once.</summary>
+        private static View ItemView(Dictionary<object, View> views, BindableObject owner, object key, DataTemplate template, object item)
+        {
+            if (views.TryGetValue(key, out var view)) return view;
+            var chosen = template is DataTemplateSelector selector ? selector.SelectTemplate(item, owner) : template;
+            var content = chosen?.CreateContent();
+            view = content as View ?? (content as ViewCell)?.View;
+            if (view == null) return null;
+            view.BindingContext = item;
+            view.Parent = owner as Element;
+            return views[key] = view;
+        }
+
+        private static void Select(ItemsView items, object item)
+        {
+            if (items is SelectableItemsView selectable && selectable.SelectionMode != SelectionMode.None) selectable.SelectedItem = item;
+        }
+
+        private static void Select(ListView list, object item)
+        {
+            list.SelectedItem = item;
+            var index = list.ItemsSource.Cast<object>().ToList().IndexOf(item);
+            list.NotifyRowTapped(0, Math.Max(index, 0), null);
+        }
+
+        private static string Describe(Element element) => element switch
+        {
+            Button b => $"button \"{b.Text}\"",
+            Entry e => $"entry [{e.Placeholder}] = \"{e.Text}\"",
+            Editor e => $"editor [{e.Placeholder}] = \"{e.Text}\"",
+            SearchBar s => $"search [{s.Placeholder}] = \"{s.Text}\"",
+            Label l when !string.IsNullOrWhiteSpace(l.Text ?? l.FormattedText?.ToString()) => $"text \"{(l.Text ?? l.FormattedText.ToString()).Replace('\n', ' ')}\"",
+            Switch s => $"switch {(s.IsToggled ? "on" : "off")}",
+            CheckBox c => $"check {(c.IsChecked ? "on" : "off")}",
+            WebView w => $"web {(w.Source as UrlWebViewSource)?.Url}",
+            _ => null
+        };
+
+        /// <summary>What a touch on the element does: its button, toggle, touch effect or tap gesture.</summary>
+        private static Action TouchOf(Element element)
+        {
+            switch (element)
+            {
+                case Button b:
+                    return () => ((IButtonController)b).SendClicked();
+                case Switch s:
+                    return () => s.IsToggled = !s.IsToggled;
+                case CheckBox c:
+                    return () => c.IsChecked = !c.IsChecked;
+            }
+
+            if (element is VisualElement visual && (TouchEff.GetCommand(visual) != null || visual.Effects.OfType<TouchEff>().Any()))
+            {
+                return () => TouchEff.SimulateTouch(visual);
+            }
+
+            if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
+            {
+                return () => tap.SendTapped(view);
+            }
+
+            return null;
+        }
+
+        /// <summary>Touches line n: its own action, else the nearest touchable line that holds it.</summary>
+        public string Tap(int n)
+        {
+            if (n < 1 || n > shown.Count) return $"no line {n}";
+            var line = shown[n - 1];
+            var touch = line.Touch;
+            for (var parent = line.Element?.Parent; touch == null && parent != null; parent = parent.Parent)
+            {
+                touch = shown.FirstOrDefault(x => x.Element == parent)?.Touch;
+            }
+
+            if (touch == null) return $"line {n} takes no touch";
+            touch();
+            return $"tapped {line.Text.Trim()}";
+        }
+
+        public string Type(int n, string text)
+        {
+            if (n < 1 || n > shown.Count || !(shown[n - 1].Element is InputView input)) return $"line {n} is no entry";
+            input.Focus();
+            input.Text = text;
+            return $"typed into {shown[n - 1].Text.Trim()}";
+        }
+
+        /// <summary>The system back button: the top popup, then the top modal page, then the navigation stack.</summary>
+        public string Back()
+        {
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (popup != null)
+            {
+                if (!popup.SendBackButtonPressed()) PopupNavigation.Instance.RemovePageAsync(popup);
+                return "back (popup)";
+            }
+
+            var main = Application.Current.MainPage;
+            var modal = main.Navigation.ModalStack.LastOrDefault();
+            if (modal != null)
+            {
+                if (!modal.SendBackButtonPressed()) main.Navigation.PopModalAsync();
+                return "back (modal)";
+            }
+
+            return main.SendBackButtonPressed() ? "back" : "back (nothing to go back to)";
+        }
+    }
+}
