@@ -630,5 +630,53 @@ namespace SylaLia.Plugin.IconFont
         Video = 59695,
 
         VideoOutline = 59696,
+
+        ArrowBack = 59697,
+
+        ArrowLeft = 59698,
+
+        Calendar = 59699,
+
+        CheckCircle = 59700,
+
+        Checkmark = 59701,
+
+        ChevronRight = 59702,
+
+        Delete = 59703,
+
+        Filter = 59704,
+
+        History = 59705,
+
+        IcCalendar = 59706,
+
+        IcGrades = 59707,
+
+        IcHome = 59708,
+
+        IcHomework = 59709,
+
+        IcHops = 59710,
+
+        IcLessons = 59711,
+
+        IcSettings = 59712,
+
+        Microphone = 59713,
+
+        Notifications = 59714,
+
+        Pending = 59715,
+
+        PrimaryCircularCheck = 59716,
+
+        Share = 59717,
+
+        Star = 59718,
+
+        Trash = 59719,
+
+        Warning = 59720,
     }
 }

@@ -38,11 +38,13 @@ namespace SylaLia.Plugin.Lottie
         public bool IsAnimating => (bool)GetValue(IsAnimatingProperty);
 
         /// <summary>
-        /// Registered under a literal name and never read in this class.
+        /// Registered under a literal name; nothing in this class acts on it.
         /// </summary>
         public static readonly BindableProperty RatioProperty =
             BindableProperty.Create("Ratio", typeof(double), typeof(LottieView), 1.0,
                 defaultBindingMode: BindingMode.OneTime);
+
+        public double Ratio { get => (double)GetValue(RatioProperty); set => SetValue(RatioProperty, value); }
 
         public static readonly BindableProperty SizeProperty =
             BindableProperty.Create(nameof(Size), typeof(double), typeof(LottieView), 512.0,
@@ -50,6 +52,7 @@ namespace SylaLia.Plugin.Lottie
 
         public double Size
         {
+            get => (double)GetValue(SizeProperty);
             set => SetValue(SizeProperty, value);
         }
         /// <summary>

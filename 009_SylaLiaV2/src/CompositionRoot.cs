@@ -399,9 +399,9 @@ namespace SylaLia.V2
 			{
 				switch (data)
 				{
-					// The Intensive and Homework guards must stay ahead of the unguarded TestData
+					// The Mock and Homework guards must stay ahead of the unguarded TestData
 					// case, which would otherwise catch every test.
-					case TestData test when test.Type.Is(CommonScheduleType.Intensive):
+					case TestData test when test.Type.Is(CommonScheduleType.Mock):
 						return x.Resolve<Func<TestData, MockTestItemVm>>().Invoke(test);
 
 					case TestData test when test.Type.Is(CommonScheduleType.Homework):
@@ -625,13 +625,13 @@ namespace SylaLia.V2
 						// back to single selection instead of failing.
 						return question.AnswerType switch
 						{
-							TestAnswerType.SingleChoice =>
+							TestAnswerType.SingleSelect =>
 								x.Resolve<Func<IQuestionItem, SingleSelectionAnswerParticipatingStrategy>>().Invoke(question),
-							TestAnswerType.MultipleChoice =>
+							TestAnswerType.MultipleSelect =>
 								x.Resolve<Func<IQuestionItem, MultiSelectionAnswerParticipatingStrategy>>().Invoke(question),
-							TestAnswerType.String =>
+							TestAnswerType.Text =>
 								x.Resolve<Func<IQuestionItem, TextAnswerParticipatingStrategy>>().Invoke(question),
-							TestAnswerType.Image =>
+							TestAnswerType.Photo =>
 								x.Resolve<Func<IQuestionItem, ICacheItemInfo, AttachmentsAnswerParticipatingStrategy>>()
 									.Invoke(question, cacheItemInfo),
 							TestAnswerType.Voice =>
@@ -744,13 +744,13 @@ namespace SylaLia.V2
 					questionResult =>
 						questionResult.AnswerType switch
 						{
-							TestAnswerType.SingleChoice =>
+							TestAnswerType.SingleSelect =>
 								x.Resolve<Func<IQuestionResultItem, ChoicesAnswerResultStrategyBase>>().Invoke(questionResult),
-							TestAnswerType.MultipleChoice =>
+							TestAnswerType.MultipleSelect =>
 								x.Resolve<Func<IQuestionResultItem, ChoicesAnswerResultStrategyBase>>().Invoke(questionResult),
-							TestAnswerType.String =>
+							TestAnswerType.Text =>
 								x.Resolve<Func<IQuestionResultItem, TextAnswerResultStrategy>>().Invoke(questionResult),
-							TestAnswerType.Image =>
+							TestAnswerType.Photo =>
 								x.Resolve<Func<IQuestionResultItem, AttachmentsAnswerResultStrategy>>().Invoke(questionResult),
 							TestAnswerType.Voice =>
 								x.Resolve<Func<IQuestionResultItem, AttachmentsAnswerResultStrategy>>().Invoke(questionResult),

@@ -35,7 +35,7 @@ namespace SylaLia.V2
         /// </summary>
         public static ILogger WithTag(this ILogger logger, object tag) => logger.WithTag(tag.GetTypeEx().Name + ":");
 
-        public static ILogger WithAppContextInfo(this ILogger logger, bool onlyDictionary = true, System.Collections.Generic.Dictionary<string, string> info = null)
+        public static ILogger WithAppContextInfo(this ILogger logger, bool updateContext = false, System.Collections.Generic.Dictionary<string, string> info = null)
         {
             // With no dictionary given, it falls back to BuildInfo.GetDictionary().
             info = info ?? BuildInfo.GetDictionary();
@@ -43,9 +43,9 @@ namespace SylaLia.V2
             // logger unchanged.
             logger = info != null && info.Any() ? logger.ForContext(info.Select(a => new PropertyEnricher(a.Key, a.Value))) : logger;
 
-            // When onlyDictionary is false, the same info is also added as one multi-line
+            // When updateContext is true, the same info is also added as one multi-line
             // ContextInfo text property.
-            return onlyDictionary ? logger : logger.ForContext("ContextInfo", Environment.NewLine + info.ToText() + Environment.NewLine);
+            return !updateContext ? logger : logger.ForContext("ContextInfo", Environment.NewLine + info.ToText() + Environment.NewLine);
         }
 
         public static void Trace(this ILogger logger, 

@@ -88,6 +88,11 @@ namespace SylaLia.V2
 			return source.SubscribeWithErrorLogging(_ => { });
 		}
 
+		public static IDisposable SubscribeWithErrorLogging<T>(this IObservable<T> source, Serilog.ILogger logger)
+		{
+			return source.Subscribe(new AnonymousObserver<T>(_ => { }, ex => logger.Error(ex, "Observable<{ObservableType}> error", typeof(T).Name), Nop));
+		}
+
 		static readonly Action Nop = () => { };
 
 		public static IDisposable SubscribeWithErrorLogging<T>(this IObservable<T> source, Action<T> onNext)

@@ -165,6 +165,12 @@ namespace SylaLia.V2
             // "yes" give false.
             return str?.ToLowerInvariant() == "true";
         }
+        public static void DumpToConsolesWithTimestamp(this string str)
+        {
+            var line = $"[{DateTime.Now:HH:mm:ss.fff}] {str}";
+            Console.WriteLine(line);
+            System.Diagnostics.Debug.WriteLine(line);
+        }
     }
 
     public static class TestsEx

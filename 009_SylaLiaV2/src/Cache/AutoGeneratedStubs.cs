@@ -468,15 +468,15 @@ namespace SylaLia.V2.Services
     /// For requests whose result comes wrapped in DefaultResponse. Each request delegate receives a
     /// CancellationToken, so the handler can cancel it on timeout or on the caller's token.
     /// </summary>
-    System.Threading.Tasks.Task<SylaLia.V2.Services.ResponseInfo<TResult>> TryRequestAsync<TResult>(System.Func<System.Threading.CancellationToken, System.Threading.Tasks.Task<Campus.API.V2.RestClient.DTOs.DefaultResponse<TResult>>> unsafeRequest, bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken));
+    System.Threading.Tasks.Task<SylaLia.V2.Services.ResponseInfo<TResult>> TryRequestAsync<TResult>(System.Func<System.Threading.CancellationToken, System.Threading.Tasks.Task<Campus.API.V2.RestClient.DTOs.DefaultResponse<TResult>>> unsafeRequest, bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken), int maxAttempts = 4);
     /// <summary>
     /// For requests that return a bare result, not one wrapped in DefaultResponse.
     /// </summary>
-    System.Threading.Tasks.Task<SylaLia.V2.Services.ResponseInfo<TResult>> TryRequestAsync<TResult>(System.Func<System.Threading.CancellationToken, System.Threading.Tasks.Task<TResult>> unsafeRequest, bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken));
+    System.Threading.Tasks.Task<SylaLia.V2.Services.ResponseInfo<TResult>> TryRequestAsync<TResult>(System.Func<System.Threading.CancellationToken, System.Threading.Tasks.Task<TResult>> unsafeRequest, bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken), int maxAttempts = 4);
     /// <summary>
     /// For requests with no result value. This overload returns the non-generic ResponseInfo.
     /// </summary>
-    System.Threading.Tasks.Task<SylaLia.V2.Services.ResponseInfo> TryRequestAsync(System.Func<System.Threading.CancellationToken, System.Threading.Tasks.Task> unsafeRequest, bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken));
+    System.Threading.Tasks.Task<SylaLia.V2.Services.ResponseInfo> TryRequestAsync(System.Func<System.Threading.CancellationToken, System.Threading.Tasks.Task> unsafeRequest, bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken), int maxAttempts = 4);
   }
   public interface IAppTrackingService : System.Reactive.Subjects.ISubject<SylaLia.V2.Models.AppState>, System.Reactive.Subjects.ISubject<SylaLia.V2.Models.AppState, SylaLia.V2.Models.AppState>, System.IObserver<SylaLia.V2.Models.AppState>, System.IObservable<SylaLia.V2.Models.AppState>
   {

@@ -85,9 +85,9 @@ namespace SylaLia.V2.Services
         }
 
         public async Task<ResponseInfo<TResult>> TryRequestAsync<TResult>(Func<CancellationToken, Task<DefaultResponse<TResult>>> unsafeRequest,
-            bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, CancellationToken cancellationToken = default)
+            bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, CancellationToken cancellationToken = default, int maxAttempts = 4)
         {
-            var policy = GetPolicy(needRetry, autoRefreshTokens, timeoutSeconds);
+            var policy = GetPolicy(needRetry, autoRefreshTokens, timeoutSeconds, maxAttempts);
             ResponseInfo<TResult> result;
             try
             {
@@ -149,9 +149,9 @@ namespace SylaLia.V2.Services
         }
 
         public async Task<ResponseInfo<TResult>> TryRequestAsync<TResult>(Func<CancellationToken, Task<TResult>> unsafeRequest,
-            bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, CancellationToken cancellationToken = default)
+            bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, CancellationToken cancellationToken = default, int maxAttempts = 4)
         {
-            var policy = GetPolicy(needRetry, autoRefreshTokens, timeoutSeconds);
+            var policy = GetPolicy(needRetry, autoRefreshTokens, timeoutSeconds, maxAttempts);
             ResponseInfo<TResult> result;
             try
             {
@@ -182,9 +182,9 @@ namespace SylaLia.V2.Services
         }
 
         public async Task<ResponseInfo> TryRequestAsync(Func<CancellationToken, Task> unsafeRequest,
-            bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, CancellationToken cancellationToken = default)
+            bool needRetry = true, int timeoutSeconds = 10, bool autoRefreshTokens = true, CancellationToken cancellationToken = default, int maxAttempts = 4)
         {
-            var policy = GetPolicy(needRetry, autoRefreshTokens, timeoutSeconds);
+            var policy = GetPolicy(needRetry, autoRefreshTokens, timeoutSeconds, maxAttempts);
             ResponseInfo result;
             try
             {
@@ -216,10 +216,11 @@ namespace SylaLia.V2.Services
         }
 
         /// <summary>
-        /// Non-positive timeouts are clamped to 0. The 10-second timeout and the retry policy are
-        /// cached in fields and shared; any other timeout builds a new policy per call.
+        /// Non-positive timeouts are clamped to 0. The 10-second timeout and the 4-attempt retry
+        /// policy are cached in fields and shared; any other timeout or attempt count builds a new
+        /// policy per call.
         /// </summary>
-        private AsyncPolicy GetPolicy(bool needRetry = false, bool handleUnauthorizedCode = true, int timeoutSeconds = 10)
+        private AsyncPolicy GetPolicy(bool needRetry = false, bool handleUnauthorizedCode = true, int timeoutSeconds = 10, int maxAttempts = 4)
         {
             timeoutSeconds = timeoutSeconds <= 0 ? 0 : timeoutSeconds;
             var timeoutPolicy =
@@ -228,26 +229,25 @@ namespace SylaLia.V2.Services
                     : timeOutPolicy ?? (timeOutPolicy = Policy.TimeoutAsync(timeoutSeconds, TimeoutStrategy.Pessimistic));
 
             //Refit ApiException containts StatusCode with Gateway or Request timeout 
-            retryPolicy ??= Policy
+            var retry = maxAttempts == 4 && retryPolicy != null ? retryPolicy : Policy
                 .Handle<ApiException>(ex => ex.StatusCode == HttpStatusCode.GatewayTimeout || ex.StatusCode == HttpStatusCode.RequestTimeout)
                 .Or<TimeoutException>()
                 .Or<TimeoutRejectedException>()
                 .WaitAndRetryAsync(
-                    new[]
-                    {
-                        TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(4)
-                    },
+                    // The waits are 1 s, 2 s and then 4 s for every later retry.
+                    maxAttempts - 1, attempt => TimeSpan.FromSeconds(Math.Pow(2, Math.Min(attempt, 3) - 1)),
                     (ex, span) =>
                     {
                         // Each retry reports a failed request so the connection shows Unstable
                         // while retrying.
                         successSubject.OnNext(false);
                     });
+            if (maxAttempts == 4) retryPolicy = retry;
 
             
             // Retry is outermost, so every attempt gets its own full timeout rather than sharing
             // one budget, e.g. 10 s timeout allows about 47 s worst case.
-            return needRetry ? Policy.WrapAsync(retryPolicy, timeoutPolicy) : (AsyncPolicy)timeoutPolicy;
+            return needRetry ? Policy.WrapAsync(retry, timeoutPolicy) : (AsyncPolicy)timeoutPolicy;
         }
 
         private void LogoutIfNeeded(ResponseInfo resp)

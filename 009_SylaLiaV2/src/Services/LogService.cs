@@ -90,7 +90,7 @@ namespace SylaLia.V2.Services
                                                  fileSizeLimitBytes: 50 * Megabyte,
 
                                                  // Has no effect
-                                                 fileLifecycleHooks: new LogFileLifecycleHooks(SetLogAttachment),
+                                                 hooks: new LogFileLifecycleHooks(SetLogAttachment),
 
                                                  rollingInterval: RollingInterval.Day,
                                                  rollOnFileSizeLimit: false),

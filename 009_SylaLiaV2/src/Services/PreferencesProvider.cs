@@ -36,6 +36,23 @@ namespace SylaLia.V2.Services
             }
         }
 
+        public void Set<T>(string propertyName, T val)
+        {
+            switch (typeof(T))
+            {
+                case Type t when t == typeof(string):
+                    SetAsString(propertyName, val as string);
+                    break;
+                case Type t when t == typeof(bool):
+                    SetAsBool(propertyName, (bool) (object) val);
+                    break;
+
+                default:
+                    SetAsSerialized(propertyName, val);
+                    break;
+            }
+        }
+
         public void Remove(string propertyName)
         {
             Preferences.Remove(propertyName);

@@ -37,6 +37,24 @@ namespace SylaLia.V2.Services
             }
         }
 
+        public async Task SetAsync<T>(string propertyName,
+                                      T      val)
+        {
+            switch (typeof(T))
+            {
+                case { } t when t == typeof(string):
+                    await SetAsString(propertyName, val as string);
+                    break;
+                case { } t when t == typeof(bool):
+                    await SetAsBool(propertyName, (bool) (object) val);
+                    break;
+
+                default:
+                    await SetAsSerialized(propertyName, val);
+                    break;
+            }
+        }
+
         public async Task RemoveAsync(string propertyName)
         {
             Log.Logger.Debug("Removing {Preference}", propertyName);

@@ -134,7 +134,7 @@ namespace SylaLia.V2.ViewModels
                         if (areAllCached)
                         {
                             Item.Status.CacheState = CacheState.Cached;
-                            await testStatusCache.AddOrUpdate(Item);
+                            await testStatusCache.AddOrUpdate((TestStatusPlain)Item);
                         }
                     })
                     .TakeUntil(enterToBackground)

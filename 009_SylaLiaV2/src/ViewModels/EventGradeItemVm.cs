@@ -24,7 +24,7 @@ namespace SylaLia.V2.ViewModels
     /// One graded event; opening it goes to homework details or test results, or warns about an
     /// absence.
     /// </summary>
-    public class EventGradeItemVm : BaseItemVm, IVmFor<EventGradeData>, IWidgetItem, IVisitUpdatableItem
+    public class EventGradeItemVm : BaseItemVm, IVmFor<EventGradeData>, IWidgetItem, IVisitUpdatableItem, IStartTimeItem
     {
         public EventGradeItemVm(EventGradeData gradeData,
                                 IScheduleEventDataAdaptor scheduleEventDataAdaptor,

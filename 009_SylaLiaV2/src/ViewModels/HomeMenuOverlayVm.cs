@@ -59,7 +59,7 @@ namespace SylaLia.V2.ViewModels
                 .Publish();
 
             // Home pops to the root page and is never gated, so it works before the account loads.
-            NavigateToHomeCommand = ReactiveCommand.CreateFromTask(async () => await navigationService.Navigate(NavigationRequest.PopToRoot()));
+            NavigateToHomeCommand = ReactiveCommand.CreateFromTask(async () => await await navigationService.Navigate(NavigationRequest.PopToRoot()));
 
             NavigateToTestsCommand = NavigationService.CreatePushCommand<IScheduleEventsList, TestsVm>(null, null, ready);
 

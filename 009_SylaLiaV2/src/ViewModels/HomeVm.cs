@@ -25,6 +25,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Splat;
 using Debug = System.Diagnostics.Debug;

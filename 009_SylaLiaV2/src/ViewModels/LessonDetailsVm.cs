@@ -90,7 +90,7 @@ namespace SylaLia.V2.ViewModels
 
             // Results are fetched on every activation, off the UI thread. An empty response leaves
             // Grades null, which hides the grades block.
-            this.WhenActivated(d => initHelper.Setup(
+            this.WhenActivated((CompositeDisposable d) => initHelper.Setup(
                 () => RequestAsync(() => lessonService.GetLessonResults(item.Id)),
                 response =>
                 {

@@ -88,7 +88,7 @@ namespace SylaLia.V2.ViewModels
             ParticipationStartedSignal = participationStarted
                 .AsObservable();
             
-            ChangeQuestionCommand = ReactiveCommand.CreateFromTask<QuestionChangeRequest>(async request =>
+            ChangeQuestionCommand = ReactiveCommand.CreateFromTask<QuestionChangeRequest, Unit>(async request =>
             {
                 Logger.Debug("ChangeQuestionCommand invoked with: Request: @{Request}", request);
 
@@ -164,7 +164,7 @@ namespace SylaLia.V2.ViewModels
 
             participationStarted.Connect().DisposeWith(Lifetime);
 
-            this.WhenActivated(d =>
+            this.WhenActivated((CompositeDisposable d) =>
             {
                 Constants.DebugBenchmark.Dump("NavigateToEvent->ParticipateTestVm WhenActivated");
             });

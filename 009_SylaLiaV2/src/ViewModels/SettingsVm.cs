@@ -10,6 +10,7 @@ using Campus.Common.SharedHelpers.Resources;
 using SylaLia.V2.Common;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.DialogService;
+using SylaLia.V2.Services.PlatformServices;
 using Com.OneSignal;
 using DryIoc;
 using ReactiveUI;
@@ -43,9 +44,10 @@ namespace SylaLia.V2.ViewModels
                           Func<INavigationService> navigationServiceFactory,
                           IPreferencesService preferencesService,
                           Func<ITokenProvider> tokenProviderFactory,
-                          Func<OverlayPresenter.IOverlayPresenter> overlayPresenterFactory,
+                          Func<Services.OverlayPresenter.IOverlayPresenter> overlayPresenterFactory,
                           ILocaleService localeService,
-                          StartupSyncService syncService)
+                          StartupSyncService syncService,
+                          ISystemNavigationService systemNavigationService)
         {
             IsLogsEnabled = preferencesService.LogsEnabled;
             this.userResources = userResources;
@@ -64,17 +66,17 @@ namespace SylaLia.V2.ViewModels
             // clear, so other locale changes are not reflected until then.
             SetLanguageName();
 
-            NavigateToProfileView = ReactiveCommand.Create(() =>
-                navigationServiceFactory().Navigate<EditProfileVm>(NavigationRequest<EditProfileVm>.Push()));
+            NavigateToProfileView = ReactiveCommand.CreateFromTask(() =>
+                (Task) navigationServiceFactory().Navigate<EditProfileVm>(NavigationRequest<EditProfileVm>.Push()));
 
             // The factory returns this instance instead of resolving a new one, so the pushed page
             // shares state and commands with the settings page.
-            NavigateToPrivacyAndSecurityViewCommand = ReactiveCommand.Create(() =>
-                NavigationService.Navigate<IPrivacyAndSecurityVm>(NavigationRequest<IPrivacyAndSecurityVm>
+            NavigateToPrivacyAndSecurityViewCommand = ReactiveCommand.CreateFromTask(() =>
+                (Task) NavigationService.Navigate<IPrivacyAndSecurityVm>(NavigationRequest<IPrivacyAndSecurityVm>
                     .Push(() => Task.FromResult((IPrivacyAndSecurityVm) this))));
 
-            NavigateToDataAndStorageViewCommand = ReactiveCommand.Create(() =>
-                NavigationService.Navigate<IDataAndStorageVm>(NavigationRequest<IDataAndStorageVm>
+            NavigateToDataAndStorageViewCommand = ReactiveCommand.CreateFromTask(() =>
+                (Task) NavigationService.Navigate<IDataAndStorageVm>(NavigationRequest<IDataAndStorageVm>
                     .Push(() => Task.FromResult((IDataAndStorageVm)this))));
 
             // Always enabled. The legal page is opened on the main thread because it launches
@@ -150,14 +152,11 @@ namespace SylaLia.V2.ViewModels
             ShareLogsCommand = ReactiveCommand.CreateFromObservable(() => Observable
                                                                           .FromAsync(LogService.ShareZipLog));
 
-            // Runs on the task pool. The watcher is started before leaving for system settings so
-            // it is already running when the user returns.
+            // Runs on the task pool.
             OpenSettingsCommand = ReactiveCommand.CreateFromObservable(() => Observable
                                                   .FromAsync(async () =>
                                                    {
-                                                        await CynenorMainActivity.StartWatcher();
-
-                                                        Extensions.OpenAppSettings();
+                                                        systemNavigationService.NavigateToAppSettings();
                                                    }, RxApp.TaskpoolScheduler)
                                                   .SubscribeOn(RxApp.TaskpoolScheduler));
         }

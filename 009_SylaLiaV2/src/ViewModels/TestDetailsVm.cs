@@ -1,3 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Campus.API.V2.RestClient;
+using Campus.API.V2.RestClient.DTOs;
+using Campus.API.V2.RestClient.DTOs.Schedule;
+using Campus.API.V2.RestClient.Services;
+using Campus.Common.SharedHelpers.Extensions;
+using Campus.Common.SharedHelpers.Resources;
+using SylaLia.V2.Models;
+using SylaLia.V2.Models.Cache;
+using SylaLia.V2.Models.Schedule;
+using SylaLia.V2.Services;
+using SylaLia.V2.Services.DialogService;
+using SylaLia.V2.Services.ItemsCache;
+using SylaLia.V2.Services.Permissions;
+using SylaLia.V2.Services.PlatformServices;
+using SylaLia.V2.ViewModels.Attachments;
+using SylaLia.V2.ViewModels.Classroom;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using static SylaLia.V2.Constants;
+
 namespace SylaLia.V2.ViewModels;
 
 public class TestDetailsVm : FactoryVm
@@ -70,7 +97,7 @@ public class TestDetailsVm : FactoryVm
             if (done)
             {
                 Item.Status.CacheState = CacheState.Cached;
-                await this.testStatusCache.AddOrUpdate(Item);
+                await this.testStatusCache.AddOrUpdate((TestStatusPlain)Item);
             }
 
             loadingDialog.Hide();
@@ -113,7 +140,7 @@ public class TestDetailsVm : FactoryVm
             Logger.Information("JoinCommand Finished");
         }, canJoin);
 
-        this.WhenActivated(d =>
+        this.WhenActivated((CompositeDisposable d) =>
         {
             Logger.Debug("{Status}", Item.Status);
             async void UpdateData(TestData testData)

@@ -13,7 +13,6 @@ using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.DialogService;
 using SylaLia.V2.Services.PlatformServices;
-using ImageFromXamarinUI;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using ReactiveUI.XamForms;

@@ -14,7 +14,7 @@ using ReactiveUI;
 
 namespace SylaLia.V2.ViewModels
 {
-    public interface IWidgetGroupInitializer
+    public interface IWidgetGroupInitializer : IWidgetItem
     {
     }
 

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SylaLia.V2.Views
 {
-    [XamlFilePath("Views/CalendarOverlay.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalendarOverlay : OverlayView<CalendarOverlayVm>
     {

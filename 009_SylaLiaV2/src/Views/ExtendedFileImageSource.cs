@@ -78,8 +78,8 @@ namespace SylaLia.V2.Views
                     return null;
                 }
 
-                var result = await cacheService.SaveAsync(ExtendedFile,
-                    cancelToken: CancellationTokenSource.Token);
+                var result = await cacheService.SaveAsync(ExtendedFile, null,
+                    ct: CancellationTokenSource.Token);
 
                 switch (result)
                 {

@@ -54,7 +54,7 @@ namespace SylaLia.V2.Views
             propertyName: "ScheduleEventType",
             returnType: typeof(ScheduleEventType),
             declaringType: typeof(GradeSubtypeInfoView),
-            defaultValue: ScheduleEventType.None,
+            defaultValue: ScheduleEventType.Unknown,
             defaultBindingMode: BindingMode.OneWay,
             propertyChanged: OnScheduleTypePropertyChanged);
 
@@ -90,7 +90,7 @@ namespace SylaLia.V2.Views
 
             // ScheduleEventType may be set before or after the binding context arrives, so both
             // paths call HandleScheduleTypeChange. The labels fill in once both are known.
-            if (BindingContext is AverageCourseGradesItemVm && ScheduleEventType != ScheduleEventType.None)
+            if (BindingContext is AverageCourseGradesItemVm && ScheduleEventType != ScheduleEventType.Unknown)
             {
                 HandleScheduleTypeChange(ScheduleEventType);
 
@@ -127,7 +127,7 @@ namespace SylaLia.V2.Views
             // Without an AverageCourseGradesItemVm context or with type None, the labels keep
             // whatever text they had before.
             if (!(BindingContext is AverageCourseGradesItemVm gradesItemVm) 
-                || scheduleEventType == ScheduleEventType.None)
+                || scheduleEventType == ScheduleEventType.Unknown)
             {
                 return;
             }
@@ -136,7 +136,7 @@ namespace SylaLia.V2.Views
             // before the grade label is touched.
             LabelName.Text = scheduleEventType switch
             {
-                ScheduleEventType.Exam => Localize.Tests,
+                ScheduleEventType.Test => Localize.Tests,
                 ScheduleEventType.Homework => Localize.Homework,
                 ScheduleEventType.Lesson => Localize.Lessons,
                 _ => throw new ArgumentOutOfRangeException("Unknown schedule type")

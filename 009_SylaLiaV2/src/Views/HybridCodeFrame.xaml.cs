@@ -129,6 +129,24 @@ namespace SylaLia.V2.Views
             }
         }
 
+        public static readonly BindableProperty RemainSecondsProperty =
+            BindableProperty.Create(nameof(RemainSeconds), typeof(int), typeof(HybridCodeFrame), 0);
+
+        public int RemainSeconds
+        {
+            set => SetValue(RemainSecondsProperty, value);
+            get => (int) GetValue(RemainSecondsProperty);
+        }
+
+        public static readonly BindableProperty ResetCommandProperty =
+            BindableProperty.Create(nameof(ResetCommand), typeof(System.Windows.Input.ICommand), typeof(HybridCodeFrame), null);
+
+        public System.Windows.Input.ICommand ResetCommand
+        {
+            set => SetValue(ResetCommandProperty, value);
+            get => (System.Windows.Input.ICommand) GetValue(ResetCommandProperty);
+        }
+
         public HybridCodeFrame()
         {
             InitializeComponent();

@@ -1,5 +1,4 @@
 using System;
-using Campus.Common.SharedHelpers.DataAccessLayer;
 using SylaLia.V2.Services.PlatformServices;
 using Serilog;
 using Xamarin.Essentials;

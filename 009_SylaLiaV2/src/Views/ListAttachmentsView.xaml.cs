@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SylaLia.V2.Views {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/SeparatedViews/Attachments/ListAttachmentsView.xaml")]
     public partial class ListAttachmentsView : LazyBindableStackLayout {
         public static readonly BindableProperty ShowEmptyViewProperty =
             BindableProperty.Create(nameof(ShowEmptyView),

@@ -33,7 +33,7 @@ public partial class ParticipateTestPage : HeaderPage<ParticipateTestVm>
 		{
 			// A state past FinishedForTeacher finishes the test for the user; anything up to it
 			// leaves the classroom instead.
-			if (ViewModel.Item.Status.ParticipateState > ParticipateState.FinishedForTeacher)
+			if (ViewModel.Item.Status.ParticipateState > ParticipateState.InProgress)
 				ViewModel.Classroom.FinishByUserCommand.ExecuteSafe();
 			else
 				ViewModel.Classroom.LeaveClassroomCommand.ExecuteSafe();

@@ -1,6 +1,5 @@
 using System;
 using System.Reactive.Disposables;
-using Campus.Common.SharedHelpers.DataAccessLayer;
 using ReactiveUI;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Campus.Common.SharedHelpers.DataAccessLayer;
 using Campus.Common.SharedHelpers.Extensions;
 using Campus.Common.SharedHelpers.Resources;
 using SylaLia.V2.Services;

@@ -113,7 +113,7 @@ namespace SylaLia.V2.Views
                         Height = LayoutEx.TopSafeArea + LayoutEx.DefaultContentTopMargin.Value
                     }); // BG 
                 _topSafeAreaView = new ContentView {BackgroundColor = bgc};
-                _ = _rootGrid.Children.Add(_topSafeAreaView, 0, 0);
+                _rootGrid.Children.Add(_topSafeAreaView, 0, 0);
                 // containing frame.
                 _rootGrid.RowDefinitions.Add(new RowDefinition {Height = GridLength.Auto});
                 _rootGrid.RowDefinitions.Add(new RowDefinition {Height = 36}); // PAN CONTROL
@@ -170,13 +170,13 @@ namespace SylaLia.V2.Views
             // Add rootGrid to Page
             if (IsTop == false)
             {
-                _ = _rootGrid.Children.Add(_popupFrame, 0, 1, 1, 3);
-                _ = _rootGrid.Children.Add(PanControl, 0, 1, 0, 2);
+                _rootGrid.Children.Add(_popupFrame, 0, 1, 1, 3);
+                _rootGrid.Children.Add(PanControl, 0, 1, 0, 2);
             }
             else
             {
-                _ = _rootGrid.Children.Add(_popupFrame, 0, 1, 1, 3);
-                _ = _rootGrid.Children.Add(PanControl, 0, 1, 2, 4);
+                _rootGrid.Children.Add(_popupFrame, 0, 1, 1, 3);
+                _rootGrid.Children.Add(PanControl, 0, 1, 2, 4);
             }
 
             Content = _rootGrid;

@@ -234,7 +234,7 @@ namespace SylaLia.V2.Services.ClassroomTrackerClient
                         // The token is read on each connect and reconnect, so a refreshed token is
                         // picked up.
                         options.AccessTokenProvider = async () => 
-                            _tokenProvider.AuthorizationToken as string;
+                            (string) _tokenProvider.AuthorizationToken;
                     })
                 .AddJsonProtocol(options =>
                 {

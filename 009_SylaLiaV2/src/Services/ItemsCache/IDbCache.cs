@@ -36,8 +36,7 @@ namespace SylaLia.V2.Services.ItemsCache
         Task<TItem> GetByKeyAsync(TKey key);
 
         /// <summary>
-        /// Returns a pair of counts for the batch; which element means what is set by the
-        /// implementation.
+        /// Returns the added and updated counts for the batch.
         /// </summary>
         Task<(int Added, int Updated)> AddOrUpdate(IEnumerable<TItem> items);
         Task<bool> AddOrUpdate(TItem item);

@@ -13,6 +13,7 @@ using SylaLia.V2.Models.Notifications;
 using SylaLia.V2.ViewModels.Notifications;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
+using ReactiveUI;
 using Campus.API.V2.RestClient.DTOs;
 using Campus.Common.SharedHelpers;
 using Campus.Common.SharedHelpers.Extensions;
@@ -171,7 +172,7 @@ namespace SylaLia.V2.Services.Notifications
             
                 // The conversion from OSNotification can yield a default value. Missing data or an
                 // empty id makes the notification drop out below.
-                notification = osNotification;
+                notification = (PushNotificationData) osNotification;
 
                 if (notification.IsDefault() || notification.Id.IsDefaultStruct())
                 {

@@ -156,7 +156,7 @@ namespace SylaLia.V2.ViewModels.Attachments
         public void Dispose()
         {
             lifetime?.Dispose();
-            Log.Logger.Warning($"{nameof(TeacherAttachments)} is disposed");
+            Log.Logger.Warning($"{nameof(CommentAttachments)} is disposed");
         }
     }
 }

@@ -87,9 +87,9 @@ namespace SylaLia.V2.ViewModels.Attachments
                         () => _mediaService.GetJpgFromInAppCamera(ct)),
                 });
 
-            // PDF picking is offered only for File-type questions; the others get gallery and
+            // PDF picking is offered only for Attachment-type questions; the others get gallery and
             // camera only.
-            if (unit.SubmitType == QuestionType.File)
+            if (unit.SubmitType == SubmitType.Attachment)
             {
                 options.Add(new KeyValuePair<string, Func<Task<(byte[] Bytes, FileType FileType)>>>(
                     Localize.PickFromFiles,

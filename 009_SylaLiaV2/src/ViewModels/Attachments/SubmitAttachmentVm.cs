@@ -161,7 +161,7 @@ namespace SylaLia.V2.ViewModels.Attachments
                 .SubscribeOn(RxApp.TaskpoolScheduler)
                 .ObserveOn(RxApp.MainThreadScheduler);
             OpenCommand = ReactiveCommand
-                .CreateFromTask(async () => await OpenFile(), canOpen, RxApp.MainThreadScheduler);
+                .CreateFromTask(async () => { await OpenFile(); }, canOpen, RxApp.MainThreadScheduler);
 
             // Deleting is blocked while Saving or Submitted, so a save that is in progress cannot
             // be interrupted.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -64,7 +65,7 @@ namespace SylaLia.V2.ViewModels.Attachments
                 .Where(a => !a.IsDefault())
                 .Subscribe(a =>
                 {
-                    lock (attachmentsSource.SyncRoot)
+                    lock (((ICollection)attachmentsSource).SyncRoot)
                     {
                         attachmentsSource.Remove(a);
                     }
@@ -125,7 +126,7 @@ namespace SylaLia.V2.ViewModels.Attachments
             {
                 if (State == SubmitAttachmentState.Intact)
                     return false;
-                lock (attachmentsSource.SyncRoot)
+                lock (((ICollection)attachmentsSource).SyncRoot)
                 {
                     return attachmentsSource.NotNullAndAny();
                 }
@@ -134,7 +135,7 @@ namespace SylaLia.V2.ViewModels.Attachments
         
         public IReadOnlyCollection<TProperty> SelectFromItems<TProperty>(Func<SubmitAttachmentVm, TProperty> selector) where TProperty : class
         {
-            lock (attachmentsSource.SyncRoot)
+            lock (((ICollection)attachmentsSource).SyncRoot)
             {
                 return attachmentsSource.Select(selector).VerifyAndCollectToCollection();
             }
@@ -181,7 +182,7 @@ namespace SylaLia.V2.ViewModels.Attachments
             if (submitAttachment.IsDefault())
                 return;
 
-            lock (attachmentsSource.SyncRoot)
+            lock (((ICollection)attachmentsSource).SyncRoot)
             {
                 attachmentsSource.Add(submitAttachment);
             }
@@ -200,7 +201,7 @@ namespace SylaLia.V2.ViewModels.Attachments
             // is opened.
             if (val == SubmitAttachmentState.Opening)
                 return;
-            lock (attachmentsSource.SyncRoot)
+            lock (((ICollection)attachmentsSource).SyncRoot)
             {
                 State = attachmentsSource.IsNullOrEmpty() || attachmentsSource.All(a => a.State == SubmitAttachmentState.Intact)
                     ? SubmitAttachmentState.Intact

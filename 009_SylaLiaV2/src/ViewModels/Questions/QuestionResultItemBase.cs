@@ -54,6 +54,27 @@ namespace SylaLia.V2.ViewModels.Questions
 
 		#endregion Commands
 
+		public QuestionResultItemBase (
+			int number,
+			AppliedTestQuestion appliedQuestion,
+			ICacheItemInfo cacheItemInfo,
+			Func<IQuestionResultItem, IAnswerStrategy> answerStrategyFactory,
+			Func<ICommentAttachmentInfo, ICacheItemInfo, ICommentAttachments> commentAttachmentsFactory,
+			IOverlayPresenter overlayPresenter,
+			Func<IQuestionResultItem, QuestionResultOverlayVm> questionResultOverlayVmFactory)
+			: base (number, appliedQuestion?.Question, cacheItemInfo, commentAttachmentsFactory)
+		{
+			this.commentAttachmentsFactory = commentAttachmentsFactory;
+			// The answer strategy reads AppliedQuestion, so the result is applied first.
+			ValidateWith (appliedQuestion, cacheItemInfo);
+			Answer = answerStrategyFactory (this);
+
+			ShowAnswerDetailsCommand = ReactiveCommand.CreateFromTask (async () =>
+			{
+				await overlayPresenter.Show (() => System.Threading.Tasks.Task.FromResult (questionResultOverlayVmFactory (this)));
+			});
+		}
+
 		private void ValidateWith (AppliedTestQuestion appliedQuestion, ICacheItemInfo cacheItemInfo)
 		{
 			if (appliedQuestion.IsDefault ())

@@ -2,6 +2,7 @@ using System;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.Common.SharedHelpers.Extensions;
 using SylaLia.V2.Models;
+using SylaLia.V2.ViewModels.Attachments;
 using SylaLia.V2.ViewModels.Questions.Answers;
 
 namespace SylaLia.V2.ViewModels.Questions

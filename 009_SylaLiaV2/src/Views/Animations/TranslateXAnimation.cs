@@ -1,4 +1,3 @@
-using SylaLia.V2.Views.Animations.Types;
 using Xamarin.Forms;
 
 namespace SylaLia.V2.Views.Animations

@@ -97,7 +97,7 @@ namespace SylaLia.V2.Views.Controls
             var view = CreateItemView(item, selector?.SelectTemplate(item, this) ?? ItemTemplate);
 
             // Without animation, or on slower devices, content is swapped at once.
-            if (!AnimateContentChanges || PerformanceEx.Performance < Performance.Standard)
+            if (!AnimateContentChanges || PerformanceEx.Performance < Services.PlatformServices.DevicePerformance.General)
             {
                 Device.BeginInvokeOnMainThread(() => Content = view);
                 return;

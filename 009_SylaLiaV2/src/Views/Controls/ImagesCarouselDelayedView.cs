@@ -97,7 +97,7 @@ namespace SylaLia.V2.Views.Controls
             // of each other are merged into one height update.
             imageAttachments
                 .AsObservableChangeSet()
-                .WhenPropertyChanged(a => a.FileInfo, skipInitial: true)
+                .WhenPropertyChanged(a => a.FileInfo, notifyOnInitialValue: false)
                 .Where(pv => !pv.Value.IsDefault())
                 .Throttle(TimeSpan.FromMilliseconds(50))
                 .ObserveOn(RxApp.MainThreadScheduler)

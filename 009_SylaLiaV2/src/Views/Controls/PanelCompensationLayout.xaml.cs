@@ -1,6 +1,5 @@
 using System;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Helpers;
 using SylaLia.V2.Views.Layouts;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;

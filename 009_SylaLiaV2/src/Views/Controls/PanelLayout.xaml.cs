@@ -1,5 +1,4 @@
 using System;
-using SylaLia.V2.Helpers;
 using SylaLia.V2.Views.Layouts;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;

@@ -90,6 +90,12 @@ namespace SylaLia.V2.Views.Controls
             set => SetValue(ReturnCommandParameterProperty, value);
         }
 
+        public System.Windows.Input.ICommand CodeSelectionCommand
+        {
+            get => (System.Windows.Input.ICommand)GetValue(CodeSelectionCommandProperty);
+            set => SetValue(CodeSelectionCommandProperty, value);
+        }
+
         public CountryCode CountryPreferred
         {
             get => (CountryCode)GetValue(CountryPreferredProperty);
@@ -163,6 +169,11 @@ namespace SylaLia.V2.Views.Controls
         /// Return command parameter property.
         /// </summary>
         public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create("ReturnCommandParameter", typeof(object), typeof(PhoneEntry), default(object));
+
+        /// <summary>
+        /// Country code selection command property.
+        /// </summary>
+        public static readonly BindableProperty CodeSelectionCommandProperty = BindableProperty.Create("CodeSelectionCommand", typeof(System.Windows.Input.ICommand), typeof(PhoneEntry), default(System.Windows.Input.ICommand));
 
         /// <summary>
         /// Country property.

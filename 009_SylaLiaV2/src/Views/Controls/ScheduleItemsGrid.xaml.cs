@@ -1,16 +1,12 @@
 using System.Collections;
-using SylaLia.V2.Resources.Styles;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Models.Schedule;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SylaLia.V2.Enums;
 using TouchEffect;
 using System.Collections.Generic;
 using Campus.Common.SharedHelpers.Resources;
-using SylaLia.V2.ViewModels.BaseClasses;
 using ReactiveUI;
-using SylaLia.V2.ViewModels.Schedules.Items;
 
 namespace SylaLia.V2.Views.Controls
 {

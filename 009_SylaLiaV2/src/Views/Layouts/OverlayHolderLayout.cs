@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using ReactiveUI;
 using Campus.Common.SharedHelpers;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Helpers;
-using SylaLia.V2.Helpers.Extensions;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views.Overlays;
 using Serilog;

@@ -6,7 +6,6 @@ using static SylaLia.V2.Constants;
 using SylaLia.V2.Services.OverlayPresenter;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views.Fabs;
-using SylaLia.V2.Views.Items;
 using SylaLia.V2.Views.Layouts;
 using SylaLia.V2.Views.Overlays;
 using Xamarin.Forms;

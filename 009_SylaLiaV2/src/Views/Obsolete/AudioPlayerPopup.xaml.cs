@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using SylaLia.V2.Services;
-using SylaLia.V2.Statics;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms.Xaml;
 

@@ -1,13 +1,11 @@
 using System;
 using System.Threading.Tasks;
-using SylaLia.V2.Styles;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.ViewModels.Questions;
 using SylaLia.V2.ViewModels.Questions.Answers;
 using SylaLia.V2.Views.Controls;
 using SylaLia.V2.Views.Layouts;
 using Campus.Common.SharedHelpers.Extensions;
-using SylaLia.V2.Helpers;
 using ImTools;
 using ReactiveUI;
 using Serilog;

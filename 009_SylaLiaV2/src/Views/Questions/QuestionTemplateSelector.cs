@@ -23,17 +23,17 @@ namespace SylaLia.V2.Views.Questions
 
                 switch (question.QuestionType)
                 {
-                    case Campus.API.V2.RestClient.DTOs.Schedule.TestQuestionType.SHORT_ANSWER:
+                    case Campus.API.V2.RestClient.DTOs.Schedule.TestQuestionType.Text:
                     {
                         choice = TextQuestionTemplate;
                         break;
                     }
-                    case Campus.API.V2.RestClient.DTOs.Schedule.TestQuestionType.AUDIO:
+                    case Campus.API.V2.RestClient.DTOs.Schedule.TestQuestionType.Audio:
                     {
                         choice = AudioQuestionTemplate;
                         break;
                     }
-                    case Campus.API.V2.RestClient.DTOs.Schedule.TestQuestionType.IMAGE:
+                    case Campus.API.V2.RestClient.DTOs.Schedule.TestQuestionType.Image:
                     {
                         choice = ImageQuestionTemplate;
                         break;

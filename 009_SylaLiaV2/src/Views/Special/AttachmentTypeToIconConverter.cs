@@ -15,21 +15,14 @@ namespace SylaLia.V2.Views.Special
         {
             if (value is FileType type)
             {
-                // Document, presentation and spreadsheet share one icon, and audio reuses the
-                // video icon; any unlisted type falls back to the generic file icon.
+                // A PDF gets the document icon, and audio reuses the video icon; any unlisted type
+                // falls back to the generic file icon.
                 switch (type)
                 {
-                    case FileType.Document:
+                    case FileType.Pdf:
                         return CampusIcon.FileDocument;
-                    case FileType.Presentation:
-                        return CampusIcon.FileDocument;
-                    case FileType.Spreadsheet:
-                        return CampusIcon.FileDocument;
-                    case FileType.Code:
-                        return CampusIcon.Code;
-                    case FileType.Video:
-                        return CampusIcon.Video;
-                    case FileType.Audio:
+                    case FileType.AudioMP3:
+                    case FileType.AudioM4A:
                         return CampusIcon.Video;
                     default:
                         return CampusIcon.File;

@@ -30,11 +30,11 @@ namespace SylaLia.V2.Views.Special
                         {
                             return Localize.Teacher;
                         }
-                    case UserRoleType.Administrator:
+                    case UserRoleType.Admin:
                         {
                             return Localize.Admin;
                         }
-                    case UserRoleType.SuperAdministrator:
+                    case UserRoleType.SuperAdmin:
                         {
                             return Localize.SuperAdmin;
                         }

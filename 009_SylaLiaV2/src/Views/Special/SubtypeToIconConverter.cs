@@ -29,7 +29,7 @@ namespace SylaLia.V2.Views.Special
             }
 
             if (data.Type.Is(CommonScheduleType.Lesson)
-             || data.Type.Is(CommonScheduleType.CalendarEventOnline))
+             || data.Type.Is(CommonScheduleType.Online))
             {
                 return CampusIcon.VideoOutline;
             }

@@ -29,13 +29,13 @@ namespace SylaLia.V2.Views.Special
                     {
                         // A lesson whose data is missing, or whose VcsType is not Zoom, gets the
                         // other video call label.
-                        return lesson.Data?.VcsType == VcsType.Zoom ? Localize.CampusVC : Localize.OtherVC;
+                        return lesson.Data?.VcsType == VcsType.Campus ? Localize.CampusVC : Localize.OtherVC;
                     }
                     // A lesson item that is not a LessonItemVm gets the generic video call label.
                     return Localize.VC;
                 }
 
-                if (data.Type.Is(CommonScheduleType.CalendarEventOnline))
+                if (data.Type.Is(CommonScheduleType.Online))
                 {
                     return Localize.CampusVC;
                 }

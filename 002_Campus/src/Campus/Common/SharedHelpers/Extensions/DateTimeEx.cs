@@ -12,6 +12,8 @@ namespace Campus.Common.SharedHelpers.Extensions
         /// </summary>
         private static readonly DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0);
 
+        public static TimeSpan ms(this int milliseconds) => TimeSpan.FromMilliseconds(milliseconds);
+
         public static string ToNarrativeTimestampString(this long utcLong)
         {
             // Values under one day (86400 seconds) after the Unix epoch count as unset, so 0 shows

@@ -11,6 +11,8 @@ namespace Campus.Common.SharedHelpers.Extensions
         /// </summary>
         public static bool IsDefault<T>(this T value) where T : class => value is null;
 
+        public static bool IsNotDefault<T>(this T value) where T : class => !value.IsDefault();
+
         public static bool IsDefaultStruct<T>(this T value) where T : struct => value.Equals(default(T));
 
         /// <summary>

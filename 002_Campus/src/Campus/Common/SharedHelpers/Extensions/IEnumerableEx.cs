@@ -26,6 +26,13 @@ namespace Campus.Common.SharedHelpers.Extensions
         public static IReadOnlyCollection<T>? VerifyAndCollectToCollection<T>(this IEnumerable<T>? source) where T : class => source?.Where(s => !s.IsDefault()).Distinct().ToList().AsReadOnly();
 
         /// <summary>
+        /// Same as above, plus the filter. With allowNull false a null source gives an empty
+        /// collection instead of null.
+        /// </summary>
+        public static IReadOnlyCollection<T>? VerifyAndCollectToCollection<T>(this IEnumerable<T>? source, Func<T, bool> optionalPredicate, bool allowNull = true) where T : class
+            => (source ?? (allowNull ? null : Enumerable.Empty<T>()))?.Where(s => !s.IsDefault() && (optionalPredicate?.Invoke(s) ?? true)).Distinct().ToList().AsReadOnly();
+
+        /// <summary>
         /// Same as above, plus the optional filter. A null predicate keeps every non-null item.
         /// </summary>
         public static T[]? VerifyAndCollectToArray<T>(this IEnumerable<T>? source, Predicate<T>? optionalPredicate = default) where T : class => source?.Where(i => !i.IsDefault() && (optionalPredicate?.Invoke(i) ?? true)).Distinct().ToArray();
