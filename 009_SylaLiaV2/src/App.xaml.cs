@@ -33,6 +33,7 @@ namespace SylaLia.V2
         #endregion
     }
 
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
         public static bool StartingFromRemoteNotificationOpened { get; private set; }

@@ -2,6 +2,7 @@ using Xamarin.Forms;
 
 namespace SylaLia.V2.Views
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class EditProfilePage : HeaderPage<ViewModels.EditProfileVm>
     {
         /// <summary>

@@ -47,7 +47,7 @@ namespace SylaLia.V2.Views
         }
 
         /// <summary>
-        /// The default None leaves both labels empty until a type is set and a matching view model
+        /// The default Unknown leaves both labels empty until a type is set and a matching view model
         /// is bound.
         /// </summary>
         public static readonly BindableProperty ScheduleTypeProperty = BindableProperty.Create(
@@ -109,7 +109,7 @@ namespace SylaLia.V2.Views
         }
 
         /// <summary>
-        /// Every non-None value, including a repeat of the same type, re-reads the grade from the
+        /// Every non-Unknown value, including a repeat of the same type, re-reads the grade from the
         /// current view model.
         /// </summary>
         private static void OnScheduleTypePropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
@@ -124,7 +124,7 @@ namespace SylaLia.V2.Views
 
         private void HandleScheduleTypeChange(ScheduleEventType scheduleEventType)
         {
-            // Without an AverageCourseGradesItemVm context or with type None, the labels keep
+            // Without an AverageCourseGradesItemVm context or with type Unknown, the labels keep
             // whatever text they had before.
             if (!(BindingContext is AverageCourseGradesItemVm gradesItemVm) 
                 || scheduleEventType == ScheduleEventType.Unknown)
@@ -132,7 +132,7 @@ namespace SylaLia.V2.Views
                 return;
             }
 
-            // Only Exam, Homework and Lesson have a caption. Any other non-None type throws here,
+            // Only Test, Homework and Lesson have a caption. Any other non-Unknown type throws here,
             // before the grade label is touched.
             LabelName.Text = scheduleEventType switch
             {

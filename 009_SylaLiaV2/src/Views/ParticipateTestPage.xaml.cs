@@ -31,7 +31,7 @@ public partial class ParticipateTestPage : HeaderPage<ParticipateTestVm>
 
 		if (ViewModel?.Classroom.IsDefault() == false)
 		{
-			// A state past FinishedForTeacher finishes the test for the user; anything up to it
+			// A state past InProgress finishes the test for the user; anything up to it
 			// leaves the classroom instead.
 			if (ViewModel.Item.Status.ParticipateState > ParticipateState.InProgress)
 				ViewModel.Classroom.FinishByUserCommand.ExecuteSafe();

@@ -3,6 +3,7 @@ using Xamarin.Forms;
 
 namespace SylaLia.V2.Views.Controls
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class AudioPlayerView: Frame
     {
         public AudioPlayerView()

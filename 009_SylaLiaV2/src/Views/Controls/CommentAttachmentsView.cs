@@ -7,6 +7,7 @@ using Xamarin.Forms;
 
 namespace SylaLia.V2.Views.Controls
 {
+	[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 	public partial class CommentAttachmentsView : ContentView
 	{
         /// <summary>

@@ -9,6 +9,7 @@ using Xamarin.Forms;
 
 namespace SylaLia.V2.Views.Controls
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class EditorPlaceholder : Grid
     {
         /// <summary>

@@ -2,6 +2,7 @@ using Xamarin.Forms;
 
 namespace SylaLia.V2.Views.Controls
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class PanelScrollContentLayout : PanelLayout
     {
         public PanelScrollContentLayout()
