@@ -105,7 +105,7 @@ namespace PhoneHost
         {
             private Timer timer;
 
-            protected override void EnableTimer() => timer = new Timer(_ => Device.BeginInvokeOnMainThread(SendSignals), null, 0, 16);
+            protected override void EnableTimer() => timer = new Timer(_ => Device.BeginInvokeOnMainThread(() => SendSignals()), null, 0, 16);
 
             protected override void DisableTimer() => timer?.Dispose();
         }

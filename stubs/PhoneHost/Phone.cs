@@ -9,6 +9,7 @@ using Campus.API.V2.RestClient;
 using Com.OneSignal;
 using Serilog;
 using SylaLia.V2;
+using SylaLia.V2.Models;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.Media;
 using SylaLia.V2.Services.Notifications;

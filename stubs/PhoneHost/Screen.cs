@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using SylaLia.V2.Views.Controls;
 using TouchEffect;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -23,6 +24,7 @@ namespace PhoneHost
         private readonly ConditionalWeakTable<BindableObject, Dictionary<object, View>> itemViews = new ConditionalWeakTable<BindableObject, Dictionary<object, View>>();
         private List<Shown> shown = new List<Shown>();
         private Page visible;
+        private Page mainPage;
 
         public Screen(Phone phone)
         {
@@ -46,9 +48,20 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>Sends Disappearing to the page that left the top and Appearing to the new one.</summary>
+        /// <summary>
+        /// As the platform does: a new main page disappears the old one and appears (with its current page); after
+        /// that, the page that left the top disappears and the new top page appears.
+        /// </summary>
         public void AfterEachAction()
         {
+            var main = Application.Current?.MainPage;
+            if (main != mainPage)
+            {
+                mainPage?.SendDisappearing();
+                mainPage = main;
+                main?.SendAppearing();
+            }
+
             var top = TopPage;
             if (top == visible) return;
             var old = visible;
@@ -103,7 +116,7 @@ namespace PhoneHost
 
         private void Visit(Element element, int depth, Action itemTouch = null)
         {
-            if (element is VisualElement visual && !visual.IsVisible) return;
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
 
             var line = Describe(element);
             var touch = TouchOf(element);
@@ -179,6 +192,7 @@ namespace PhoneHost
         private static string Describe(Element element) => element switch
         {
             Button b => $"button \"{b.Text}\"",
+            PhoneEntry p => $"phone [{p.Placeholder}] = \"{p.GetFormattedNumber(p.PhoneNumber).Item3}\"",
             Entry e => $"entry [{e.Placeholder}] = \"{e.Text}\"",
             Editor e => $"editor [{e.Placeholder}] = \"{e.Text}\"",
             SearchBar s => $"search [{s.Placeholder}] = \"{s.Text}\"",
@@ -233,11 +247,22 @@ namespace PhoneHost
 
         public string Type(int n, string text)
         {
-            if (n < 1 || n > shown.Count || !(shown[n - 1].Element is InputView input)) return $"line {n} is no entry";
+            if (n >= 1 && n <= shown.Count && shown[n - 1].Element is PhoneEntry phoneEntry)
+            {
+                // What the phone entry's renderer does with typed text: the number without its mask goes to the control.
+                ((IElementController)phoneEntry).SetValueFromRenderer(PhoneEntry.PhoneNumberProperty, phoneEntry.GetFormattedNumber(text).clear);
+                return $"typed into {shown[n - 1].Text.Trim()}";
+            }
+
+            // A touch on a field focuses the entry inside it, even a hidden one, and the keyboard types there.
+            if (n < 1 || n > shown.Count || !(FirstInput(shown[n - 1].Element) is InputView input)) return $"line {n} is no entry";
             input.Focus();
             input.Text = text;
             return $"typed into {shown[n - 1].Text.Trim()}";
         }
+
+        private static InputView FirstInput(Element element) => element as InputView
+            ?? ((IElementController)element)?.LogicalChildren.Select(FirstInput).FirstOrDefault(x => x != null);
 
         /// <summary>The system back button: the top popup, then the top modal page, then the navigation stack.</summary>
         public string Back()
