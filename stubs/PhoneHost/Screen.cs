@@ -64,10 +64,17 @@ namespace PhoneHost
 
             var top = TopPage;
             if (top == visible) return;
+            for (Element page = top; page != null; page = page.Parent) Render(page as Page);
             var old = visible;
             visible = top;
             old?.SendDisappearing();
             top?.SendAppearing();
+        }
+
+        /// <summary>A page the platform has rendered: Forms then sends its alerts and action sheets.</summary>
+        private static void Render(Page page)
+        {
+            if (page != null) page.IsPlatformEnabled = true;
         }
 
         public string Show()
@@ -86,7 +93,7 @@ namespace PhoneHost
 
             foreach (var alert in alerts.ToList())
             {
-                Add(null, 0, $"-- alert {alert.Title} {alert.Message}".TrimEnd());
+                Add(null, 0, "-- alert " + string.Join(" ", new[] { alert.Title, alert.Message }.Where(x => !string.IsNullOrEmpty(x))));
                 if (alert.Accept != null) Add(null, 1, $"button \"{alert.Accept}\"", () => Answer(alert, true));
                 if (alert.Cancel != null) Add(null, 1, $"button \"{alert.Cancel}\"", () => Answer(alert, false));
             }
@@ -119,6 +126,7 @@ namespace PhoneHost
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
 
             var line = Describe(element);
+            if (line != null && element is VisualElement { IsEnabled: false }) line += " (disabled)";
             var touch = TouchOf(element);
             if (line != null || touch != null)
             {
