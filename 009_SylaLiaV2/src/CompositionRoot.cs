@@ -437,6 +437,7 @@ namespace SylaLia.V2
 			container.RegisterPage<ParticipateTestVm, ParticipateTestPage>();
 			container.RegisterPage<TestResultsPageVm, TestResultsLightPage>();
 			container.RegisterPage<IScheduleEventsList, ScheduleEventsListPage>();
+			container.RegisterPage<HomeworksVm, HomeworksPage>();
 
 			container.RegisterPage<SettingsVm, SettingsPage>();
 
@@ -620,7 +621,7 @@ namespace SylaLia.V2
 					(question, cacheItemInfo) =>
 					{
 						logger.Debug("IAnswerParticipatingStrategy resolve context: {Context}", x.CurrentScope?.Name);
-						// Image and Voice answers both use the attachments strategy and are the
+						// Image, file attachment and Voice answers use the attachments strategy and are the
 						// only ones that also receive cacheItemInfo. Unknown answer types fall
 						// back to single selection instead of failing.
 						return question.AnswerType switch
@@ -631,7 +632,7 @@ namespace SylaLia.V2
 								x.Resolve<Func<IQuestionItem, MultiSelectionAnswerParticipatingStrategy>>().Invoke(question),
 							TestAnswerType.Text =>
 								x.Resolve<Func<IQuestionItem, TextAnswerParticipatingStrategy>>().Invoke(question),
-							TestAnswerType.Photo =>
+							TestAnswerType.Photo or TestAnswerType.Attachment =>
 								x.Resolve<Func<IQuestionItem, ICacheItemInfo, AttachmentsAnswerParticipatingStrategy>>()
 									.Invoke(question, cacheItemInfo),
 							TestAnswerType.Voice =>
@@ -737,7 +738,7 @@ namespace SylaLia.V2
 			container.Register<TextAnswerResultStrategy>(trackedByScope);
 			container.Register<AttachmentsAnswerResultStrategy>(trackedByScope);
 
-			// Single and multiple choice share one result strategy, and so do image and voice.
+			// Single and multiple choice share one result strategy, and so do image, file attachment and voice.
 			// Unknown answer types also use the choices strategy.
 			container.RegisterDelegate<Func<IQuestionResultItem, IAnswerStrategy>>(
 				x =>
@@ -750,7 +751,7 @@ namespace SylaLia.V2
 								x.Resolve<Func<IQuestionResultItem, ChoicesAnswerResultStrategyBase>>().Invoke(questionResult),
 							TestAnswerType.Text =>
 								x.Resolve<Func<IQuestionResultItem, TextAnswerResultStrategy>>().Invoke(questionResult),
-							TestAnswerType.Photo =>
+							TestAnswerType.Photo or TestAnswerType.Attachment =>
 								x.Resolve<Func<IQuestionResultItem, AttachmentsAnswerResultStrategy>>().Invoke(questionResult),
 							TestAnswerType.Voice =>
 								x.Resolve<Func<IQuestionResultItem, AttachmentsAnswerResultStrategy>>().Invoke(questionResult),

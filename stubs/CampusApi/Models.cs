@@ -209,7 +209,7 @@ public class SeedUser
 }
 public class SeedGroup { public Guid Id { get; set; } public string Name { get; set; } public int Level { get; set; } public Guid? ManagerRoleId { get; set; } public List<Guid> StudentRoleIds { get; set; } = new(); }
 public class SeedSubject { public Guid Id { get; set; } public string Name { get; set; } public int Level { get; set; } public List<Guid> GroupIds { get; set; } = new(); public List<Guid> TeacherRoleIds { get; set; } = new(); }
-public class SeedFile { public Guid Id { get; set; } public string Name { get; set; } public string ContentType { get; set; } public string Text { get; set; } public string Base64 { get; set; } public string PdfText { get; set; } public string Png { get; set; } }
+public class SeedFile { public Guid Id { get; set; } public string Name { get; set; } public string ContentType { get; set; } public string Text { get; set; } public string Base64 { get; set; } public string PdfText { get; set; } public string Png { get; set; } public double? M4aSeconds { get; set; } }
 public class SeedEventBase
 {
     public Guid Id { get; set; }
@@ -293,6 +293,7 @@ public class SeedGrade
     public double Mark { get; set; }
     public string Grade { get; set; }
     public string Comment { get; set; }
+    public List<Guid> Attachments { get; set; } = new();
 }
 
 // ---- JSON conventions ----

@@ -54,7 +54,7 @@ public class Store
     public class GradeRec
     {
         public Guid Id, EventId, EntityId, StudentRoleId, TeacherRoleId; public EventKind Kind; public GradeType Type;
-        public double Mark; public string Grade, Comment; public bool Published = true;
+        public double Mark; public string Grade, Comment; public bool Published = true; public List<Guid> Attachments = new();
     }
     public record TrackerEvent(DateTimeOffset At, Guid RoleId, Guid TestId, int EventType, string Metadata);
     class JoinState { public DateTimeOffset AvailableAt; public bool Granted; }
@@ -81,12 +81,15 @@ public class Store
     public static readonly TimeSpan JoinWait = TimeSpan.FromSeconds(3);
 
     // ---- seed ----
+    /// <summary>The store the server last loaded: its data, as the tests see it.</summary>
+    public static Store Current { get; private set; }
+
     public static Store Load(string path, DateTimeOffset now)
     {
         var seed = JsonSerializer.Deserialize<Seed>(System.IO.File.ReadAllText(path), new JsonSerializerOptions(Json.Options) { ReadCommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
         var s = new Store();
         s.Fill(seed, now);
-        return s;
+        return Current = s;
     }
 
     static DateTimeOffset At(DateTimeOffset now, int day, string time)
@@ -128,9 +131,9 @@ public class Store
         foreach (var sub in seed.Subjects) Subjects[sub.Id] = sub;
         foreach (var f in seed.Files)
         {
-            var bytes = f.PdfText != null ? Pdf(f.PdfText) : f.Png != null ? Png(f.Png) : f.Base64 != null ? Convert.FromBase64String(f.Base64)
-                : Encoding.UTF8.GetBytes(f.Text ?? "");
-            var ct = f.ContentType ?? (f.PdfText != null ? "application/pdf" : f.Png != null ? "image/png" : "text/plain");
+            var bytes = f.PdfText != null ? Pdf(f.PdfText) : f.Png != null ? Png(f.Png) : f.M4aSeconds is double seconds ? M4a(seconds)
+                : f.Base64 != null ? Convert.FromBase64String(f.Base64) : Encoding.UTF8.GetBytes(f.Text ?? "");
+            var ct = f.ContentType ?? (f.PdfText != null ? "application/pdf" : f.Png != null ? "image/png" : f.M4aSeconds != null ? "audio/mp4" : "text/plain");
             Files[f.Id] = new FileRec { Bytes = bytes, Info = FileInfoFor(f.Id, f.Name, ct, o.Id, bytes, now.AddDays(-30)) };
         }
         for (var day = -seed.TimetableDays; day <= seed.TimetableDays; day++)
@@ -215,7 +218,7 @@ public class Store
             Grades.Add(new GradeRec
             {
                 Id = g.Id, Kind = EventKind.Lesson, EventId = l.Id, EntityId = l.Id, StudentRoleId = g.StudentRoleId, TeacherRoleId = l.TeacherRoleId,
-                Type = l.GradeType, Mark = g.Mark, Grade = g.Grade ?? GradeText(l.GradeType, g.Mark), Comment = g.Comment,
+                Type = l.GradeType, Mark = g.Mark, Grade = g.Grade ?? GradeText(l.GradeType, g.Mark), Comment = g.Comment, Attachments = g.Attachments,
             });
         }
     }
@@ -743,7 +746,7 @@ public class Store
             var u = UserOfRole(id);
             var grades = Grades.Where(x => x.EntityId == l.Id && x.StudentRoleId == id && x.Published).ToList();
             return new LessonResultDto(id, u.FirstName, u.LastName, g.Id, g.Name, grades.Select(ToGrade).ToArray(),
-                l.Start <= DateTimeOffset.UtcNow, grades.Select(x => x.Comment).FirstOrDefault(x => x != null), Array.Empty<FileDto>());
+                l.Start <= DateTimeOffset.UtcNow, grades.Select(x => x.Comment).FirstOrDefault(x => x != null), FileList(grades.SelectMany(x => x.Attachments)));
         }).ToArray();
     });
 
@@ -827,6 +830,31 @@ public class Store
         Chunk("IDAT", z.ToArray());
         Chunk("IEND", Array.Empty<byte>());
         return png.ToArray();
+    }
+
+    /// <summary>An MPEG-4 audio file (.m4a) of a quiet 440 Hz tone as long as given: 8 kHz mono 16-bit PCM ('sowt' samples).</summary>
+    static byte[] M4a(double seconds)
+    {
+        const int rate = 8000;
+        var n = Math.Max(1, (int)(seconds * rate));
+        var pcm = new byte[n * 2];
+        for (var i = 0; i < n; i++) BitConverter.TryWriteBytes(pcm.AsSpan(i * 2), (short)(2000 * Math.Sin(2 * Math.PI * 440 * i / rate)));
+        byte[] Box(string type, params byte[][] parts) => BE(8 + parts.Sum(x => x.Length)).Concat(Encoding.ASCII.GetBytes(type)).Concat(parts.SelectMany(x => x)).ToArray();
+        byte[] Full(string type, params byte[][] parts) => Box(type, parts.Prepend(new byte[4]).ToArray());
+        byte[] U16(int v) => new[] { (byte)(v >> 8), (byte)v };
+        var matrix = new[] { 0x10000, 0, 0, 0, 0x10000, 0, 0, 0, 0x40000000 }.SelectMany(BE).ToArray();
+        var ftyp = Box("ftyp", Encoding.ASCII.GetBytes("M4A "), BE(0x200), Encoding.ASCII.GetBytes("M4A mp42isom"));
+        var stbl = Box("stbl",
+            Full("stsd", BE(1), Box("sowt", new byte[6], U16(1), new byte[8], U16(1), U16(16), U16(0), U16(0), BE(rate << 16))),
+            Full("stts", BE(1), BE(n), BE(1)), Full("stsc", BE(1), BE(1), BE(n), BE(1)), Full("stsz", BE(2), BE(n)),
+            Full("stco", BE(1), BE(ftyp.Length + 8)));
+        var moov = Box("moov",
+            Full("mvhd", BE(0), BE(0), BE(rate), BE(n), BE(0x10000), U16(0x100), new byte[10], matrix, new byte[24], BE(2)),
+            Box("trak", Box("tkhd", new byte[] { 0, 0, 0, 7 }, BE(0), BE(0), BE(1), BE(0), BE(n), new byte[8], U16(0), U16(0), U16(0x100), U16(0), matrix, BE(0), BE(0)),
+                Box("mdia", Full("mdhd", BE(0), BE(0), BE(rate), BE(n), U16(0x55C4), U16(0)),
+                    Full("hdlr", BE(0), Encoding.ASCII.GetBytes("soun"), new byte[12], Encoding.ASCII.GetBytes("SoundHandler\0")),
+                    Box("minf", Full("smhd", U16(0), U16(0)), Box("dinf", Full("dref", BE(1), Box("url ", new byte[] { 0, 0, 0, 1 }))), stbl))));
+        return ftyp.Concat(Box("mdat", pcm)).Concat(moov).ToArray();
     }
 
     static byte[] BE(int v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };

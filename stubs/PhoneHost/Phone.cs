@@ -63,6 +63,8 @@ namespace PhoneHost
             EssentialsHost.DataDirectory = data;
             EssentialsHost.PickerDirectory = Directory.CreateDirectory(files).FullName;
             EssentialsHost.AppAssembly = typeof(App).Assembly;
+            // As on Android, the app's documents folder (SpecialFolder.MyDocuments) is its private files folder.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Xamarin.Essentials.FileSystem.AppDataDirectory);
             FormsPlatform.Init();
 
             // MainApp.OnCreate: the logger (to a file in the data folder), the tracker and the platform services.
@@ -85,7 +87,12 @@ namespace PhoneHost
             App = new App(false);
             Screen = new Screen(this);
             typeof(Application).GetMethod("SendStart", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(App, null);
-            Tracker.OnNextWithLog(AppState.Active, "OnStart");
+            // The lifecycle reports the app active once its first page is on the screen, as Android's does after the activity shows.
+            Device.StartTimer(TimeSpan.FromSeconds(1), () =>
+            {
+                Tracker.OnNextWithLog(AppState.Active, "OnResume");
+                return false;
+            });
         }
 
         /// <summary>Runs the function on the main thread and waits for it, as a touch would.</summary>
@@ -117,15 +124,18 @@ namespace PhoneHost
                     return Do(Screen.Show);
                 case "tap" when parts.Length == 2 && int.TryParse(parts[1], out var n):
                     return Do(() => Screen.Tap(n));
-                case "type" when parts.Length == 3 && int.TryParse(parts[1], out var n):
-                    return Do(() => Screen.Type(n, parts[2]));
+                case "type" when parts.Length >= 2 && int.TryParse(parts[1], out var n):
+                    // Without text, the field is cleared (as deleting all its characters does).
+                    return Do(() => Screen.Type(n, parts.Length == 3 ? parts[2] : ""));
+                case "swipe" when parts.Length >= 2 && int.TryParse(parts[1], out var n):
+                    return Do(() => Screen.Swipe(n, parts.Length == 3 ? parts[2] : "up"));
                 case "back":
                     return Do(Screen.Back);
                 case "push" when parts.Length > 1:
                     OneSignal.Current.DeliverJson(line.Trim().Substring(4).Trim());
                     return "(push delivered)";
                 default:
-                    return "commands: show | tap N | type N TEXT | back | push JSON | quit";
+                    return "commands: show | tap N | type N [TEXT] | swipe N [up|down|left|right] | back | push JSON | quit";
             }
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the phone's touch screen: what a platform would draw and take as touches, as text. It sends pages
 // Appearing/Disappearing as the Forms platform does, shows alerts and action sheets, and lists the visible
-// texts, entries, buttons and list items (from their templates and data), numbered for tap and type.
+// texts, entries, buttons and list items (from their templates and data), numbered for tap and type. Its web
+// views load their addresses as a browser does: they report navigating, then navigated.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +23,8 @@ namespace PhoneHost
         private readonly List<AlertArguments> alerts = new List<AlertArguments>();
         private readonly List<ActionSheetArguments> sheets = new List<ActionSheetArguments>();
         private readonly ConditionalWeakTable<BindableObject, Dictionary<object, View>> itemViews = new ConditionalWeakTable<BindableObject, Dictionary<object, View>>();
+        private readonly ConditionalWeakTable<WebView, WebView> browsers = new ConditionalWeakTable<WebView, WebView>();
+        private readonly ConditionalWeakTable<PhoneEntry, PhoneEntry> entries = new ConditionalWeakTable<PhoneEntry, PhoneEntry>();
         private List<Shown> shown = new List<Shown>();
         private Page visible;
         private Page mainPage;
@@ -71,10 +74,45 @@ namespace PhoneHost
             top?.SendAppearing();
         }
 
-        /// <summary>A page the platform has rendered: Forms then sends its alerts and action sheets.</summary>
-        private static void Render(Page page)
+        /// <summary>A page the platform has rendered: Forms then sends its alerts and action sheets; its web views browse.</summary>
+        private void Render(Page page)
         {
-            if (page != null) page.IsPlatformEnabled = true;
+            if (page == null) return;
+            page.IsPlatformEnabled = true;
+            foreach (var web in Descendants(page).OfType<WebView>().Where(x => !browsers.TryGetValue(x, out _)))
+            {
+                browsers.Add(web, web);
+                web.PropertyChanged += (_, e) =>
+                {
+                    if (e.PropertyName == WebView.SourceProperty.PropertyName) Browse(web);
+                };
+                Browse(web);
+            }
+
+            foreach (var entry in Descendants(page).OfType<PhoneEntry>().Where(x => !entries.TryGetValue(x, out _)))
+            {
+                entries.Add(entry, entry);
+                // The phone entry's renderer: a number given through PhoneNumberSetter becomes its text, formatted.
+                entry.PropertyChanged += (_, e) =>
+                {
+                    if (e.PropertyName == PhoneEntry.PhoneNumberSetterProperty.PropertyName && !string.IsNullOrEmpty(entry.PhoneNumberSetter))
+                        ((IElementController)entry).SetValueFromRenderer(PhoneEntry.PhoneNumberProperty, entry.GetFormattedNumber(entry.PhoneNumberSetter).clear);
+                };
+            }
+        }
+
+        private static IEnumerable<Element> Descendants(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
+
+        /// <summary>What a browser does with a web view's new address: asks to navigate to it, then loads it and says so.</summary>
+        private static void Browse(WebView web)
+        {
+            if (!(web.Source is UrlWebViewSource source) || string.IsNullOrEmpty(source.Url)) return;
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, source.Url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (navigating.Cancel) return;
+            Device.BeginInvokeOnMainThread(() =>
+                ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, WebNavigationResult.Success)));
         }
 
         public string Show()
@@ -121,18 +159,29 @@ namespace PhoneHost
 
         private void Add(Element element, int depth, string text, Action touch = null) => shown.Add(new Shown(element, new string(' ', depth * 2) + text, touch));
 
-        private void Visit(Element element, int depth, Action itemTouch = null)
+        private void Visit(Element element, int depth)
         {
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity <= 0)) return;
+
+            // A view moved a screen's width or more aside (a panel waiting to slide in) is off the screen.
+            if (element is VisualElement { TranslationX: var dx } && Math.Abs(dx) >= Device.Info.ScaledScreenSize.Width) return;
+
+            // As the platform's layout does: the tab selector builds its tabs once it has its row's size.
+            if (element is Selector { Width: <= 0 } selector) selector.Layout(new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, RowHeight(selector)));
+            // So does the calendar: it fills in its days once it has its size.
+            if (element is SylaLia.Calendar.Controls.CalendarView { Width: <= 0 } calendar) calendar.Layout(new Rectangle(0, 0, Device.Info.ScaledScreenSize.Width, 300));
 
             var line = Describe(element);
             if (line != null && element is VisualElement { IsEnabled: false }) line += " (disabled)";
             var touch = TouchOf(element);
             if (line != null || touch != null)
             {
-                Add(element, depth, line ?? $"tap {element.GetType().Name}", touch ?? itemTouch);
+                Add(element, depth, line ?? $"tap {element.GetType().Name}", touch);
                 depth++;
             }
+
+            // The phone entry's renderer draws the detected country's flag before the number; a touch there opens the dial code choice.
+            if (element is PhoneEntry { CodeSelectionCommand: { } selectCode } codeEntry) Add(codeEntry, depth, $"tap country {codeEntry.FlagDetected}", () => selectCode.Execute(null));
 
             switch (element)
             {
@@ -140,15 +189,19 @@ namespace PhoneHost
                     VisitItems(items, items.ItemsSource, items.ItemTemplate, (items as GroupableItemsView)?.IsGrouped == true ? (items as GroupableItemsView).GroupHeaderTemplate : null, depth, item => Select(items, item));
                     return;
                 case ListView list:
+                    if (((IListViewController)list).HeaderElement is Element header) Visit(header, depth);
                     VisitItems(list, list.ItemsSource, list.ItemTemplate, list.IsGroupingEnabled ? list.GroupHeaderTemplate : null, depth, item => Select(list, item));
+                    if (((IListViewController)list).FooterElement is Element footer) Visit(footer, depth);
                     return;
             }
 
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
             {
-                Visit(child, depth, itemTouch);
+                Visit(child, depth);
             }
         }
+
+        private static double RowHeight(View view) => (view.Parent as Grid)?.RowDefinitions.ElementAtOrDefault(Grid.GetRow(view))?.Height is { IsAbsolute: true } row ? row.Value : 40;
 
         private void VisitItems(BindableObject owner, IEnumerable source, DataTemplate template, DataTemplate groupTemplate, int depth, Action<object> select)
         {
@@ -159,16 +212,19 @@ namespace PhoneHost
                 if (groupTemplate != null && item is IEnumerable group)
                 {
                     if (ItemView(views, owner, ("header", item), groupTemplate, item) is View header) Visit(header, depth);
-                    foreach (var inner in group.Cast<object>().ToList())
-                    {
-                        if (ItemView(views, owner, inner, template, inner) is View view) Visit(view, depth, () => select(inner));
-                    }
+                    foreach (var inner in group.Cast<object>().ToList()) VisitItem(views, owner, inner, template, depth, select);
                 }
-                else if (ItemView(views, owner, item, template, item) is View view)
-                {
-                    Add(view, depth, "item", () => select(item));
-                    Visit(view, depth + 1, () => select(item));
-                }
+                else VisitItem(views, owner, item, template, depth, select);
+            }
+        }
+
+        /// <summary>A list item: a touch on it (or on a part of it that takes no touch) does what its view does, else selects it.</summary>
+        private void VisitItem(Dictionary<object, View> views, BindableObject owner, object item, DataTemplate template, int depth, Action<object> select)
+        {
+            if (ItemView(views, owner, item, template, item) is View view)
+            {
+                Add(view, depth, "item", TouchOf(view) ?? (() => select(item)));
+                Visit(view, depth + 1);
             }
         }
 
@@ -208,6 +264,11 @@ namespace PhoneHost
             Switch s => $"switch {(s.IsToggled ? "on" : "off")}",
             CheckBox c => $"check {(c.IsChecked ? "on" : "off")}",
             WebView w => $"web {(w.Source as UrlWebViewSource)?.Url}",
+            // An icon button as drawn: its glyph, and the badge dot when it shows.
+            TouchableIconControlLight t => $"tap {nameof(TouchableIconControlLight)} {t.IconGlyph}{(t.ShowBadge ? " (badge)" : "")}",
+            TouchableIconControl t => $"tap {nameof(TouchableIconControl)} {t.IconGlyph}{(t.ShowBadge ? " (badge)" : "")}",
+            // An icon-font image (a state mark, a play or delete button): its glyph.
+            SylaLia.Plugin.IconFont.CampusImage i => $"icon {i.Icon}",
             _ => null
         };
 
@@ -231,10 +292,22 @@ namespace PhoneHost
 
             if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
             {
-                return () => tap.SendTapped(view);
+                return () => Tapped(tap, view);
             }
 
             return null;
+        }
+
+        private static readonly ConditionalWeakTable<TapGestureRecognizer, StrongBox<(int count, DateTime last)>> taps = new ConditionalWeakTable<TapGestureRecognizer, StrongBox<(int, DateTime)>>();
+
+        /// <summary>As the platform counts taps: a gesture wanting N taps fires on the Nth, each within a second of the one before.</summary>
+        private static void Tapped(TapGestureRecognizer tap, View view)
+        {
+            var box = taps.GetOrCreateValue(tap);
+            var now = DateTime.UtcNow;
+            var count = now - box.Value.last < TimeSpan.FromSeconds(1) ? box.Value.count + 1 : 1;
+            box.Value = (count % Math.Max(tap.NumberOfTapsRequired, 1), now);
+            if (count >= tap.NumberOfTapsRequired) tap.SendTapped(view);
         }
 
         /// <summary>Touches line n: its own action, else the nearest touchable line that holds it.</summary>
@@ -251,6 +324,32 @@ namespace PhoneHost
             if (touch == null) return $"line {n} takes no touch";
             touch();
             return $"tapped {line.Text.Trim()}";
+        }
+
+        /// <summary>A finger drawn across line n (its element, else the nearest one holding it that takes a pan): up, down, left or right.</summary>
+        public string Swipe(int n, string direction)
+        {
+            if (n < 1 || n > shown.Count) return $"no line {n}";
+            var (x, y) = direction switch { "down" => (0, 1), "left" => (-1, 0), "right" => (1, 0), _ => (0, -1) };
+            for (var element = shown[n - 1].Element; element != null; element = element.Parent)
+            {
+                // A list pulled down at its top refreshes.
+                if (element is ListView { IsPullToRefreshEnabled: true } list && direction == "down")
+                {
+                    ((IListViewController)list).SendRefreshing();
+                    return $"pulled down {shown[n - 1].Text.Trim()}";
+                }
+
+                if (element is View view && view.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault() is IPanGestureController pan)
+                {
+                    pan.SendPanStarted(view, 1);
+                    for (var step = 1; step <= 10; step++) pan.SendPan(view, x * step * 20, y * step * 20, 1);
+                    pan.SendPanCompleted(view, 1);
+                    return $"swiped {direction} {shown[n - 1].Text.Trim()}";
+                }
+            }
+
+            return $"line {n} takes no swipe";
         }
 
         public string Type(int n, string text)

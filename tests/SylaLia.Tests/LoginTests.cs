@@ -18,8 +18,9 @@ namespace SylaLia.Tests
 
             TypePhone(CampusServer.Phone);
             Tap("button \"Get code\"$");
+            // One cell a character (the countdown under them is no cell).
             var cells = WaitFor(CodeCells);
-            Assert.Equal(CampusServer.Instance.LastCode().Length, System.Text.RegularExpressions.Regex.Matches(cells, @"^\s*\d+\.\s{3}text", System.Text.RegularExpressions.RegexOptions.Multiline).Count);
+            Assert.Equal(CampusServer.Instance.LastCode().Length, System.Text.RegularExpressions.Regex.Matches(cells, @"^\s*\d+\.\s{3}text ""[^""]""$", System.Text.RegularExpressions.RegexOptions.Multiline).Count);
 
             var code = CampusServer.Instance.LastCode();
             Type("HybridCodeFrame", code == "0000" ? "1111" : "0000");

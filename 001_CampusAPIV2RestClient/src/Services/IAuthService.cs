@@ -33,7 +33,7 @@ namespace Campus.API.V2.RestClient.Services
         /// <param name="roleId">User role id</param>
         /// <param name="roleType">Role type</param>
         /// <param name="ct">Cancellation token</param>
-        [PostWith( "/getRoleToken", tokenType: TokenType.PreAuth)]
+        [PostWith( "/getRoleToken", tokenType: TokenType.PreAuth | TokenType.Role)]
         Task<DefaultResponse<TokenModel>> GetRoleToken(Guid roleId, [Format("d")][AliasAs("role")] UserRoleType roleType, CancellationToken ct);
 
         /// <summary>

@@ -18,11 +18,12 @@ namespace SylaLia.V2.Common
         /// </summary>
         public static async Task GoToLegal(string path)
         {
+            // Outside the try, so an ignored call leaves the running navigation's flag and dialog alone.
+            if (isNavigating)
+                return;
+
             try
             {
-                if (isNavigating)
-                    return;
-
                 isNavigating = true;
 
                 if (DeviceInfo.Platform == DevicePlatform.Android)

@@ -48,6 +48,7 @@ namespace SylaLia.V2.ViewModels
 
             source.Source
                   .Connect()
+                  .Filter(filterChange)
                   .ObserveOn(RxApp.MainThreadScheduler)
                   .Bind(out courses,
                         25)

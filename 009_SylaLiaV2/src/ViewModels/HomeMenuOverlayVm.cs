@@ -65,7 +65,7 @@ namespace SylaLia.V2.ViewModels
 
             NavigateToScheduleCommand = NavigationService.CreatePushCommand<IScheduleEventsList, ScheduleVm>(null, null, ready);
 
-            NavigateToHomeworkCommand = NavigationService.CreatePushCommand<IScheduleEventsList, HomeworksVm>(null, null, ready);
+            NavigateToHomeworkCommand = NavigationService.CreatePushCommand<HomeworksVm>(ready);
 
             NavigateToLessonsCommand = NavigationService.CreatePushCommand<IScheduleEventsList, LessonsVm>(null, null, ready);
 

@@ -33,12 +33,14 @@ namespace SylaLia.V2.ViewModels
             {
                 default:
                     return;
-                case AppliedHomeworkStatus.Submitted:
+                // No submission yet: the homework can be submitted.
+                case AppliedHomeworkStatus.Unknown:
                     SubmitState = SubmitState.CanSubmit;
                     AppliedState = AppliedState.Intact;
                     IsDiscarded = false;
                     return;
-                // Cancelled leaves IsDiscarded as it was, unlike the other handled cases.
+                // Submitted and Cancelled leave IsDiscarded as it was, unlike the other handled cases.
+                case AppliedHomeworkStatus.Submitted:
                 case AppliedHomeworkStatus.Cancelled:
                     SubmitState = SubmitState.Submitted;
                     AppliedState = AppliedState.Intact;

@@ -29,7 +29,7 @@ namespace SylaLia.V2.ViewModels
 
         public LessonDetailsVm(
             LessonItemVm item,
-            Func<Uri, LessonVcsVm> vcsVmFactory,
+            Func<Uri, LessonItemVm, LessonVcsVm> vcsVmFactory,
             Func<ICommentAttachmentInfo, ICacheItemInfo, ICommentAttachments> commentAttachmentsFactory,
             ILessonService lessonService,
             IDialogService dialogService,
@@ -63,7 +63,7 @@ namespace SylaLia.V2.ViewModels
                     {
                         // The Campus link opens inside the app on a pushed page. Every other link
                         // goes to the system launcher.
-                        await NavigationService.Navigate(NavigationRequest<LessonVcsVm>.Push(() => Task.FromResult(vcsVmFactory(VcsUri))));
+                        await NavigationService.Navigate(NavigationRequest<LessonVcsVm>.Push(() => Task.FromResult(vcsVmFactory(VcsUri, Item))));
                     }
                     else
                     {

@@ -1,5 +1,7 @@
 using System;
 using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Campus.API.V2.RestClient;
@@ -27,6 +29,61 @@ namespace SylaLia.V2.ViewModels
         private readonly ILoadingDialog loadingDialog;
         private readonly Func<ScheduleEventData, IScheduleTimeItem> itemVmFactory;
         private readonly ICachedItemsProvider<Guid, TeacherParticipantData> teachersCache;
+
+        /// <summary>
+        /// The caller sets Schedule (or ScheduleId) and TestResultId after the push; the results are
+        /// fetched by TestResultId and, with the schedule, resolved into ResultsVm.
+        /// </summary>
+        public TestResultsPageVm(ITestService testService,
+            ILoadingDialog loadingDialog,
+            Func<ScheduleEventData, IScheduleTimeItem> itemVmFactory,
+            ICachedItemsProvider<Guid, TeacherParticipantData> teachersCache,
+            Func<IScheduleTimeItem, AppliedTest, TestResultsVm> resultsVmFactory)
+        {
+            this.testService = testService;
+            this.loadingDialog = loadingDialog;
+            this.itemVmFactory = itemVmFactory;
+            this.teachersCache = teachersCache;
+
+            GetScheduleCommand = ReactiveCommand.CreateFromTask<Guid, IScheduleTimeItem>(GetSchedule);
+            GetResultsCommand = ReactiveCommand.CreateFromTask<Guid, AppliedTest>(GetResults);
+            ResolveResultsCommand = ReactiveCommand.CreateFromTask<(IScheduleTimeItem, AppliedTest), TestResultsVm>(
+                x => Task.Run(() => resultsVmFactory(x.Item1, x.Item2)));
+            RetryCommand = ReactiveCommand.Create(() => { },
+                this.WhenAnyValue(p => p.LoadingDataState).Select(s => s is LoadingDataState.Error or LoadingDataState.NoInternet));
+
+            this.WhenAnyValue(p => p.ScheduleId)
+                .Where(id => !id.IsDefaultStruct())
+                .InvokeCommand(GetScheduleCommand)
+                .DisposeWith(Lifetime);
+            GetScheduleCommand.Where(s => s != null).Subscribe(s => Schedule = s).DisposeWith(Lifetime);
+
+            this.WhenAnyValue(p => p.TestResultId)
+                .Where(id => !id.IsDefaultStruct())
+                .CombineLatest(RetryCommand.StartWith(Unit.Default), (id, _) => id)
+                .Do(_ => LoadingDataState = LoadingDataState.Loading)
+                .InvokeCommand(GetResultsCommand)
+                .DisposeWith(Lifetime);
+
+            this.WhenAnyValue(p => p.Schedule)
+                .Where(s => s != null)
+                .CombineLatest(GetResultsCommand.Where(r => r != null), (s, r) => (s, r))
+                .InvokeCommand(ResolveResultsCommand)
+                .DisposeWith(Lifetime);
+            ResolveResultsCommand.ToPropertyEx(this, x => x.ResultsVm);
+
+            GetResultsCommand.Where(r => r == null).Subscribe(_ => LoadingDataState = LoadingDataState.Error).DisposeWith(Lifetime);
+            ResolveResultsCommand.Subscribe(_ => LoadingDataState = LoadingDataState.HasData).DisposeWith(Lifetime);
+            Observable.Merge(GetScheduleCommand.ThrownExceptions, GetResultsCommand.ThrownExceptions, ResolveResultsCommand.ThrownExceptions)
+                .Subscribe(ex =>
+                {
+                    Logger.Error(ex, "Test results");
+                    loadingDialog.Hide();
+                    LoadingDataState = LoadingDataState.Error;
+                })
+                .DisposeWith(Lifetime);
+            Lifetime.Add(Disposable.Create(() => ResultsVm?.Dispose()));
+        }
 
         /// <summary>
         /// Shows the loading dialog only around the results request. The dialog is given 1250 to

@@ -30,9 +30,11 @@ namespace SylaLia.V2.ViewModels
             Schedule = schedule;
             TimeSpent = appliedTest.TimeSpent;
 
-            Grade = appliedTest.Grade.Grade;
+            // A result still waiting for the teacher has no grade yet: the grade shows "-" and the
+            // score 0.
+            Grade = appliedTest.Grade?.Grade;
             // The mark is truncated toward zero, so a mark of 4.7 shows as a score of 4.
-            Score = (int) appliedTest.Grade.Mark;
+            Score = (int) (appliedTest.Grade?.Mark ?? 0);
 
             (int totalPoints, int totalMaxPoints) =
                 appliedTest.AppliedTestQuestions.Aggregate((0, 0), (c, question) =>

@@ -28,7 +28,7 @@ namespace SylaLia.V2.ViewModels
 
             NavigateToGradesCommand = NavigationService.CreatePushCommand<AverageGradesListVm>();
 
-            NavigateToHomeworksCommand = NavigationService.CreatePushCommand<IScheduleEventsList, HomeworksVm>();
+            NavigateToHomeworksCommand = NavigationService.CreatePushCommand<HomeworksVm>();
 
             NavigateToLessonsCommand = NavigationService.CreatePushCommand<IScheduleEventsList, LessonsVm>();
 

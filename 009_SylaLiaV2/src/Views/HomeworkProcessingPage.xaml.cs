@@ -335,7 +335,9 @@ namespace SylaLia.V2.Views
         /// <summary>
         /// Throws if the key is absent from application resources or has another type.
         /// </summary>
-        private static T StaticResource<T>(string key) => (T)Application.Current.Resources[key];
+        private static T StaticResource<T>(string key) => Application.Current.Resources.TryGetValue(key, out var value)
+            ? (T)value
+            : throw new System.Collections.Generic.KeyNotFoundException(key);
 
         /// <summary>
         /// Heights map to rows in order; ints convert implicitly to absolute GridLength.

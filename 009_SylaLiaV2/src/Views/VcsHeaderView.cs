@@ -4,7 +4,7 @@ namespace SylaLia.V2.Views
 {
     /// <summary>
     /// Header of the video-conference page: the lesson's subject in TextColor, which the page
-    /// animates when the call connects.
+    /// animates when the call connects, and the button that leaves the call.
     /// </summary>
     public class VcsHeaderView : ContentView
     {
@@ -31,7 +31,10 @@ namespace SylaLia.V2.Views
         public VcsHeaderView()
         {
             titleLabel.SetBinding(Label.TextProperty, "Item.SubjectName", BindingMode.OneWay);
-            Content = titleLabel;
+            // Leaving the call asks first (LessonVcsVm.LeaveCommand).
+            var leaveButton = new Controls.TouchableIconControlLight { IconGlyph = SylaLia.Plugin.IconFont.CampusIcon.LeaveCircuit, HorizontalOptions = LayoutOptions.Start };
+            leaveButton.SetBinding(Controls.TouchableIconControlLight.ItemCommandProperty, "LeaveCommand", BindingMode.OneWay);
+            Content = new Grid { Children = { titleLabel, leaveButton } };
         }
     }
 }

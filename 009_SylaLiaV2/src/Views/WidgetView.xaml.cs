@@ -35,6 +35,14 @@ namespace SylaLia.V2.Views
         public WidgetView()
         {
             InitializeComponent();
+
+            // The item templates declared empty in the XAML are the ones the builders below make.
+            var selector = (WidgetsTemplateSelector)Resources["WidgetItemTemplateSelector"];
+            selector.TestWidgetTemplate = new DataTemplate(new lf().LoadDataTemplate);
+            selector.LessonWidgetTemplate = new DataTemplate(new LessonTemplateLoader().LoadDataTemplate);
+            selector.HomeworkWidgetTemplate = HomeworkItemTemplate;
+            selector.GradeWidgetTemplate = new DataTemplate(CreateEventGradeItemView);
+            selector.DefaultTemplate = CreateWidgetTypeTemplate();
         }
 
         private sealed partial class lf

@@ -47,7 +47,9 @@ namespace SylaLia.V2.Models.Notifications
 
         public string Body { get; set; }
 
-        public DateTimeOffset ReceiveTimestamp { get; }
+        // Kept through the local store (a JSON copy), so a stored notification keeps its receive time.
+        [System.Text.Json.Serialization.JsonInclude]
+        public DateTimeOffset ReceiveTimestamp { get; private set; }
 
         public static explicit operator PushNotificationData(OSNotification notification)
         {

@@ -38,6 +38,59 @@ namespace SylaLia.V2.Services.Media
         [ObservableAsProperty] public bool IsReady { get; }
         [Reactive] public string FileName { get; set; }
 
+        /// <summary>
+        /// A file to play is prepared as soon as it is set. A tap plays or pauses a prepared file, and
+        /// downloads one that is not there yet; it is refused while busy.
+        /// </summary>
+        public AudioPlayer(Plugin.AudioManager.IAudioManager audioManager)
+        {
+            this.audioManager = audioManager;
+            disposable = new CompositeDisposable();
+            canToggleSubject = new BehaviorSubject<bool>(true);
+
+            this.WhenAnyValue(p => p.FileToPlay)
+                .Where(f => f != null)
+                .Subscribe(Prepare)
+                .DisposeWith(disposable);
+
+            this.WhenAnyValue(p => p.FileToPlay, p => p.Duration, (f, d) => f != null && d > TimeSpan.Zero)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .ToPropertyEx(this, p => p.IsReady)
+                .DisposeWith(disposable);
+
+            this.WhenAnyValue(p => p.DownloadCommand)
+                .Select(c => c?.IsExecuting ?? Observable.Return(false))
+                .Switch()
+                .CombineLatest(this.WhenAnyValue(p => p.FileToPlay, p => p.IsReady, p => p.PlaybackState,
+                    (f, ready, state) => f != null && !ready && state != AudioPlaybackState.Error), (downloading, preparing) => downloading || preparing)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .ToPropertyEx(this, p => p.IsBusy)
+                .DisposeWith(disposable);
+
+            this.WhenAnyValue(p => p.IsBusy)
+                .Select(busy => !busy)
+                .Subscribe(canToggleSubject)
+                .DisposeWith(disposable);
+
+            TogglePlayCommand = ReactiveCommand.CreateFromObservable(() =>
+            {
+                if (!IsReady)
+                    return DownloadCommand?.Execute() ?? Observable.Return(Unit.Default);
+
+                if (PlaybackState == AudioPlaybackState.Playing)
+                    audioManager.Pause();
+                else
+                    audioManager.Play(playbackItem);
+                return Observable.Return(Unit.Default);
+            }, canToggleSubject);
+
+            StopCommand = ReactiveCommand.Create(() =>
+            {
+                if (PlaybackState == AudioPlaybackState.Playing || PlaybackState == AudioPlaybackState.Paused)
+                    audioManager.Stop();
+            });
+        }
+
         private void Prepare(CachedFileInfo fileInfo)
         {
             //set logical filename

@@ -25,7 +25,7 @@ using Xamarin.Essentials;
 
 namespace SylaLia.V2.Services.Notifications
 {
-    public class NotificationCenter : IUserResource
+    public class NotificationCenter : IUserResource, ISynchronizable, IClearableResource, ISuspendable
     {
         private readonly ILogger logger;
         private readonly IIntentManager intentManager;

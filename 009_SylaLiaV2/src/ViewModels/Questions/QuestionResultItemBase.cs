@@ -65,6 +65,9 @@ namespace SylaLia.V2.ViewModels.Questions
 			: base (number, appliedQuestion?.Question, cacheItemInfo, commentAttachmentsFactory)
 		{
 			this.commentAttachmentsFactory = commentAttachmentsFactory;
+			// A result is never selected the way a participating question is, so its question
+			// attachments, which the image and audio results read at once, are made here.
+			Activate ();
 			// The answer strategy reads AppliedQuestion, so the result is applied first.
 			ValidateWith (appliedQuestion, cacheItemInfo);
 			Answer = answerStrategyFactory (this);

@@ -95,6 +95,8 @@ namespace SylaLia.V2.Views.Overlays
         {
             Options = new OverlayOptions();
             Content = frame;
+            // As an IViewFor, the view activates its view model (its WhenActivated blocks) while it is shown.
+            this.WhenActivated(d => { });
         }
 
         public bool CanShow() => !disposed && state.Value != OverlayState.Removed;

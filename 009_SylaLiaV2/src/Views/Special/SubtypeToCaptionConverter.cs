@@ -19,6 +19,12 @@ namespace SylaLia.V2.Views.Special
                 return data.Type.Common.ToSubType().Localized(false);
             }
 
+            // The item views bind the item's Type itself.
+            if (value is ScheduleType type)
+            {
+                return type.Common.ToSubType().Localized(false);
+            }
+
             // Non-schedule values show the fixed, unlocalized text "UNKNOWN".
             return "UNKNOWN";
         }

@@ -10,7 +10,10 @@ namespace SylaLia.V2.ViewModels.Questions.Answers
         ISubmitAttachments SubmitAttachments { get; }
     }
 
-    public interface IAttachmentsAnswerStrategy : IAnswerStrategy
+    /// <summary>
+    /// A result's submitted files; its view lists them as attachments.
+    /// </summary>
+    public interface IAttachmentsAnswerStrategy : IAnswerStrategy, IAttachments
     {
     }
 }
