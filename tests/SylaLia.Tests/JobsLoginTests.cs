@@ -12,6 +12,7 @@ using SylaLia.V2;
 using SylaLia.V2.Common;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.PlatformServices;
+using SylaLia.V2.ViewModels;
 using Xamarin.Essentials.Host;
 using Xunit;
 using Xunit.Sdk;
@@ -158,6 +159,18 @@ namespace SylaLia.Tests
 
             Assert.Equal(new[] { "https://school-site.example/pp", "https://school-site.example/" },
                 Regex.Matches(printed.ToString(), @"open (\S+)").Select(x => x.Groups[1].Value));
+        }
+
+        [Fact]
+        public void WithNoCodeLengthFromTheServerACodeOfFourOrMoreCanBeVerified()
+        {
+            using var vm = CompositionRoot.Resolve<AuthorizationVm>();
+            foreach (var (code, canVerify) in new[] { ("123", false), ("1234", true), ("12345678", true), ("", false) })
+            {
+                vm.UserCode = code;
+                for (var i = 0; i < 25 && vm.CanVerifyCode != canVerify; i++) Thread.Sleep(100);
+                Assert.True(vm.CanVerifyCode == canVerify, $"\"{code}\": CanVerifyCode is {vm.CanVerifyCode}");
+            }
         }
 
         /// <summary>The built phone host as a child process on a data folder: its stdin takes commands, its stdout shows screens.</summary>
