@@ -61,7 +61,8 @@ namespace SylaLia.Tests
             }
         }
 
-        private class Tee : TextWriter
+        /// <summary>Writes through to the inner writer and keeps a copy.</summary>
+        internal class Tee : TextWriter
         {
             private readonly TextWriter inner;
             private readonly StringBuilder copy;

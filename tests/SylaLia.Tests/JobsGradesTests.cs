@@ -172,43 +172,10 @@ namespace SylaLia.Tests
             Assert.Contains("Visit", visits);
         }
 
-        /// <summary>Taps a list row (the view whose touch effect opens it) by a line it shows.</summary>
-        private static void TapRow(string row, string pattern)
-        {
-            var lines = WaitFor(pattern).Split('\n');
-            var at = Array.FindIndex(lines, x => Regex.IsMatch(x, pattern));
-            var holder = lines.Take(at).Last(x => x.Contains("tap " + row));
-            Phone.Command($"tap {holder.Trim().Split('.')[0]}");
-        }
-
         private static IVisitUpdater Visits(List<string> calls) => Fake<IVisitUpdater>.Of((m, _) =>
         {
             calls.Add(m.Name);
             return null;
         });
-
-        private static void Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !Phone.Do(condition); i++) Thread.Sleep(100);
-            Assert.True(Phone.Do(condition));
-        }
-
-        /// <summary>An interface answered by a function of the called method and its arguments.</summary>
-        public class Fake<T> : DispatchProxy where T : class
-        {
-            private Func<MethodInfo, object[], object> answer;
-
-            public static T Of(Func<MethodInfo, object[], object> answer)
-            {
-                var fake = Create<T, Fake<T>>();
-                ((Fake<T>)(object)fake).answer = answer;
-                return fake;
-            }
-
-            public static object Default(MethodInfo method) =>
-                method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => answer(targetMethod, args);
-        }
     }
 }

@@ -206,8 +206,8 @@ namespace SylaLia.Tests
 
             public Printout()
             {
-                Console.SetOut(new Tee(console, copy));
-                EssentialsHost.Output = new Tee(host, copy);
+                Console.SetOut(new CampusServer.Tee(console, copy));
+                EssentialsHost.Output = new CampusServer.Tee(host, copy);
             }
 
             public bool Has(string pattern)
@@ -221,28 +221,6 @@ namespace SylaLia.Tests
             {
                 Console.SetOut(console);
                 EssentialsHost.Output = host;
-            }
-
-            private sealed class Tee : TextWriter
-            {
-                private readonly TextWriter inner;
-                private readonly StringBuilder copy;
-
-                public Tee(TextWriter inner, StringBuilder copy) => (this.inner, this.copy) = (inner, copy);
-
-                public override Encoding Encoding => inner.Encoding;
-
-                public override void Write(char value)
-                {
-                    lock (copy) copy.Append(value);
-                    inner.Write(value);
-                }
-
-                public override void Write(string value)
-                {
-                    lock (copy) copy.Append(value);
-                    inner.Write(value);
-                }
             }
         }
     }

@@ -299,33 +299,5 @@ namespace SylaLia.Tests
                 Thread.Sleep(200);
             }
         }
-
-        private static void TapRow(string row, string pattern)
-        {
-            var lines = WaitFor(pattern).Split('\n');
-            var at = Array.FindIndex(lines, x => Regex.IsMatch(x, pattern));
-            var holder = lines.Take(at).Last(x => x.Contains("tap " + row));
-            Phone.Command($"tap {holder.Trim().Split('.')[0]}");
-        }
-
-        private static void Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !Phone.Do(condition); i++) Thread.Sleep(100);
-            Assert.True(Phone.Do(condition));
-        }
-
-        public class Fake<T> : DispatchProxy where T : class
-        {
-            private Func<MethodInfo, object[], object> answer;
-
-            public static T Of(Func<MethodInfo, object[], object> answer)
-            {
-                var fake = Create<T, Fake<T>>();
-                ((Fake<T>)(object)fake).answer = answer;
-                return fake;
-            }
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => answer(targetMethod, args);
-        }
     }
 }

@@ -87,6 +87,40 @@ namespace SylaLia.Tests
 
         public static bool OnPage(string page) => Show().StartsWith($"== {page}");
 
+        /// <summary>Taps a list row (the view whose touch effect opens it) by a line it shows.</summary>
+        public static void TapRow(string row, string pattern)
+        {
+            var lines = WaitFor(pattern).Split('\n');
+            var at = Array.FindIndex(lines, x => Regex.IsMatch(x, pattern));
+            var holder = lines.Take(at).Last(x => x.Contains("tap " + row));
+            Phone.Command($"tap {holder.Trim().Split('.')[0]}");
+        }
+
+        /// <summary>Waits until the condition, checked on the main thread, holds.</summary>
+        public static void Until(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !Phone.Do(condition); i++) Thread.Sleep(100);
+            Assert.True(Phone.Do(condition));
+        }
+
+        /// <summary>An interface answered by a function of the called method and its arguments.</summary>
+        public class Fake<T> : System.Reflection.DispatchProxy where T : class
+        {
+            private Func<System.Reflection.MethodInfo, object[], object> answer;
+
+            public static T Of(Func<System.Reflection.MethodInfo, object[], object> answer)
+            {
+                var fake = Create<T, Fake<T>>();
+                ((Fake<T>)(object)fake).answer = answer;
+                return fake;
+            }
+
+            public static object Default(System.Reflection.MethodInfo method) =>
+                method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+
+            protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args) => answer(targetMethod, args);
+        }
+
         /// <summary>Signs in with the seeded student's phone and the code the server sent, unless already in.</summary>
         public static void SignIn()
         {
