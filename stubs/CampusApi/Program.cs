@@ -25,6 +25,7 @@ app.Use(async (ctx, next) =>
 {
     try
     {
+        if (store.FailingPath is { } failing && ctx.Request.Path.StartsWithSegments(failing)) throw new ApiException(503, 0, $"{failing} is unavailable");
         await next();
         Console.WriteLine($"{ctx.Request.Method} {ctx.Request.Path}{ctx.Request.QueryString} -> {ctx.Response.StatusCode}");
     }

@@ -84,6 +84,9 @@ public class Store
     /// <summary>The store the server last loaded: its data, as the tests see it.</summary>
     public static Store Current { get; private set; }
 
+    /// <summary>Requests under this path fail with 503 while it is set: a test's switch for an outage of that service.</summary>
+    public volatile string FailingPath;
+
     public static Store Load(string path, DateTimeOffset now)
     {
         var seed = JsonSerializer.Deserialize<Seed>(System.IO.File.ReadAllText(path), new JsonSerializerOptions(Json.Options) { ReadCommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });

@@ -136,6 +136,30 @@ namespace SylaLia.Tests
         }
 
         [Fact]
+        public void AFailedSyncShowsAccountIsNotReadyAndRefreshLoadsHomeOnceTheServerIsBack()
+        {
+            Home();
+            CompositionRoot.Resolve<ITokenProvider>().ProcessUnauthorized();
+            WaitFor("^== AuthorizationPage");
+            // The subjects, which the role's sync loads, fail while the test holds the server down.
+            Store.Current.FailingPath = "/api/v2/subject";
+            try
+            {
+                SignIn();
+                WaitFor("text \"Sorry, your account is not ready", 60);
+                Store.Current.FailingPath = null;
+                Tap("button \"Refresh\"");
+                for (var i = 0; i < 150 && Regex.IsMatch(Show(), "account is not ready"); i++) System.Threading.Thread.Sleep(200);
+                Assert.DoesNotMatch("account is not ready", Show());
+                WaitFor("EventsItemView", 60);
+            }
+            finally
+            {
+                Store.Current.FailingPath = null;
+            }
+        }
+
+        [Fact]
         public void WidgetItemsGetTheTemplateOfTheirKind()
         {
             var selector = new WidgetsTemplateSelector

@@ -157,6 +157,43 @@ namespace SylaLia.Tests
             Assert.Empty(Applied(WaterRocket));
         }
 
+        [Fact]
+        public void ACommentAloneIsSubmittedAndTheServerStoresIt()
+        {
+            Home();
+            // A homework like the exercises, for this test alone.
+            var store = CampusApi.Store.Current;
+            var id = Guid.NewGuid();
+            store.Locked(() =>
+            {
+                var exercises = store.Homeworks[Exercises];
+                return store.Homeworks[id] = new CampusApi.Store.HomeworkRec
+                {
+                    Id = id, SubjectId = exercises.SubjectId, GroupId = exercises.GroupId, TeacherRoleId = exercises.TeacherRoleId, Title = "Learn a poem by heart",
+                    Details = exercises.Details, Type = exercises.Type, Start = exercises.Start, Deadline = exercises.Deadline,
+                };
+            });
+            try
+            {
+                OpenHomework("Learn a poem by heart");
+                Tap("tap TouchableIconControl Attach");
+                WaitFor("text \"Type optional comment here\\.\\.\\.\"");
+                WaitFor("button \"Submit\" \\(disabled\\)");
+                Type("editor \\[", "I learned it by heart");
+                WaitFor("button \"Submit\"$");
+                Tap("button \"Submit\"$");
+
+                // The overlay hides after the submit.
+                Gone("button \"Submit\"|editor \\[");
+                Assert.Equal("I learned it by heart", Applied(id).Single().StudentComment);
+                Phone.Command("back");
+            }
+            finally
+            {
+                store.Locked(() => store.Homeworks.Remove(id) | store.AppliedHomeworks.RemoveAll(x => x.HomeworkId == id) > 0);
+            }
+        }
+
         /// <summary>Opens a homework from Home's upcoming events.</summary>
         private static void OpenHomework(string name)
         {

@@ -125,9 +125,8 @@ namespace SylaLia.Tests
             Tap("button \"Reset\"$");
             WaitFor("button \"Reset\" \\(disabled\\)");
             Tap("button \"Apply\"");
-            var screen = WaitFor("text \"Algebra online: the discriminant\"");
-            Assert.DoesNotMatch("Choose a type", Show());
-            Assert.Matches("text \"Vocabulary quiz: the town\"", screen);
+            WaitWithout("text \"Algebra online: the discriminant\"", "Choose a type");
+            Assert.Matches("text \"Vocabulary quiz: the town\"", Show());
             Phone.Command("back");
         }
 

@@ -79,7 +79,7 @@ namespace SylaLia.V2.ViewModels
         public ISubmitAttachments SubmitAttachments { get; }
 
         [Reactive]
-        public string Comment { get; private set; }
+        public string Comment { get; set; }
  
         public ReactiveCommand<Unit, AppliedHomework> SubmitCommand { get; }
 

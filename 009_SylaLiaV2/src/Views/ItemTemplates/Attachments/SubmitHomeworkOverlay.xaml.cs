@@ -8,7 +8,7 @@ namespace SylaLia.V2.Views.ItemTemplates.Attachments;
 public partial class SubmitHomeworkOverlay : OverlayView<SubmitHomeworkOverlayVm>
 {
     /// <summary>
-    /// Bound to SubmitHomeworkOverlayVm; the XAML binds SubmitAttachments once and SubmitCommand.
+    /// Bound to SubmitHomeworkOverlayVm; the XAML binds SubmitAttachments once, Comment two-way and SubmitCommand.
     /// </summary>
     public SubmitHomeworkOverlay()
     {

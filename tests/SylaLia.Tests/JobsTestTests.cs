@@ -1,0 +1,202 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Campus.API.V2.RestClient.DTOs;
+using Campus.API.V2.RestClient.DTOs.Schedule;
+using Campus.API.V2.RestClient.Services;
+using SylaLia.V2;
+using SylaLia.V2.Models.Schedule;
+using SylaLia.V2.Models.Test;
+using SylaLia.V2.Services.ExpiredUploader;
+using SylaLia.V2.Services.ItemsCache;
+using SylaLia.V2.ViewModels;
+using Xunit;
+using static SylaLia.Tests.PhoneSession;
+
+namespace SylaLia.Tests
+{
+    /// <summary>Tests: details, join, answer, finish, results and the upload of unsent tests, and the rules under them (issue 15).</summary>
+    [Collection("Tests")]
+    public class JobsTestTests
+    {
+        private static readonly Guid Quiz = Guid.Parse("70000000-0000-4000-8000-000000000001");
+        private static readonly Guid VocabularyQuiz = Guid.Parse("70000000-0000-4000-8000-000000000008");
+
+        /// <summary>A numbered line of the screen whose text is exactly this.</summary>
+        private static string Text(string text) => $"^\\s*\\d+\\.\\s+text \"{Regex.Escape(text)}\"$";
+
+        /// <summary>Home, then the quiz's details from the upcoming events (the list polls, so the tap is checked).</summary>
+        private static void OpenQuizDetails()
+        {
+            Home();
+            for (var tries = 0; !OnPage("TestDetailsPage") && tries < 5; tries++)
+            {
+                var screen = WaitFor(Text("Quadratic equations: quiz"));
+                var lines = screen.Split('\n');
+                var at = Array.FindIndex(lines, x => Regex.IsMatch(x, Text("Quadratic equations: quiz")));
+                var item = lines.Take(at).Last(x => x.Contains("tap EventsItemView")).Trim().Split('.')[0];
+                Phone.Command($"tap {item}");
+                System.Threading.Thread.Sleep(500);
+                if (!OnPage("TestDetailsPage") && !OnPage("HomePage")) Home();
+            }
+
+            WaitFor("^== TestDetailsPage");
+        }
+
+        /// <summary>The quiz's files, once: the download button goes and Join comes when every file is cached.</summary>
+        private static string DownloadQuizFiles()
+        {
+            var screen = WaitFor("button \"Join\"|TouchableIconControl Download");
+            if (!screen.Contains("button \"Join\"")) Tap("TouchableIconControl Download");
+            return WaitFor("button \"Join\"");
+        }
+
+        /// <summary>Next, until that question shows: a move within the input throttle of the last one is dropped.</summary>
+        private static void Next(int question)
+        {
+            for (var tries = 0; ; tries++)
+            {
+                Tap("button \"Next\"");
+                try
+                {
+                    WaitFor(Text($"Question {question}"), 3);
+                    return;
+                }
+                catch (Xunit.Sdk.XunitException) when (tries < 5)
+                {
+                }
+            }
+        }
+
+        [Fact]
+        public void DetailsShowTheTestAndDownloadItsFilesBeforeJoin()
+        {
+            OpenQuizDetails();
+            var screen = WaitFor(Text("Five questions, 40 minutes"));
+            Assert.Matches(new Regex(Text("Formula sheet.pdf"), RegexOptions.Multiline), screen);
+            Assert.DoesNotMatch("button \"Join\"", screen);
+
+            DownloadQuizFiles();
+            WaitFor("\\A(?![\\s\\S]*TouchableIconControl Download)[\\s\\S]*button \"Join\"");
+            Phone.Command("back");
+        }
+
+        [Fact]
+        public void QuizIsJoinedAnsweredInEveryKindFinishedAndItsResultsShown()
+        {
+            OpenQuizDetails();
+            DownloadQuizFiles();
+            Tap("button \"Join\"");
+            // Joined through the tracker hub: the first question and the time left.
+            WaitFor("^== ParticipateTestPage");
+            WaitFor(Text("Question 1"));
+            Assert.Matches("text \"\\d\\d:\\d\\d:\\d\\d\"", Show());
+
+            Tap(Text("1"));
+            Next(2);
+            Tap(Text("2"));
+            Tap(Text("3"));
+            Next(3);
+            Tap(Text("None"));
+            Next(4);
+            Type("editor", "When the discriminant is zero.");
+            WaitFor("Symbols 30 / Words 5");
+            Next(5);
+            Tap(Text("Add attachment"));
+            Tap("button \"Camera\"");
+            Tap("tap BoxView");
+            Tap(Text("Use Photo"));
+            WaitFor("text \"Q5_A1_.*\\.jpg\"");
+            // The photo uploads itself; give it the moment a user would before finishing.
+            System.Threading.Thread.Sleep(3000);
+
+            // Finish from the header, with confirmation.
+            Tap("ChevronRightCircle");
+            WaitFor(Text("You have time left. Are you sure you want to finish the test now?"));
+            Tap("button \"Yes\"");
+
+            // Results: three choice answers right (5 of the 10 points), the text and the photo wait for the teacher.
+            var screen = WaitFor("^== TestResultsLightPage", 60);
+            screen = WaitFor(Text("5/10"));
+            Assert.Matches("text \"Scored 2 of 2 ?\"", screen);
+            Assert.Equal(2, Regex.Matches(screen, Text("In review"), RegexOptions.Multiline).Count);
+            // What the server stored.
+            var tests = CompositionRoot.Resolve<ITestService>();
+            var result = tests.ListTestResultsForSelf(Quiz).Result.Data.Single();
+            var applied = tests.GetTestResults(result.Id).Result.Data;
+            Assert.Equal("When the discriminant is zero.", applied.AppliedTestQuestions[3].Text);
+            Assert.Single(applied.AppliedTestQuestions[4].SubmittedAttachments);
+            Assert.Equal(5, applied.AppliedTestQuestions.Sum(q => q.Points));
+
+            // The touch layer just above the question's name opens its answer.
+            Phone.Command($"tap {Line(Text("Question 5")) - 1}");
+            WaitFor("text \"Q5_A1_.*\\.jpg\"");
+            Phone.Command("back");
+        }
+
+        [Fact]
+        public async Task UnsentTestsAreSubmittedOrReopenedOnHome()
+        {
+            Home();
+            var cache = CompositionRoot.Resolve<IDbCache<Guid, ParticipateTestPlain>>();
+            // Finished offline: submitted (the server already has it, a known error, so it leaves the cache too).
+            await cache.AddOrUpdate(new ParticipateTestPlain
+            {
+                Id = VocabularyQuiz, TestType = TestType.Online, Name = "Vocabulary quiz: the town",
+                JoinedAt = DateTimeOffset.Now.AddDays(-3), CompletedAt = DateTimeOffset.Now.AddDays(-3).AddMinutes(10),
+                СanRejoinUntil = DateTimeOffset.Now.AddDays(-3).AddMinutes(30),
+            });
+            // Unfinished and still open: reopened, left in the cache.
+            await cache.AddOrUpdate(new ParticipateTestPlain
+            {
+                Id = Quiz, TestType = TestType.Online, Name = "Quadratic equations: quiz",
+                JoinedAt = DateTimeOffset.Now, СanRejoinUntil = DateTimeOffset.Now.AddMinutes(20),
+            });
+
+            // The alert at the end waits for its Ok.
+            var run = CompositionRoot.Resolve<IExpiredUploader>().CheckAndLoad();
+
+            WaitFor("^== TestDetailsPage");
+            WaitFor(Text("Quadratic equations: quiz"));
+            WaitFor("alert Your Test Results will be automatically uploaded");
+            Tap("button \"Ok\"");
+            await run;
+            Assert.Null(await cache.GetByKeyAsync(VocabularyQuiz));
+            Assert.NotNull(await cache.GetByKeyAsync(Quiz));
+            await cache.Remove(Quiz);
+            Phone.Command("back");
+        }
+
+        [Fact]
+        public void JoinWindowQuestionStatusAndFinishRules()
+        {
+            // Joining: from CanJoin until the test is ending.
+            Assert.False(ScheduleTimeState.Upcoming.IsInCanJoinPeriod());
+            Assert.True(ScheduleTimeState.CanJoin.IsInCanJoinPeriod());
+            Assert.True(ScheduleTimeState.Started.IsInCanJoinPeriod());
+            Assert.False(ScheduleTimeState.IsEnding.IsInCanJoinPeriod());
+            Assert.False(ScheduleTimeState.HasPassed.IsInCanJoinPeriod());
+            // Only a cached (or file-less) test can be joined.
+            Assert.False(CacheState.Pending.IsReady());
+            Assert.True(CacheState.Cached.IsReady());
+            Assert.True(CacheState.NoFiles.IsReady());
+
+            // A question counts as done once answered; visiting it is not enough.
+            Assert.False(QuestionStatus.Visited.IsExecuted());
+            Assert.False(QuestionStatus.Active.IsExecuted());
+            Assert.True(QuestionStatus.Answered.IsExecuted());
+            Assert.True(QuestionStatus.AutoCheckNotValid.IsExecuted());
+
+            // Finishing: a completed test is taken again only when it is a practice (mock) one; leaving or an error allows a new attempt.
+            Assert.True(ParticipateState.Completed.IsCompletedOrError());
+            Assert.True(ParticipateState.LeaveByUser.IsCompletedOrError());
+            Assert.False(ParticipateState.AllQuestionsAnswered.IsCompletedOrError());
+            Assert.False(ParticipateState.InProgress.IsCompletedOrError());
+            Assert.False(ParticipateState.Completed.CanParticipate());
+            Assert.True(ParticipateState.Completed.CanParticipate(isMock: true));
+            Assert.True(ParticipateState.LeaveByUser.CanParticipate());
+            Assert.False(ParticipateState.InProgress.CanParticipate());
+        }
+    }
+}
