@@ -66,11 +66,5 @@ namespace SylaLia.V2.ViewModels
 
         [ObservableAsProperty]
         public bool IsBusy { get; }
-
-        /// <summary>
-        /// Set by the page: true when the code stage, not the phone field, is the active input.
-        /// </summary>
-        [Reactive]
-        public bool IsCodeFramePressed { get; set; }
     }
 }
