@@ -399,12 +399,12 @@ namespace SylaLia.V2
 			{
 				switch (data)
 				{
-					// The Mock and Homework guards must stay ahead of the unguarded TestData
+					// The Mock and Homeworklike guards must stay ahead of the unguarded TestData
 					// case, which would otherwise catch every test.
 					case TestData test when test.Type.Is(CommonScheduleType.Mock):
 						return x.Resolve<Func<TestData, MockTestItemVm>>().Invoke(test);
 
-					case TestData test when test.Type.Is(CommonScheduleType.Homework):
+					case TestData test when test.Type.Is(CommonScheduleType.Homeworklike):
 						return x.Resolve<Func<TestData, HomeworklikeTestItemVm>>().Invoke(test);
 
 					case TestData test:

@@ -21,20 +21,22 @@ namespace SylaLia.Tests
     public class JobsTestTests
     {
         private static readonly Guid Quiz = Guid.Parse("70000000-0000-4000-8000-000000000001");
+        private static readonly Guid Practice = Guid.Parse("70000000-0000-4000-8000-000000000002");
+        private static readonly Guid Essay = Guid.Parse("70000000-0000-4000-8000-000000000003");
         private static readonly Guid VocabularyQuiz = Guid.Parse("70000000-0000-4000-8000-000000000008");
 
         /// <summary>A numbered line of the screen whose text is exactly this.</summary>
         private static string Text(string text) => $"^\\s*\\d+\\.\\s+text \"{Regex.Escape(text)}\"$";
 
-        /// <summary>Home, then the quiz's details from the upcoming events (the list polls, so the tap is checked).</summary>
-        private static void OpenQuizDetails()
+        /// <summary>Home, then the test's details from the upcoming events (the list polls, so the tap is checked).</summary>
+        private static void OpenDetails(string test = "Quadratic equations: quiz")
         {
             Home();
             for (var tries = 0; !OnPage("TestDetailsPage") && tries < 5; tries++)
             {
-                var screen = WaitFor(Text("Quadratic equations: quiz"));
+                var screen = WaitFor(Text(test));
                 var lines = screen.Split('\n');
-                var at = Array.FindIndex(lines, x => Regex.IsMatch(x, Text("Quadratic equations: quiz")));
+                var at = Array.FindIndex(lines, x => Regex.IsMatch(x, Text(test)));
                 var item = lines.Take(at).Last(x => x.Contains("tap EventsItemView")).Trim().Split('.')[0];
                 Phone.Command($"tap {item}");
                 System.Threading.Thread.Sleep(500);
@@ -52,15 +54,15 @@ namespace SylaLia.Tests
             return WaitFor("button \"Join\"");
         }
 
-        /// <summary>Next, until that question shows: a move within the input throttle of the last one is dropped.</summary>
-        private static void Next(int question)
+        /// <summary>Next (or Back), until that question shows: a move within the input throttle of the last one is dropped.</summary>
+        private static void Next(string question, string button = "Next")
         {
             for (var tries = 0; ; tries++)
             {
-                Tap("button \"Next\"");
+                Tap($"button \"{button}\"");
                 try
                 {
-                    WaitFor(Text($"Question {question}"), 3);
+                    WaitFor(Text(question), 3);
                     return;
                 }
                 catch (Xunit.Sdk.XunitException) when (tries < 5)
@@ -72,7 +74,7 @@ namespace SylaLia.Tests
         [Fact]
         public void DetailsShowTheTestAndDownloadItsFilesBeforeJoin()
         {
-            OpenQuizDetails();
+            OpenDetails();
             var screen = WaitFor(Text("Five questions, 40 minutes"));
             Assert.Matches(new Regex(Text("Formula sheet.pdf"), RegexOptions.Multiline), screen);
             Assert.DoesNotMatch("button \"Join\"", screen);
@@ -85,7 +87,7 @@ namespace SylaLia.Tests
         [Fact]
         public void QuizIsJoinedAnsweredInEveryKindFinishedAndItsResultsShown()
         {
-            OpenQuizDetails();
+            OpenDetails();
             DownloadQuizFiles();
             Tap("button \"Join\"");
             // Joined through the tracker hub: the first question and the time left.
@@ -94,15 +96,13 @@ namespace SylaLia.Tests
             Assert.Matches("text \"\\d\\d:\\d\\d:\\d\\d\"", Show());
 
             Tap(Text("1"));
-            Next(2);
+            Next("Question 2");
             Tap(Text("2"));
             Tap(Text("3"));
-            Next(3);
+            Next("Question 3");
             Tap(Text("None"));
-            Next(4);
-            Type("editor", "When the discriminant is zero.");
-            WaitFor("Symbols 30 / Words 5");
-            Next(5);
+            Next("Question 4");
+            Next("Question 5");
             Tap(Text("Add attachment"));
             Tap("button \"Camera\"");
             Tap("tap BoxView");
@@ -110,6 +110,12 @@ namespace SylaLia.Tests
             WaitFor("text \"Q5_A1_.*\\.jpg\"");
             // The photo uploads itself; give it the moment a user would before finishing.
             System.Threading.Thread.Sleep(3000);
+            // The text answer last: every question is answered, but no finish comes by itself while the text is being typed.
+            Next("Question 4", "Back");
+            Type("editor", "When the discriminant is zero.");
+            WaitFor("Symbols 30 / Words 5");
+            System.Threading.Thread.Sleep(1500);
+            Assert.DoesNotMatch("Are you sure you want to finish", Show());
 
             // Finish from the header, with confirmation.
             Tap("ChevronRightCircle");
@@ -132,6 +138,104 @@ namespace SylaLia.Tests
             // The touch layer just above the question's name opens its answer.
             Phone.Command($"tap {Line(Text("Question 5")) - 1}");
             WaitFor("text \"Q5_A1_.*\\.jpg\"");
+            Phone.Command("back");
+        }
+
+        [Fact]
+        public void PracticeIsLeftWithConfirmationAndFinishesItselfOnceAllIsAnswered()
+        {
+            OpenDetails("Practice: Newton's laws");
+            Tap("button \"Join\"");
+            // Its own 20 minutes from the moment it is joined, not the days it stays open.
+            WaitFor("text \"00:(19|20):\\d\\d\"");
+
+            Phone.Command("back");
+            WaitFor(Text("Results will NOT be saved!"));
+            Tap("button \"Yes\"");
+            WaitFor("^== TestDetailsPage");
+
+            Tap("button \"Join\"");
+            WaitFor(Text("Question 1"));
+            Tap(Text("Second law"));
+            Next("Question 2");
+            Tap(Text("newton"));
+            Tap(Text("kg*m/s^2"));
+            Next("Question 3");
+            Tap(Text("Measure the mass"));
+            // All answered: the finish asks by itself; a practice can be taken again, so no only-once notice.
+            var screen = WaitFor(Text("You have time left. Are you sure you want to finish the test now?"));
+            Assert.Matches(new Regex(Text("Results will be uploaded. Continue?"), RegexOptions.Multiline), screen);
+            Tap("button \"Yes\"");
+
+            WaitFor("^== TestResultsLightPage", 60);
+            WaitFor(Text("3/5"));
+            var tests = CompositionRoot.Resolve<ITestService>();
+            Assert.NotEmpty(tests.ListTestResultsForSelf(Practice).Result.Data);
+            Phone.Command("back");
+        }
+
+        [Fact]
+        public void PracticeFinishesWhenItsTimeRunsOut()
+        {
+            var test = CampusApi.Store.Current.Tests[Practice];
+            var duration = test.Duration;
+            test.Duration = TimeSpan.FromSeconds(15);
+            try
+            {
+                OpenDetails("Practice: Newton's laws");
+                Tap("button \"Join\"");
+                WaitFor(Text("Question 1"));
+                Tap(Text("Second law"));
+                WaitFor("alert Test is ended! Sorry! You have no more time to complete the test.", 60);
+                Tap("button \"Ok\"");
+                WaitFor("^== TestResultsLightPage", 60);
+                WaitFor(Text("1/5"));
+                Phone.Command("back");
+            }
+            finally
+            {
+                test.Duration = duration;
+            }
+        }
+
+        [Fact]
+        public void EssayTakesTextAndVoiceAndAFailedSubmitIsRetried()
+        {
+            OpenDetails("Essay: my favourite book");
+            Tap("button \"Join\"");
+            WaitFor("text \"00:59:\\d\\d\"");
+            Type("editor", "My favourite book is about a town.");
+            Next("Reading");
+            TapRow("Frame", "icon Microphone");
+            WaitFor(Text("TAP TO STOP"));
+            System.Threading.Thread.Sleep(2000);
+            TapRow("Frame", "icon StopFilled");
+            WaitFor("text \"recordQ2_.*\\.m4a\"");
+
+            // The server is down when the finish (asked by itself, all being answered) submits.
+            CampusApi.Store.Current.FailingPath = "/api/v2/test/submitTest";
+            try
+            {
+                WaitFor(Text("You have time left. Are you sure you want to finish the test now?"));
+                Tap("button \"Yes\"");
+                WaitFor("alert ", 60);
+                Tap("button \"Ok\"");
+                CampusApi.Store.Current.FailingPath = null;
+                Tap("button \"Retry\"");
+            }
+            finally
+            {
+                CampusApi.Store.Current.FailingPath = null;
+            }
+
+            var screen = WaitFor("^== TestResultsLightPage", 60);
+            screen = WaitFor(Text("Reading"));
+            Assert.Equal(2, Regex.Matches(screen, Text("In review"), RegexOptions.Multiline).Count);
+            var tests = CompositionRoot.Resolve<ITestService>();
+            var result = tests.ListTestResultsForSelf(Essay).Result.Data.Single();
+            var applied = tests.GetTestResults(result.Id).Result.Data;
+            Assert.Equal("My favourite book is about a town.", applied.AppliedTestQuestions[0].Text);
+            Assert.Single(applied.AppliedTestQuestions[1].SubmittedAttachments);
             Phone.Command("back");
         }
 
