@@ -269,6 +269,8 @@ namespace PhoneHost
             TouchableIconControl t => $"tap {nameof(TouchableIconControl)} {t.IconGlyph}{(t.ShowBadge ? " (badge)" : "")}",
             // An icon-font image (a state mark, a play or delete button): its glyph.
             SylaLia.Plugin.IconFont.CampusImage i => $"icon {i.Icon}",
+            // A zone that only takes a finger drawn across it (a panel's handle).
+            View v when v.GestureRecognizers.OfType<PanGestureRecognizer>().Any() => $"pan {v.GetType().Name}",
             _ => null
         };
 

@@ -32,28 +32,6 @@ namespace SylaLia.Tests
             WaitFor("^== AuthorizationPage");
         }
 
-        /// <summary>What Launcher, Browser and Share print while the action runs, once it matches the pattern.</summary>
-        private static string Printed(Action action, string pattern, int seconds = 10)
-        {
-            var old = EssentialsHost.Output;
-            var printed = new StringWriter();
-            EssentialsHost.Output = TextWriter.Synchronized(printed);
-            try
-            {
-                action();
-                for (var watch = Stopwatch.StartNew(); !Regex.IsMatch(printed.ToString(), pattern); Thread.Sleep(100))
-                {
-                    if (watch.Elapsed.TotalSeconds > seconds) throw new XunitException($"Nothing printed like /{pattern}/:\n{printed}");
-                }
-
-                return printed.ToString();
-            }
-            finally
-            {
-                EssentialsHost.Output = old;
-            }
-        }
-
         [Fact]
         public void AfterTheCountdownTheCodeIsRequestedAgainAndSignsIn()
         {

@@ -74,25 +74,6 @@ namespace SylaLia.Tests
             }
         }
 
-        /// <summary>Runs the action and waits until what the phone prints for other apps (links, shares) matches the pattern.</summary>
-        private static string Printed(string pattern, Action action)
-        {
-            var printed = new StringWriter();
-            var old = EssentialsHost.Output;
-            EssentialsHost.Output = printed;
-            try
-            {
-                action();
-                for (var i = 0; i < 100 && !Regex.IsMatch(printed.ToString(), pattern); i++) Thread.Sleep(100);
-                Assert.Matches(pattern, printed.ToString());
-                return printed.ToString();
-            }
-            finally
-            {
-                EssentialsHost.Output = old;
-            }
-        }
-
         [Fact]
         public async Task EditProfileRefusesAnEmptyNameSavesTheNewOneAndTheSettingsHeaderFollows()
         {
@@ -157,10 +138,10 @@ namespace SylaLia.Tests
             WaitFor("^== PrivacyAndSecurityPage");
             var screen = WaitFor("text \"Terms of use\"");
             var links = Lines(screen, "tap TouchableIconControl RightArrowCircuit$");
-            Printed("\\[launcher\\] open https://school-site.example/pp", () => Phone.Command($"tap {links[0]}"));
+            Printed(() => Phone.Command($"tap {links[0]}"), "\\[launcher\\] open https://school-site.example/pp");
             // A second link opens only after the first one's navigation (250 ms, then a 1 s hold).
             Thread.Sleep(1300);
-            Printed("\\[launcher\\] open https://school-site.example/terms", () => Phone.Command($"tap {links[1]}"));
+            Printed(() => Phone.Command($"tap {links[1]}"), "\\[launcher\\] open https://school-site.example/terms");
             Phone.Command("back");
             Phone.Command("back");
         }
@@ -176,7 +157,7 @@ namespace SylaLia.Tests
             WaitFor($"switch {(logs ? "off" : "on")}");
             Assert.Equal(!logs, Preferences.Get("LogsEnabled", logs));
 
-            Printed("\\[share\\] file .*\\.logs\\.zip \\([1-9]\\d* bytes\\)", () => Tap("text \"Share logs\""));
+            Printed(() => Tap("text \"Share logs\""), "\\[share\\] file .*\\.logs\\.zip \\([1-9]\\d* bytes\\)");
 
             Tap("text \"Clear cache\"");
             WaitFor("text \"App cache will be cleared. Continue\\?\"");

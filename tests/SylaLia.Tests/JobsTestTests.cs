@@ -199,7 +199,7 @@ namespace SylaLia.Tests
         }
 
         [Fact]
-        public void EssayTakesTextAndVoiceAndAFailedSubmitIsRetried()
+        public void EssayTakesTextAndVoiceIsRetriedAfterAFailedSubmitAndItsResultsAreShared()
         {
             OpenDetails("Essay: my favourite book");
             Tap("button \"Join\"");
@@ -236,6 +236,15 @@ namespace SylaLia.Tests
             var applied = tests.GetTestResults(result.Id).Result.Data;
             Assert.Equal("My favourite book is about a town.", applied.AppliedTestQuestions[0].Text);
             Assert.Single(applied.AppliedTestQuestions[1].SubmittedAttachments);
+
+            // The full results come with a finger drawn up their panel; Share hands them on as an image.
+            Phone.Command($"swipe {Line("pan ContentView")} up");
+            var shared = Printed(() => Tap("TouchableIconControl Share"), "\\[share\\] file .*\\.png");
+            using (var image = SkiaSharp.SKBitmap.Decode(Regex.Match(shared, "\\[share\\] file (.*\\.png) \\(").Groups[1].Value))
+            {
+                Assert.True(image.Width > 0);
+            }
+
             Phone.Command("back");
         }
 

@@ -96,6 +96,28 @@ namespace SylaLia.Tests
             Phone.Command($"tap {holder.Trim().Split('.')[0]}");
         }
 
+        /// <summary>What Launcher, Browser and Share print while the action runs, once it matches the pattern.</summary>
+        public static string Printed(Action action, string pattern, int seconds = 10)
+        {
+            var old = Xamarin.Essentials.Host.EssentialsHost.Output;
+            var printed = new StringWriter();
+            Xamarin.Essentials.Host.EssentialsHost.Output = TextWriter.Synchronized(printed);
+            try
+            {
+                action();
+                for (var watch = Stopwatch.StartNew(); !Regex.IsMatch(printed.ToString(), pattern); Thread.Sleep(100))
+                {
+                    if (watch.Elapsed.TotalSeconds > seconds) throw new XunitException($"Nothing printed like /{pattern}/:\n{printed}");
+                }
+
+                return printed.ToString();
+            }
+            finally
+            {
+                Xamarin.Essentials.Host.EssentialsHost.Output = old;
+            }
+        }
+
         /// <summary>Waits until the condition, checked on the main thread, holds.</summary>
         public static void Until(Func<bool> condition)
         {

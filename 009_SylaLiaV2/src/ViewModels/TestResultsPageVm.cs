@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -15,6 +16,7 @@ using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.DialogService;
 using SylaLia.V2.Services.PlatformServices;
+using ImageFromXamarinUI;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using ReactiveUI.XamForms;
@@ -49,6 +51,18 @@ namespace SylaLia.V2.ViewModels
             GetResultsCommand = ReactiveCommand.CreateFromTask<Guid, AppliedTest>(GetResults);
             ResolveResultsCommand = ReactiveCommand.CreateFromTask<(IScheduleTimeItem, AppliedTest), TestResultsVm>(
                 x => Task.Run(() => resultsVmFactory(x.Item1, x.Item2)));
+            // The results panel as an image, handed to the share sheet as a file.
+            ShareResultCommand = ReactiveCommand.CreateFromTask<VisualElement>(async view =>
+            {
+                var path = Path.Combine(FileSystem.CacheDirectory, $"{TestResultId}.png");
+                using (var image = await view.CaptureImageAsync())
+                using (var file = File.Create(path))
+                {
+                    await image.CopyToAsync(file);
+                }
+
+                await Share.RequestAsync(new ShareFileRequest(new ShareFile(path)));
+            });
             RetryCommand = ReactiveCommand.Create(() => { },
                 this.WhenAnyValue(p => p.LoadingDataState).Select(s => s is LoadingDataState.Error or LoadingDataState.NoInternet));
 
