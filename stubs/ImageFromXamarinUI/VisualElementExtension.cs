@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 
 namespace ImageFromXamarinUI
@@ -24,7 +25,7 @@ namespace ImageFromXamarinUI
             using (var canvas = new SKCanvas(bitmap))
             using (var paint = new SKPaint { Color = SKColors.Black, TextSize = 14, IsAntialias = true })
             {
-                canvas.Clear(new SKColor((byte)(background.R * 255), (byte)(background.G * 255), (byte)(background.B * 255), (byte)(background.A * 255)));
+                canvas.Clear(background.ToSKColor());
                 for (var i = 0; i < texts.Count; i++)
                 {
                     canvas.DrawText(texts[i], 8, 24 + 20 * i, paint);

@@ -34,11 +34,7 @@ namespace SylaLia.Tests
             Home();
             for (var tries = 0; !OnPage("TestDetailsPage") && tries < 5; tries++)
             {
-                var screen = WaitFor(Text(test));
-                var lines = screen.Split('\n');
-                var at = Array.FindIndex(lines, x => Regex.IsMatch(x, Text(test)));
-                var item = lines.Take(at).Last(x => x.Contains("tap EventsItemView")).Trim().Split('.')[0];
-                Phone.Command($"tap {item}");
+                TapRow("EventsItemView", Text(test));
                 System.Threading.Thread.Sleep(500);
                 if (!OnPage("TestDetailsPage") && !OnPage("HomePage")) Home();
             }
