@@ -262,18 +262,6 @@ namespace SylaLia.Tests
 
         private static SingleSelectOption Option(ScheduleFilterOverlayVm vm, object value) => vm.Items.Single(x => Equals(x.ContextObject, value));
 
-        /// <summary>Taps a line on Home until the page it opens is on top (Home's lists wait for the account to load).</summary>
-        private static void OpenFromHome(string pattern, string page)
-        {
-            for (var tries = 0; tries < 10 && !OnPage(page); tries++)
-            {
-                Tap(pattern);
-                for (var i = 0; i < 15 && !OnPage(page); i++) Thread.Sleep(200);
-            }
-
-            WaitFor("^== " + page);
-        }
-
         /// <summary>The line of a day in the calendar on the screen: its grid starts with the week holding the month's first day.</summary>
         private static int CalendarDay(string screen, DateTime date)
         {

@@ -28,15 +28,18 @@ namespace SylaLia.Tests
         /// <summary>A numbered line of the screen whose text is exactly this.</summary>
         private static string Text(string text) => $"^\\s*\\d+\\.\\s+text \"{Regex.Escape(text)}\"$";
 
-        /// <summary>Home, then the test's details from the upcoming events (the list polls, so the tap is checked).</summary>
+        /// <summary>
+        /// Home, then the test's details from the Tests list, where it stands whatever else is live at the hour
+        /// (the list polls, so the tap is checked).
+        /// </summary>
         private static void OpenDetails(string test = "Quadratic equations: quiz")
         {
             Home();
+            OpenFromHome(Text("Tests"), "ScheduleEventsListPage");
             for (var tries = 0; !OnPage("TestDetailsPage") && tries < 5; tries++)
             {
                 TapRow("EventsItemView", Text(test));
                 System.Threading.Thread.Sleep(500);
-                if (!OnPage("TestDetailsPage") && !OnPage("HomePage")) Home();
             }
 
             WaitFor("^== TestDetailsPage");

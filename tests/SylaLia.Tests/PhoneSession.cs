@@ -87,6 +87,18 @@ namespace SylaLia.Tests
 
         public static bool OnPage(string page) => Show().StartsWith($"== {page}");
 
+        /// <summary>Taps a line on Home until the page it opens is on top (Home's lists wait for the account to load).</summary>
+        public static void OpenFromHome(string pattern, string page)
+        {
+            for (var tries = 0; tries < 10 && !OnPage(page); tries++)
+            {
+                Tap(pattern);
+                for (var i = 0; i < 15 && !OnPage(page); i++) Thread.Sleep(200);
+            }
+
+            WaitFor("^== " + page);
+        }
+
         /// <summary>Taps a list row (the view whose touch effect opens it) by a line it shows.</summary>
         public static void TapRow(string row, string pattern)
         {
