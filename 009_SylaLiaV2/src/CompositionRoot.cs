@@ -367,6 +367,7 @@ namespace SylaLia.V2
 			container.Register<SubjectGradesVm>(Reuse.Transient, setup: Setup.With(null, (Func<Request, bool>)null, true, false, false, false, false));
 
 			container.Register<ParticipateTestVm>(Reuse.Transient);
+			container.Register<ParticipateHomeworklikeTestVm>(Reuse.Transient);
 			container.Register<LessonVcsVm>(Reuse.Transient, setup: Setup.With(null, (Func<Request, bool>)null, true));
 			container.Register<LessonDetailsVm>(Reuse.Transient, setup: Setup.With(null, (Func<Request, bool>)null, true));
 			container.Register<HomeworkProcessingVm>(Reuse.Transient, setup: Setup.With(null, (Func<Request, bool>)null, true, false, false, false, false));
@@ -435,6 +436,7 @@ namespace SylaLia.V2
 			container.RegisterPage<SampleVm, SampleHeaderPage>();
 			container.RegisterPage<TestDetailsVm, TestDetailsPage>();
 			container.RegisterPage<ParticipateTestVm, ParticipateTestPage>();
+			container.RegisterPage<ParticipateHomeworklikeTestVm, ParticipateSubmittableTestPage>();
 			container.RegisterPage<TestResultsPageVm, TestResultsLightPage>();
 			container.RegisterPage<IScheduleEventsList, ScheduleEventsListPage>();
 			container.RegisterPage<HomeworksVm, HomeworksPage>();
@@ -721,8 +723,8 @@ namespace SylaLia.V2
 					return schedule switch
 					{
 						MockTestItemVm mockTestVm => resolverContext.Resolve<Func<TestItemVm, SimpleProcessingMaintainer>>().Invoke(mockTestVm),
-						HomeworklikeTestItemVm homeworklikeTestVm => resolverContext.Resolve<Func<TestItemVm, SimpleProcessingMaintainer>>()
-							.Invoke(homeworklikeTestVm),
+						HomeworklikeTestItemVm homeworklikeTestVm => resolverContext.Resolve<Func<TestItemVm, Func<TestItemVm, IClassroomMaintainer, IClassroomEvent<TestItemVm>>, SimpleProcessingMaintainer>>()
+							.Invoke(homeworklikeTestVm, resolverContext.Resolve<Func<TestItemVm, IClassroomMaintainer, ParticipateHomeworklikeTestVm>>()),
 						TestItemVm testVm => resolverContext.Resolve<Func<TestItemVm, TrackingClassroomMaintainer<TestItemVm>>>()
 							.Invoke(testVm),
 						_ => throw new ArgumentOutOfRangeException(

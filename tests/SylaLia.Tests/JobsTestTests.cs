@@ -6,6 +6,7 @@ using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.API.V2.RestClient.Services;
 using SylaLia.V2;
+using SylaLia.V2.Models.Classroom;
 using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Models.Test;
 using SylaLia.V2.Services.ExpiredUploader;
@@ -130,6 +131,18 @@ namespace SylaLia.Tests
             Assert.Equal("When the discriminant is zero.", applied.AppliedTestQuestions[3].Text);
             Assert.Single(applied.AppliedTestQuestions[4].SubmittedAttachments);
             Assert.Equal(5, applied.AppliedTestQuestions.Sum(q => q.Points));
+            // The server's tracker heard the successful submit as completed, not as an error.
+            var store = CampusApi.Store.Current;
+            Until(() => store.Locked(() => store.TrackerEvents.Any(e => e.TestId == Quiz && e.EventType == (int)TrackerEventType.Completed)));
+            Assert.DoesNotContain(store.Locked(() => store.TrackerEvents.ToArray()), e => e.TestId == Quiz && e.EventType == (int)TrackerEventType.SubmitError);
+
+            // The full results come with a finger drawn up their panel; Share hands them on as an image.
+            Phone.Command($"swipe {Line("pan ContentView")} up");
+            var shared = Printed(() => Tap("TouchableIconControl Share"), "\\[share\\] file .*\\.png");
+            using (var image = SkiaSharp.SKBitmap.Decode(Regex.Match(shared, "\\[share\\] file (.*\\.png) \\(").Groups[1].Value))
+            {
+                Assert.True(image.Width > 0);
+            }
 
             // The touch layer just above the question's name opens its answer.
             Phone.Command($"tap {Line(Text("Question 5")) - 1}");
@@ -195,13 +208,15 @@ namespace SylaLia.Tests
         }
 
         [Fact]
-        public void EssayTakesTextAndVoiceIsRetriedAfterAFailedSubmitAndItsResultsAreShared()
+        public void EssayTakesTextAndVoiceOnItsOwnPageIsRetriedAfterAFailedSubmitAndReturnsToItsDetails()
         {
             OpenDetails("Essay: my favourite book");
             Tap("button \"Join\"");
-            WaitFor("text \"00:59:\\d\\d\"");
+            // The homework-like test's own page: paging waits while the submit is possible, so the question's tile opens the next.
+            WaitFor("^== ParticipateSubmittableTestPage");
             Type("editor", "My favourite book is about a town.");
-            Next("Reading");
+            TapRow("BaseGrid", Text("02"));
+            WaitFor(Text("Reading"));
             TapRow("Frame", "icon Microphone");
             WaitFor(Text("TAP TO STOP"));
             System.Threading.Thread.Sleep(2000);
@@ -224,23 +239,15 @@ namespace SylaLia.Tests
                 CampusApi.Store.Current.FailingPath = null;
             }
 
-            var screen = WaitFor("^== TestResultsLightPage", 60);
-            screen = WaitFor(Text("Reading"));
-            Assert.Equal(2, Regex.Matches(screen, Text("In review"), RegexOptions.Multiline).Count);
+            // Submitted, it goes back to where it was opened from: its details, with no Join.
+            WaitFor("^== TestDetailsPage", 60);
+            var screen = WaitFor(Text("Essay: my favourite book"));
+            Assert.DoesNotMatch("button \"Join\"", screen);
             var tests = CompositionRoot.Resolve<ITestService>();
             var result = tests.ListTestResultsForSelf(Essay).Result.Data.Single();
             var applied = tests.GetTestResults(result.Id).Result.Data;
             Assert.Equal("My favourite book is about a town.", applied.AppliedTestQuestions[0].Text);
             Assert.Single(applied.AppliedTestQuestions[1].SubmittedAttachments);
-
-            // The full results come with a finger drawn up their panel; Share hands them on as an image.
-            Phone.Command($"swipe {Line("pan ContentView")} up");
-            var shared = Printed(() => Tap("TouchableIconControl Share"), "\\[share\\] file .*\\.png");
-            using (var image = SkiaSharp.SKBitmap.Decode(Regex.Match(shared, "\\[share\\] file (.*\\.png) \\(").Groups[1].Value))
-            {
-                Assert.True(image.Width > 0);
-            }
-
             Phone.Command("back");
         }
 

@@ -346,7 +346,7 @@ namespace SylaLia.V2.ViewModels.Classroom
             
             // The outer await gets the navigation task and the inner await waits until it
             // finishes.
-            await await navigationService.Navigate<ParticipateTestVm>(NavigationRequest<ParticipateTestVm>.Remove());
+            await await navigationService.Navigate<IClassroomEvent<TSchedule>>(NavigationRequest<IClassroomEvent<TSchedule>>.Remove());
         }
 
         

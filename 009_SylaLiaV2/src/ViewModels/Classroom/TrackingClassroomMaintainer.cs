@@ -118,10 +118,10 @@ namespace SylaLia.V2.ViewModels.Classroom
                 .Subscribe(a => trackerClient.Ping(pingInterval))
                 .DisposeWith(SubscribesLifetime);
 
-            // Submit outcome is reported once: the first state at or past Submitting
+            // Submit outcome is reported once: the first state past Submitting
             // decides. Only Submitted counts as success, and any other state reports an error.
             this.WhenAnyValue(p => p.Schedule.Status.SubmitState)
-                .Where(s => s >= SubmitState.Submitting)
+                .Where(s => s > SubmitState.Submitting)
                 .Take(1)
                 .Select(s => s == SubmitState.Submitted)
                 .Subscribe(async s => trackerClient.Send(s ? TrackerEventType.Completed : TrackerEventType.SubmitError))
