@@ -39,10 +39,11 @@ namespace SylaLia.Tests
             Assert.Matches("text \"Read paragraph 12, answer questions 1-5\"", screen);
             Assert.DoesNotMatch("Excursion|Olympiad", screen);
 
-            // Pulled down at the top: the museum excursion three weeks ago, under its day.
+            // Pulled down at the top: the museum excursion three weeks ago, under its day (the day the server placed it on).
             Phone.Command($"swipe {Line("tap EventsItemView")} down");
             WaitFor("text \"Excursion: the history museum\"");
-            WaitFor($"text \"{DateTimeOffset.Now.AddDays(-20):dd MMM yyyy}\"\\s*\\n(.*\\n){{1,3}}.*text \"Excursion: the history museum\"", 5);
+            var excursion = CampusApi.Store.Current.Lessons[Guid.Parse("60000000-0000-4000-8000-000000000130")].Start.ToLocalTime();
+            WaitFor($"text \"{excursion:dd MMM yyyy}\"\\s*\\n(.*\\n){{1,3}}.*text \"Excursion: the history museum\"", 5);
 
             // "Load more" at the bottom: the olympiad practice in forty days.
             Tap("text \"Load more\"");
