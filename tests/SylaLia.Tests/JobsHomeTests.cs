@@ -25,8 +25,11 @@ namespace SylaLia.Tests
             Phone.Command($"tap {int.Parse(line.Trim().Split('.')[0])}");
         }
 
-        private static Store.RoleRec SeededStudentRole() => Store.Current.Locked(() =>
-            Store.Current.Roles.Values.First(r => r.Type == RoleType.Student && r.UserId == Store.Current.UserByPhone(CampusServer.Phone).Id));
+        /// <summary>The seeded student with two student roles: in 7-B, then in the Robotics club.</summary>
+        private const string TwoRoles = "380931112244";
+
+        /// <summary>The homework widget counts the role's homework: its items have come through the widgets' batches.</summary>
+        private const string HomeworksCounted = "text \"Homeworks\"\\s*\\n\\s*\\d+\\.\\s+text \"\\+\\d+\"";
 
         [Fact]
         public void SignedOutTheCountryIsPickedFromTheSearchedList()
@@ -47,38 +50,33 @@ namespace SylaLia.Tests
         }
 
         [Fact]
-        public void AnotherRoleIsChosenFromTheHeaderAndItsScheduleLoads()
+        public void AStudentWithTwoRolesChoosesOneAtTheStartAndSwitchesFromTheHeader()
         {
             Home();
-            WaitFor("EventsItemView");
-            var seeded = SeededStudentRole();
-            var other = new Store.RoleRec { Id = Guid.NewGuid(), UserId = seeded.UserId, Type = RoleType.Student };
-            Store.Current.Locked(() => Store.Current.Roles[other.Id] = other);
+            CompositionRoot.Resolve<ITokenProvider>().ProcessUnauthorized();
+            WaitFor("^== AuthorizationPage");
             try
             {
-                Tap("tap UserPictureView");
-                WaitFor("(?s)tap Grid.*tap Grid");
-                // The roles come in the server's order: the seeded one, then the new one.
+                SignIn(TwoRoles);
+                // Home offers the roles in the server's order: 7-B (taken for now, checked), then the Robotics club.
+                WaitFor("(?s)icon PrimaryCircularCheck.*tap Grid");
                 TapBelow("tap Grid$", "tap Grid$", skip: 1);
-                var account = CompositionRoot.Resolve<IAccountService>();
-                for (var i = 0; i < 50 && account.CurrentRole?.Id != other.Id; i++) System.Threading.Thread.Sleep(200);
-                Assert.Equal(other.Id, account.CurrentRole?.Id);
-                // The new role is in no class: its schedule is empty.
-                for (var i = 0; i < 50 && Regex.IsMatch(Show(), "EventsItemView"); i++) System.Threading.Thread.Sleep(200);
-                Assert.DoesNotMatch("EventsItemView", Show());
+                // The club's lesson and homework, nothing of 7-B's (its Algebra).
+                WaitFor($"(?s)\\A(?!.*Algebra).*{HomeworksCounted}.*text \"Robotics: the line follower\"", 90);
 
+                // The header's list puts the current role first; the other one brings 7-B's schedule back.
                 Tap("tap UserPictureView");
-                WaitFor("(?s)tap Grid.*tap Grid");
-                Tap("tap Grid");
-                WaitFor("EventsItemView", 90);
-                Assert.Equal(seeded.Id, account.CurrentRole?.Id);
-                // Home leaves "Loading.." once the role's schedule is polled again.
-                for (var i = 0; i < 150 && Regex.IsMatch(Show(), "Loading\\.\\."); i++) System.Threading.Thread.Sleep(200);
-                Assert.DoesNotMatch("Loading\\.\\.", Show());
+                WaitFor("(?s)icon PrimaryCircularCheck.*tap Grid");
+                TapBelow("tap Grid$", "tap Grid$", skip: 1);
+                WaitFor($"(?s)\\A(?!.*Robotics).*{HomeworksCounted}.*tap EventsItemView", 90);
             }
             finally
             {
-                Store.Current.Locked(() => Store.Current.Roles.Remove(other.Id));
+                CompositionRoot.Resolve<ITokenProvider>().ProcessUnauthorized();
+                WaitFor("^== AuthorizationPage");
+                Home();
+                // The seeded student's Home has synced, as the next tests expect.
+                WaitFor("tap EventsItemView", 90);
             }
         }
 

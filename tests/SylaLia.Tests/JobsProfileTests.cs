@@ -178,6 +178,27 @@ namespace SylaLia.Tests
         }
 
         [Fact]
+        public void TheLogsSwitchStopsAndStartsTheLog()
+        {
+            OpenSettings();
+            Tap("text \"Data and storage\"");
+            if (Regex.IsMatch(WaitFor("switch (on|off)$"), "switch on$", RegexOptions.Multiline)) Tap("switch on$");
+            WaitFor("switch off$");
+            var off = $"Written with the logs off {Guid.NewGuid()}";
+            Serilog.Log.Information(off);
+            Tap("switch off$");
+            WaitFor("switch on$");
+            var on = $"Written with the logs on {Guid.NewGuid()}";
+            Serilog.Log.Information(on);
+            // The log is written in order: once the second line is in, the first one would be before it.
+            string Log() => string.Concat(Directory.GetFiles(Constants.Paths.LogsFolder, "*.log").Select(File.ReadAllText));
+            Until(() => Log().Contains(on));
+            Assert.DoesNotContain(off, Log());
+            Phone.Command("back");
+            Phone.Command("back");
+        }
+
+        [Fact]
         public async Task LogoutAfterConfirmationDropsTheTokenWipesTheUserAndReturnsToThePhoneStage()
         {
             OpenSettings();

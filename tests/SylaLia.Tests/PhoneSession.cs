@@ -143,14 +143,14 @@ namespace SylaLia.Tests
             protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args) => answer(targetMethod, args);
         }
 
-        /// <summary>Signs in with the seeded student's phone and the code the server sent, unless already in.</summary>
-        public static void SignIn()
+        /// <summary>Signs in with the phone (the seeded student's) and the code the server sent, unless already in.</summary>
+        public static void SignIn(string phone = CampusServer.Phone)
         {
             if (!OnPage("AuthorizationPage")) return;
-            TypePhone(CampusServer.Phone);
+            TypePhone(phone);
             Tap("button \"Get code\"$");
             WaitFor(CodeCells);
-            Type("HybridCodeFrame", CampusServer.Instance.LastCode());
+            Type("HybridCodeFrame", CampusServer.Instance.LastCode(phone));
             WaitFor("^== HomePage");
         }
 

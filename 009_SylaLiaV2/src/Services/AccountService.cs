@@ -160,7 +160,7 @@ namespace SylaLia.V2.Services
             return Task.FromResult(false);
         }
 
-        private async Task<bool> ChangeCurrentRole(UserOrganizationRole role, CancellationToken cancellationToken)
+        private async Task<bool> ChangeCurrentRole(UserOrganizationRole role, CancellationToken cancellationToken, bool isDefaultRole = false)
         {
             // The Incognito role is applied locally. No role token is requested for it.
             if (role.RoleType == UserRoleType.Incognito)
@@ -181,9 +181,10 @@ namespace SylaLia.V2.Services
                 }
 
                 // The role token is stored before the profile request, so that request runs under
-                // the new role. Authorize may set isDefaultRole back to true afterward.
+                // the new role. An auto-chosen role is marked before it is set: Home reads
+                // NeedSetRole as soon as the role is set.
                 this.tokenProvider.AuthorizationToken = token;
-                this.isDefaultRole = false;
+                this.isDefaultRole = isDefaultRole;
                 if (role.RoleType == UserRoleType.Student)
                 {
                     var user = await this.apiHandlerService.TryRequestAsync(ct => this.usersService.GetStudent(ct), true, 10, true, cancellationToken);
@@ -290,13 +291,9 @@ namespace SylaLia.V2.Services
                 var firstDefaultRole = this.AvailableRoles.FirstOrDefault();
                 if (!firstDefaultRole.IsDefault())
                 {
-                    await this.ChangeCurrentRole(firstDefaultRole, ct);
-                    if (!this.CurrentRole.IsDefault())
-                    {
-                        // Marks the role as auto-chosen, so NeedSetRole still asks the user when
-                        // several roles exist.
-                        this.isDefaultRole = true;
-                    }
+                    // Marks the role as auto-chosen, so NeedSetRole still asks the user when
+                    // several roles exist.
+                    await this.ChangeCurrentRole(firstDefaultRole, ct, true);
                 }
             }
 

@@ -69,6 +69,7 @@ namespace SylaLia.V2.Services
         {
             this.StoreWhenChanged(this, x => x.AppCultureName);
             this.StoreWhenChanged(this, x => x.LogsEnabled);
+            this.WhenAnyValue(x => x.LogsEnabled).Subscribe(x => LogService.IsEnabled = x);
             this.StoreWhenChanged(this, x => x.LastUsedApiHost);
         }
 
