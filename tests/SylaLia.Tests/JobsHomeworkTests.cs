@@ -28,8 +28,8 @@ namespace SylaLia.Tests
         public void DetailsShowStagesEachWithItsGradeCommentAndAttachmentsAndTheLessonLink()
         {
             OpenHomework("Project: a guide to my town");
-            var screen = WaitFor("text \"Stages\"");
-            Assert.Matches("text \"Stage 1: choose three places\"\\s*\\n(.*\\n)*?.*text \"90%\"(.*\\n)*?.*text \"Stage 2: write the descriptions\"", screen);
+            // Each stage's grade comes with its submissions, after the stages show.
+            var screen = WaitFor("text \"Stage 1: choose three places\"\\s*\\n(.*\\n)*?.*text \"90%\"(.*\\n)*?.*text \"Stage 2: write the descriptions\"");
             Assert.Matches("text \"Stage 3: make the guide\"", screen);
 
             // A stage opens its own details: its grade, the teacher's comment, the student's comment and file
