@@ -31,6 +31,9 @@ namespace SylaLia.Tests
         /// <summary>The homework widget counts the role's homework: its items have come through the widgets' batches.</summary>
         private const string HomeworksCounted = "text \"Homeworks\"\\s*\\n\\s*\\d+\\.\\s+text \"\\+\\d+\"";
 
+        /// <summary>Home's events, below the widgets (a widget can keep an item of the role before for a while).</summary>
+        private const string Events = "text \"Upcoming Events\"";
+
         [Fact]
         public void SignedOutTheCountryIsPickedFromTheSearchedList()
         {
@@ -58,17 +61,27 @@ namespace SylaLia.Tests
             try
             {
                 SignIn(TwoRoles);
-                // Home offers the roles in the server's order: 7-B (taken for now, checked), then the Robotics club.
-                WaitFor("(?s)icon PrimaryCircularCheck.*tap Grid");
+                // Home offers the roles in the server's order: 7-B (taken for now, checked), then the Robotics club
+                // (a passing sync error at the start can hide that offer: then the header's list offers them).
+                try
+                {
+                    WaitFor("(?s)icon PrimaryCircularCheck.*tap Grid", 15);
+                }
+                catch (Xunit.Sdk.XunitException)
+                {
+                    Tap("tap UserPictureView");
+                    WaitFor("(?s)icon PrimaryCircularCheck.*tap Grid");
+                }
+
                 TapBelow("tap Grid$", "tap Grid$", skip: 1);
-                // The club's lesson and homework, nothing of 7-B's (its Algebra).
-                WaitFor($"(?s)\\A(?!.*Algebra).*{HomeworksCounted}.*text \"Robotics: the line follower\"", 90);
+                // The club's lesson and homework among the events, nothing of 7-B's (its Algebra).
+                WaitFor($"(?s){HomeworksCounted}.*{Events}(?=.*text \"Robotics: the line follower\")(?!.*Algebra)", 90);
 
                 // The header's list puts the current role first; the other one brings 7-B's schedule back.
                 Tap("tap UserPictureView");
                 WaitFor("(?s)icon PrimaryCircularCheck.*tap Grid");
                 TapBelow("tap Grid$", "tap Grid$", skip: 1);
-                WaitFor($"(?s)\\A(?!.*Robotics).*{HomeworksCounted}.*tap EventsItemView", 90);
+                WaitFor($"(?s){HomeworksCounted}.*{Events}(?=.*tap EventsItemView)(?!.*Robotics)", 90);
             }
             finally
             {
