@@ -36,13 +36,21 @@ namespace PhoneHost
                     try
                     {
                         action();
-                        // The screen is drawn once the queue is drained; an overlay the app changes off the main thread
-                        // while it is drawn leaves it to be drawn after the next action.
-                        if (queue.Count == 0) after?.Invoke();
                     }
                     catch (Exception e)
                     {
                         Serilog.Log.Logger.Error(e, "Main thread");
+                    }
+
+                    // The screen is drawn once the queue is drained; an overlay the app changes off the main thread
+                    // while it is drawn leaves it to be drawn after the next action.
+                    try
+                    {
+                        if (queue.Count == 0) after?.Invoke();
+                    }
+                    catch (InvalidOperationException e)
+                    {
+                        Serilog.Log.Logger.Error(e, "Main thread: drawing the screen");
                     }
                 }
             }
