@@ -138,8 +138,8 @@ namespace Campus.API.V2.RestClient.Custom
 
         /// <summary>
         /// Only requests whose method came from an OptionsHttpMethodAttribute get a token. Any
-        /// exception raised here is logged and swallowed, so the request still goes out, possibly
-        /// with no Authorization header.
+        /// exception raised here is logged; it is rethrown, so the request is not sent, unless the
+        /// request takes no token (None).
         /// </summary>
         private async Task ConfigHeaders(HttpRequestMessage request)
         {
@@ -162,7 +162,7 @@ namespace Campus.API.V2.RestClient.Custom
                     var token = await getAuthorizationToken(isRefresh).ConfigureAwait(false);
 
                     // A null token is not rejected here. A token of the wrong type throws, and the
-                    // catch below turns that into a log entry.
+                    // catch below logs it and rethrows it unless the request takes no token.
                     if (token != null && !token.IsOfType(configuredTokenType))
                     {
                         throw TokenException.Create(
@@ -175,6 +175,11 @@ namespace Campus.API.V2.RestClient.Custom
                 catch (Exception x)
                 {
                     Logger?.Log(x.Message, x);
+                    // A request that takes no token still goes out, without the header.
+                    if (method.TokenType != TokenType.None)
+                    {
+                        throw;
+                    }
                 }
             }
         }
