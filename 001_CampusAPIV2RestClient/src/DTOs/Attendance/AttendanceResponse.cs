@@ -9,21 +9,20 @@ namespace Campus.API.V2.RestClient.DTOs.Attendance
     public class AttendanceResponse
     {
         /// <summary>
-        /// Get-only properties with no constructor, so deserialization leaves every field at its
-        /// default value.
+        /// Settable properties, so deserialization can populate every field from the response.
         /// </summary>
-        public Guid Id { get; }
+        public Guid Id { get; set; }
 
-        public bool WasPresent { get; }
+        public bool WasPresent { get; set; }
 
-        public long? JoinedAt { get; }
+        public long? JoinedAt { get; set; }
 
-        public string? ParentComment { get; }
+        public string? ParentComment { get; set; }
 
-        public AttendanceAbsenceStatus Excused { get; }
+        public AttendanceAbsenceStatus Excused { get; set; }
 
-        public Guid EntityId { get; }
+        public Guid EntityId { get; set; }
 
-        public StudentAttendance Student { get; }
+        public StudentAttendance Student { get; set; }
     }
 }
