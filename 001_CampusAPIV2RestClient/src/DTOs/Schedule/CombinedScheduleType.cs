@@ -26,7 +26,7 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
 
         TestLiveTest = (int)TestType.LiveTest << 16,
         
-        TestMock = (int)TestType.LiveTest << 16,
+        TestMock = (int)TestType.Mock << 16,
         TestOfflineSubmittable = (int)TestType.OfflineSubmittable << 16,
         TestOnlineHomeworklike = (int)TestType.OnlineHomeworklike << 16,
 
