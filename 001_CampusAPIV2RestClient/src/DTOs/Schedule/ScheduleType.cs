@@ -67,7 +67,7 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         (
             ScheduleType scheduleType
         )
-            => (CommonScheduleType)scheduleType.subType;
+            => scheduleType.Common;
 
         public static implicit operator LessonType
         (ScheduleType scheduleType
