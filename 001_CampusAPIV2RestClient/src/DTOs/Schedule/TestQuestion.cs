@@ -21,7 +21,7 @@ namespace Campus.API.V2.RestClient.DTOs.Schedule
         public TestAnswerItem[]? TestAnswerOptions { get; set; }
 
         [JsonPropertyName("teacherComment")]
-        public string? Comment { get; }
+        public string? Comment { get; set; }
 
         public ExtendedFileInfo[]? Attachments { get; set; }
 
