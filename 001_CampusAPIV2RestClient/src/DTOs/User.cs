@@ -87,7 +87,7 @@ namespace Campus.API.V2.RestClient.DTOs
         /// </summary>
         public override int GetHashCode()
         {
-            return HashCode.Combine(FirstName, LastName, PasswordChangeTime, BirthDate, Gender, Email, Phone, Avatar);
+            return HashCode.Combine(FirstName, LastName, PasswordChangeTime, BirthDate, Gender, Email, Phone, Avatar?.Id);
         }
     }
 
