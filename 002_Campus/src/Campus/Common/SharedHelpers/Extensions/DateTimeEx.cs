@@ -108,7 +108,7 @@ namespace Campus.Common.SharedHelpers.Extensions
 
         public static bool IsSameMonthAndYear(this DateTime dateTime, DateTime other)
         {
-            return new DateTime(dateTime.Year, dateTime.Month, 1) != new DateTime(other.Year, other.Month, 1);
+            return new DateTime(dateTime.Year, dateTime.Month, 1) == new DateTime(other.Year, other.Month, 1);
         }
 
         /// <summary>
