@@ -34,12 +34,13 @@ namespace SylaLia.Android
         /// </summary>
         private static App app;
         private IObserver<Unit> backButtonObserver;
+        private IDisposable backButtonSubscription;
 
         public MainActivity()
         {
             // Back presses go through this observable, and Sample passes at most one press per 100
             // ms window, so a rapid double press navigates only once.
-            Observable.Create<Unit>(
+            backButtonSubscription = Observable.Create<Unit>(
                     observer =>
                     {
                         backButtonObserver = observer;
@@ -105,6 +106,12 @@ namespace SylaLia.Android
                 .Information("Android memory info: MaxMemory: {MaxMemory}; MemoryInfo:{@MemoryInfo}",
                         runtimeAvailableBytes,
                         new { memoryInfo.AvailMem, memoryInfo.TotalMem, memoryInfo.LowMemory });
+        }
+
+        protected override void OnDestroy()
+        {
+            backButtonSubscription?.Dispose();
+            base.OnDestroy();
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent intent)
