@@ -58,7 +58,10 @@ namespace SylaLia.Android.Renderers
 				return;
 			}
 
-			SetNativeControl(CreateNativeControl());
+			if (Control == null)
+			{
+				SetNativeControl(CreateNativeControl());
+			}
 
 			if (editText == null)
 			{
@@ -79,18 +82,21 @@ namespace SylaLia.Android.Renderers
 			backText.SetPadding(0, 0, 0, 0);
 
 			// The mask view is added first so it draws beneath the editable text.
+			Control.RemoveAllViews();
 			Control.AddView(backText);
 			Control.AddView(editText);
 
 			editText.InputType = InputTypes.ClassNumber;
+			editText.RemoveTextChangedListener(this);
+			editText.EditorAction -= OnEditorAction;
 			editText.AddTextChangedListener(this);
 			editText.EditorAction += OnEditorAction;
 			// Only digits, space and plus are accepted, so the formatter never sees letters.
 			editText.KeyListener = DigitsKeyListener.GetInstance("0123456789 +");
 
-			if ((int)Build.VERSION.SdkInt > 24)
+			if ((int)Build.VERSION.SdkInt > 25)
 			{
-				editText.RevealOnFocusHint = !editText.RevealOnFocusHint;
+				editText.RevealOnFocusHint = false;
 			}
 
 			UpdatePlaceholder();
