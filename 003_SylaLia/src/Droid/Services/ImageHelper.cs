@@ -131,7 +131,12 @@ namespace SylaLia.Droid.Services
 
             if (cropToSquare)
             {
+                var source = bmp;
                 bmp = ToSquare(bmp); //should correct proportions and then resize as well
+                if (!ReferenceEquals(bmp, source))
+                {
+                    source.Recycle();
+                }
             }
 
             var width = bmp.Width;
@@ -146,6 +151,10 @@ namespace SylaLia.Droid.Services
             matrix.PostScale(scale, scale);
 
             var resultBitmap = Bitmap.CreateBitmap(bmp, 0, 0, width, height, matrix, false);
+            if (!ReferenceEquals(resultBitmap, bmp))
+            {
+                bmp.Recycle();
+            }
             if (resultBitmap.IsDefault())
             {
                 return null;
@@ -155,7 +164,14 @@ namespace SylaLia.Droid.Services
             // becomes 91.
             var q = (int)Math.Round(quality * 100, MidpointRounding.AwayFromZero);
             await using var ms = new MemoryStream();
-            await resultBitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, q, ms);
+            try
+            {
+                await resultBitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, q, ms);
+            }
+            finally
+            {
+                resultBitmap.Recycle();
+            }
             return ms.ToArray();
         }
     }
