@@ -83,6 +83,7 @@ namespace SylaLia.Plugin.AudioManager
 
         internal static Task<AudioRecordingItem> CreateFromOutputPathAsync(string path, string filenameTemplate, bool deleteIfFileExists = false)
         {
+            bool fileCreated = false;
             try
             {
                 // The template receives Unix seconds as argument 0; two recordings in the same
@@ -91,12 +92,16 @@ namespace SylaLia.Plugin.AudioManager
                 // The extension is forced to m4a to match the MPEG-4/AAC output.
                 path = Path.ChangeExtension(path, "m4a");
                 CreateFile(path, deleteIfFileExists);
+                fileCreated = true;
                 return new AudioRecordingItem(path).PlatformPrepareAsync();
             }
             catch
             {
                 // Removes the placeholder file created before a failed prepare.
-                CheckFile(path);
+                if (fileCreated)
+                {
+                    CheckFile(path);
+                }
                 throw;
             }
         }
