@@ -52,9 +52,10 @@ namespace SylaLia.Plugin.InAppFileViewer
 
             // StartActivity is posted to the main thread, so it runs after this method returns and
             // the check above does not cover the launch itself.
+            var intent = SylaLia.Plugin.InAppFileViewer.Android.PdfViewerActivity.LaunchPdfFromPath(filePath);
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
-                _context.StartActivity(SylaLia.Plugin.InAppFileViewer.Android.PdfViewerActivity.LaunchPdfFromPath(filePath));
+                _context.StartActivity(intent);
             });
 
             // The returned handle finishes whichever viewer instance is live when it is disposed,
