@@ -796,11 +796,11 @@ namespace SylaLia.V2
 					logger.Debug("TestResultsVm child scope: {Scope}", childContext.CurrentScope?.Name);
 					// The applied test and the schedule item are registered under several service
 					// types so result view models can depend on whichever of them they need.
-					context.Use(appliedTest);
-					context.Use(schedule);
-					context.Use(schedule as IScheduleStatusItem);
-					context.Use<IScheduleItem>(schedule);
-					context.Use<ICacheItemInfo>(schedule);
+					childContext.Use(appliedTest);
+					childContext.Use(schedule);
+					childContext.Use(schedule as IScheduleStatusItem);
+					childContext.Use<IScheduleItem>(schedule);
+					childContext.Use<ICacheItemInfo>(schedule);
 					return childContext.Resolve<TestResultsVm>();
 				});
 		}
