@@ -28,7 +28,9 @@ namespace SylaLia.V2.Models
             intervalSources
                 .Connect()
                 .ToCollection()
-                .Select(x => Observable.CombineLatest( x ))
+                .Select(x => x.Count == 0
+                    ? Observable.Return<IList<DateTimeInterval>>(new List<DateTimeInterval>())
+                    : Observable.CombineLatest( x ))
                 .Switch()
                 .StartWith(new List<DateTimeInterval>())
                 .Do(x => this.Logger().Debug("new Intervals: {Items}", x))
