@@ -155,7 +155,7 @@ namespace SylaLia.V2.Models.Notifications
         }
 
         /// <summary>
-        /// Equality uses only Id, while the hash code also mixes in EventType and ReceiveTimestamp.
+        /// Equality and the hash code both use only Id.
         /// </summary>
         private bool Equals(PushNotificationData other)
         {
@@ -164,7 +164,7 @@ namespace SylaLia.V2.Models.Notifications
 
         public override int GetHashCode()
         {
-            return HashCode.Combine(Key, (int)EventType, ReceiveTimestamp);
+            return Key.GetHashCode();
         }
 
         /// <summary>
