@@ -257,9 +257,10 @@ namespace SylaLia.V2.Services
             catch (Exception e)
             {
                 LoggerEx.Error(this.Logger, e, nameof(this.Authenticate));
+                return ErrorCodes.ClientProcessingError;
             }
 
-            // null means success. Exceptions are also logged and end up here.
+            // null means success. Exceptions are logged and reported as a client-side error.
             return null;
         }
 
