@@ -155,10 +155,12 @@ namespace SylaLia.V2.Services.ClassroomTrackerClient
                 return false;
             }
 
+            var slotTaken = false;
             try
             {
                 // Sends are serialized, one at a time over the hub.
                 await _sendLock.WaitAsync(ct);
+                slotTaken = true;
 
                 ct.ThrowIfCancellationRequested();
 
@@ -187,9 +189,11 @@ namespace SylaLia.V2.Services.ClassroomTrackerClient
             }
             finally
             {
-                // Runs on every path, including a cancelled wait that never took the slot, which
-                // can add an extra free slot.
-                _sendLock.Release();
+                // Gives the slot back only when this send actually took it.
+                if (slotTaken)
+                {
+                    _sendLock.Release();
+                }
             }
 
             return false;
