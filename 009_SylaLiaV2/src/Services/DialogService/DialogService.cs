@@ -14,16 +14,9 @@ namespace SylaLia.V2.Services.DialogService
     /// </summary>
     public class DialogService : IDialogService
     {
-        /// <summary>
-        /// Only one completion source per dialog kind is kept, so a new call replaces the one an
-        /// earlier, still open call is waiting on.
-        /// </summary>
-        private TaskCompletionSource<bool> _alertResult;
-        private TaskCompletionSource<string> _actionSheetResult;
-
         public async Task<bool> DisplayAlert(string message, string title = "", string cancelTitle = "", string acceptTitle = "")
         {
-            _alertResult = new TaskCompletionSource<bool>();
+            var alertResult = new TaskCompletionSource<bool>();
             // An empty message shows nothing and reports false.
             if (string.IsNullOrEmpty(message)) return false;
             if (string.IsNullOrEmpty(cancelTitle)) cancelTitle = Localize.Cancel ?? "";
@@ -35,16 +28,16 @@ namespace SylaLia.V2.Services.DialogService
                 if (string.IsNullOrEmpty(acceptTitle))
                 {
                     await Application.Current.MainPage.DisplayAlert(title, message, cancelTitle);
-                    _alertResult.TrySetResult(true);
+                    alertResult.TrySetResult(true);
                 }
                 else
                 {
                     var result = await Application.Current.MainPage.DisplayAlert(title, message, acceptTitle, cancelTitle);
-                    _alertResult.TrySetResult(result);
+                    alertResult.TrySetResult(result);
                 }
             });
 
-            return await _alertResult.Task;
+            return await alertResult.Task;
         }
 
         public async Task<T> DisplayActionSheet<T>(
@@ -53,20 +46,20 @@ namespace SylaLia.V2.Services.DialogService
             KeyValuePair<string, Func<T>> destruction = default,
             params KeyValuePair<string, Func<T>>[] actions)
         {
-            _actionSheetResult = new TaskCompletionSource<string>();
+            var actionSheetResult = new TaskCompletionSource<string>();
             if (string.IsNullOrEmpty(cancel)) cancel = Localize.Cancel ?? "";
 
             Device.BeginInvokeOnMainThread(async () =>
             {
                 var result = await Application.Current.MainPage
                     .DisplayActionSheet(title, cancel, destruction.Key, actions.Select(a => a.Key).ToArray());
-                _actionSheetResult.TrySetResult(result);
+                actionSheetResult.TrySetResult(result);
             });
 
-            var actionName = await _actionSheetResult.Task;
-            // When a destruction entry has a key, its function is returned whatever button was
-            // pressed, including cancel.
-            var action = string.IsNullOrEmpty(destruction.Key)
+            var actionName = await actionSheetResult.Task;
+            // When a destruction entry has a key, its function is returned only when its button
+            // was pressed.
+            var action = string.IsNullOrEmpty(destruction.Key) || actionName != destruction.Key
                 ? actions.FirstOrDefault(a => a.Key == actionName).Value
                 : destruction.Value;
 
@@ -82,18 +75,18 @@ namespace SylaLia.V2.Services.DialogService
             KeyValuePair<string, Action> destruction = default,
             params KeyValuePair<string, Action>[] actions)
         {
-            _actionSheetResult = new TaskCompletionSource<string>();
+            var actionSheetResult = new TaskCompletionSource<string>();
             if (string.IsNullOrEmpty(cancel)) cancel = Localize.Cancel ?? "";
 
             Device.BeginInvokeOnMainThread(async () =>
             {
                 var result = await Application.Current.MainPage
                     .DisplayActionSheet(title, cancel, destruction.Key, actions.Select(a => a.Key).ToArray());
-                _actionSheetResult.TrySetResult(result);
+                actionSheetResult.TrySetResult(result);
             });
             
-            var actionName = await _actionSheetResult.Task;
-            var action = string.IsNullOrEmpty(destruction.Key)
+            var actionName = await actionSheetResult.Task;
+            var action = string.IsNullOrEmpty(destruction.Key) || actionName != destruction.Key
                 ? actions.FirstOrDefault(a => a.Key == actionName).Value
                 : destruction.Value;
 
