@@ -37,6 +37,7 @@ namespace SylaLia.V2.Services.FileCache
             }
             catch (OperationCanceledException)
             {
+                File.Delete(path);
                 return false;
             }
 
