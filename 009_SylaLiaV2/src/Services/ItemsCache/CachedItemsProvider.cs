@@ -57,7 +57,7 @@ namespace SylaLia.V2.Services.ItemsCache
 
             // init cache without blocking
             Observable.FromAsync(() => Task.Run(() => InitFromCache(CancellationToken.None), CancellationToken.None), RxApp.TaskpoolScheduler)
-                      .Subscribe();
+                      .Subscribe(_ => { }, e => Logger.Error(e));
 		}
 
         public IObservable<bool> ReadyObservable => initSubject.AsObservable();
@@ -88,9 +88,9 @@ namespace SylaLia.V2.Services.ItemsCache
                 var item = GetByKey(key);
                 if (!item.IsDefault()) return item;
                 Logger.Debug($"Cache synchronization required");
-                // Both this wait and the second lookup run before any sync started here has
-                // finished, because SynchronizeOrWait returns at its first await.
-                await Task.Run(() => SynchronizeOrWait(wait: false));
+                // Waits until the running sync, or one started here, has finished before the
+                // second lookup.
+                await Task.Run(() => SynchronizeOrWait(wait: true));
                 return GetByKey(key);
             }
             catch (InvalidOperationException)
@@ -212,8 +212,8 @@ namespace SylaLia.V2.Services.ItemsCache
 
 				TItem[] updatedItems;
 
-				// Retries until the server yields items, waiting Constants.SyncRepeatDelay between
-				// attempts; only cancellation ends it otherwise.
+				// Retries until the server answers, an empty list included, waiting
+				// Constants.SyncRepeatDelay between attempts; only cancellation ends it otherwise.
 				while (true)
 				{
 					ct.ThrowIfCancellationRequested();
@@ -286,10 +286,10 @@ namespace SylaLia.V2.Services.ItemsCache
                     return verifiedItems.VerifyAndCollectToArray();
                 }
 
-                // An empty but successful response empties the database, yet still returns null,
-                // so Synchronize keeps retrying.
+                // An empty but successful response empties the database and returns an empty
+                // array, so Synchronize ends its retries.
                 await Task.Run(async () => await dbCache.RemoveAll(), ct);
-                return null;
+                return Array.Empty<TItem>();
             }
             catch (Exception e)
             {
@@ -323,10 +323,12 @@ namespace SylaLia.V2.Services.ItemsCache
                     foreach (var item in cached)
                     {
                         ct.ThrowIfCancellationRequested();
-                        // Items are written over by key and never removed here, so keys dropped on
-                        // the server stay in memory until a wipe.
+                        // Items are written over by key; keys missing from the loaded set are
+                        // removed below.
                         memoryCache[item.Key] = item;
                     }
+                    foreach (var key in memoryCache.Keys.Except(cached.Select(i => i.Key)).ToArray())
+                        memoryCache.Remove(key);
                 }
                 catch (OperationCanceledException)
                 {
