@@ -101,7 +101,7 @@ namespace SylaLia.V2.Services.ItemsCache
 
             // ToDictionary throws on a duplicate or null key, and it runs before the try, so that
             // exception reaches the caller instead of being logged.
-            var newItems = items?.ToDictionary(c => c.Key);
+            var newItems = items?.Where(c => c != null).ToDictionary(c => c!.Key);
             // Null or empty input returns (0, 0) without touching the lock.
             if(newItems.IsNullOrEmpty()) return default;
 
@@ -288,9 +288,10 @@ namespace SylaLia.V2.Services.ItemsCache
 
             try
             {
-                // A nested Any over the captured array is left to SQLite-net to translate into
-                // SQL.
-                return await AttemptAndRetry(() => connection.Table<TCachedItem>().DeleteAsync(i => itemsArray.Any(x => x.Key.Equals(i.Key)))).ConfigureAwait(false);
+                // A Contains over the captured set of item keys is left to SQLite-net to translate
+                // into a SQL IN clause.
+                var itemKeys = itemsArray.Select(x => x.Key).ToHashSet();
+                return await AttemptAndRetry(() => connection.Table<TCachedItem>().DeleteAsync(i => itemKeys.Contains(i.Key))).ConfigureAwait(false);
             }
             finally
             {
