@@ -238,7 +238,9 @@ namespace SylaLia.V2.Services.ItemsCache
                                       ? IntervalLoadingState.CachedOnly
                                       : IntervalLoadingState.Error
                                 : IntervalLoadingState.Actual))
-                .Subscribe(intervalLoadingStateChangedSubject);
+                .Subscribe(
+                    intervalLoadingStateChangedSubject.OnNext,
+                    e => LoggerEx.Error(Logger, e, nameof(SubscribeInterval)));
 
         private async Task<bool> LoadIntervalFromCache(DateTimeInterval interval)
         {
