@@ -37,10 +37,9 @@ namespace SylaLia.V2.Services.ItemsCache
                 // spans 50–150, 150–250, 120–180 and 50–250.
                 builder.Append($"where (BeginTime >= {beginMilli} and BeginTime <= {endMilli}) or (EndTime >= {beginMilli} and EndTime <= {endMilli})");
                 builder.Append($"or ({beginMilli} >= BeginTime and {beginMilli} <= EndTime) or ({endMilli} >= BeginTime and {endMilli} <= EndTime)");
-                // The query is started once here, so retries await this same task rather than
-                // running the query again.
-                var queryTask = asyncConnection.QueryAsync<TCachedItem>(builder.ToString());
-                return (await AttemptAndRetry(() => queryTask, 10).ConfigureAwait(false))
+                // The query is started by each attempt, so a retry runs the query again.
+                var query = builder.ToString();
+                return (await AttemptAndRetry(() => asyncConnection.QueryAsync<TCachedItem>(query), 10).ConfigureAwait(false))
                                              .AsParallel()
                                              .Select(GetItemFromCached)
                                              .ToList();
