@@ -128,7 +128,7 @@ namespace SylaLia.V2.Services.Media
                     var progressCombined = Observable.FromEventPattern<PositionChangedEventHandler, PositionChangedEventArgs>(handler => playbackItem.PositionChanged += handler, handler => playbackItem.PositionChanged -= handler)
                         .Select(args => args.EventArgs.Position)
                         .StartWith(TimeSpan.Zero)
-                        .CombineLatest(totalChanged, (position, duration) => position == TimeSpan.Zero ? (duration, 0.0) : (position - duration, position.TotalSeconds / duration.TotalSeconds));
+                        .CombineLatest(totalChanged, (position, duration) => position == TimeSpan.Zero ? (duration, 0.0) : (duration - position, position.TotalSeconds / duration.TotalSeconds));
 
                     // progressCombined is cold, so each of these two subscriptions attaches its
                     // own PositionChanged handler.
