@@ -163,7 +163,7 @@ namespace SylaLia.V2.Services.NavigationService
 
             // True when a popup other than the top one is removed, so the top popup keeps its
             // place and must not be re-notified as newly on top.
-            var removeUnderTopPopup = TopPopupPage is not null && TopPopupPage != request.PopupToRemove;
+            var removeUnderTopPopup = TopPopupPage is not null && request.PopupToRemove is not null && TopPopupPage != request.PopupToRemove;
             // Target order: an explicitly named popup, then the top popup, then the top modal,
             // then the top page.
             var poppingPage = request.PopupToRemove ?? TopPopupPage ?? TopModalPage ?? TopPage;
@@ -174,7 +174,10 @@ namespace SylaLia.V2.Services.NavigationService
             await Device.InvokeOnMainThreadAsync(async () =>
             {
                 if (poppingPage is IModalPage)
+                {
                     await Navigation.PopModalAsync();
+                    (vm as FactoryVm)?.Dispose();
+                }
                 else if (poppingPage is PopupPage popup)
                 {
                     if (request.PopupToRemove is null) await PopupNavigation.PopAsync(true);
@@ -318,7 +321,7 @@ namespace SylaLia.V2.Services.NavigationService
                             // OnPoppedFromStack is awaited on a pool thread while the loop is
                             // still on the main thread.
                             await vm.OnPoppedFromStack();
-                        }).ConfigureAwait(false);
+                        });
                     if (!(p is IExternallyOwnedPopup))
                         (p.BindingContext as FactoryVm)?.Dispose();
                 }
