@@ -60,8 +60,9 @@ namespace SylaLia.V2.Services.PlatformServices
 
 	    public void Show(int delay)
         {
-            // Calling again before the timer fires replaces the field without disposing the
-            // earlier timer.
+            // Calling again before the timer fires disposes the earlier timer and replaces the
+            // field.
+            loadingShowDelay?.Dispose();
             loadingShowDelay = Observable.Timer(TimeSpan.FromMilliseconds(delay))
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(_ =>
