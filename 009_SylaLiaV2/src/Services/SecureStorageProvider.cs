@@ -27,7 +27,7 @@ namespace SylaLia.V2.Services
             switch (typeof(T))
             {
                 case { } t when t == typeof(string):
-                    // A missing key yields an empty string, not defaultVal.
+                    // A missing or empty value yields defaultVal.
                     return (T) (object) await GetAsString(propertyName, defaultVal as string);
                 case { } t when t == typeof(bool):
                     return (T) (object) await GetAsBool(propertyName, (bool) (object) defaultVal);
@@ -65,7 +65,9 @@ namespace SylaLia.V2.Services
         private async Task<string> GetAsString(string propertyName,
                                                string defaultVal)
         {
-            return await GetSecureStringValueAsync(propertyName);
+            var val = await GetSecureStringValueAsync(propertyName);
+
+            return val.IsNullOrEmpty() ? defaultVal : val;
         }
 
         private static async Task SetAsString(string propertyName,
@@ -77,8 +79,8 @@ namespace SylaLia.V2.Services
         private async Task<bool> GetAsBool(string propertyName,
                                            bool   defaultVal)
         {
-            // A missing or unparsable value yields false whatever defaultVal is.
-            return bool.TryParse(await GetSecureStringValueAsync(propertyName), out bool val) ? val : false;
+            // A missing or unparsable value yields defaultVal.
+            return bool.TryParse(await GetSecureStringValueAsync(propertyName), out bool val) ? val : defaultVal;
         }
 
         private static async Task SetAsBool(string propertyName,
