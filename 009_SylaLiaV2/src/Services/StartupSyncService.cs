@@ -236,7 +236,9 @@ namespace SylaLia.V2.Services
             // without waiting for a retry.
             accountService.IsAuthenticatedObservable.CombineLatest(RequestRetryCommand.IsExecuting.Where(b => b && !(IsUserResourcesReady)).ToSignal().StartWith(Unit.Default),
                                                                    (x,_) => x)
-                          .InvokeCommand(SynchronizeUserResourcesCommand);
+                          .Select(x => SynchronizeUserResourcesCommand.Execute(x).Catch(Observable.Empty<bool>()))
+                          .Switch()
+                          .Subscribe();
 
             // Later role changes carry needWipe=true, while the current role at start carries
             // false.
@@ -244,7 +246,9 @@ namespace SylaLia.V2.Services
                           .StartWith((accountService.CurrentRole,false))
                           .CombineLatest(RequestRetryCommand.IsExecuting.Where(b => b && !IsRoleResourcesReady).ToSignal().StartWith(Unit.Default),
                                          (x,_) => x)
-                          .InvokeCommand(SynchronizeRoleResourcesCommand);
+                          .Select(x => SynchronizeRoleResourcesCommand.Execute(x).Catch(Observable.Empty<bool>()))
+                          .Switch()
+                          .Subscribe();
 
             accountService.AvailableRolesObservable
                           .CombineLatest(RequestRetryCommand.IsExecuting.Where(b => b && !IsAvailableRoleResourcesReady).ToSignal().StartWith(Unit.Default),
