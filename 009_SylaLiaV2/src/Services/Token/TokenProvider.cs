@@ -89,6 +89,8 @@ namespace SylaLia.V2.Services.Token
 
 		void ValidateTokens()
 		{
+			LastUsedApiHost = preferences.Get<string>(nameof(LastUsedApiHost));
+
 			// A stored host that differs from the current one invalidates the token; an empty
 			// stored host counts as a first run and keeps it.
 			if (
