@@ -177,6 +177,8 @@ namespace SylaLia.Calendar.Controls
         private static void OnMonthChanged(BindableObject bindable, object oldVal, object newVal)
         {
             var obj = (CalendarView)bindable;
+            if (obj != null)
+                obj.MonthInfo = GetMonthInfo((DateTime)newVal);
             // The grid is not filled until the first real size arrives; the size handler fills it
             // then.
             if (obj != null && obj.layoutHasSize)
