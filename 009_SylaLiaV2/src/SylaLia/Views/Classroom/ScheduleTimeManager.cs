@@ -29,6 +29,7 @@ namespace SylaLia.Views.Classroom
         private readonly Action _rareAction;
         private readonly Action _idleCleanupAction;
         private IDisposable _currentPeriodTrackingLifetime;
+        private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
 
         public ScheduleTimeManager(IScheduleTimeItem schedule, ScheduleTimeCustomActions customActions,
             ITimeService timeService)
@@ -49,7 +50,7 @@ namespace SylaLia.Views.Classroom
 
             // A burst of changes to these four properties collapses into one recalculation 50 ms
             // after the last change. In Idle this is the only thing that re-evaluates the state.
-            schedule
+            _subscriptions.Add(schedule
                 .WhenAnyValue(
                     p => p.StartTime,
                     p => p.EndTime,
@@ -58,9 +59,9 @@ namespace SylaLia.Views.Classroom
                 )
                 .ToSignal()
                 .Throttle(TimeSpan.FromMilliseconds(50))
-                .Subscribe(_ => { schedule.UpdateTimeState(timeService.Now); });
+                .Subscribe(_ => { schedule.UpdateTimeState(timeService.Now); }));
 
-            schedule.WhenAnyValue(p => p.TimeState)
+            _subscriptions.Add(schedule.WhenAnyValue(p => p.TimeState)
                 .LogInformation(ts => $"{schedule.Name} TimeState - {ts}")
                 .Select(ts => ts.ToPeriod())
                 .DistinctUntilChanged()
@@ -98,7 +99,7 @@ namespace SylaLia.Views.Classroom
                             PerformIdleCleanup(schedule);
                             break;
                     }
-                });
+                }));
         }
 
 
@@ -170,6 +171,7 @@ namespace SylaLia.Views.Classroom
 
         public void Dispose()
         {
+            _subscriptions.Dispose();
             _currentPeriodTrackingLifetime?.Dispose();
         }
     }
