@@ -45,17 +45,23 @@ namespace SylaLia.V2.Util
                 ScheduleEventType.Test => JsonSerializer.Deserialize<TestData>(ref reader, options),
                 ScheduleEventType.Lesson => JsonSerializer.Deserialize<LessonData>(ref reader, options),
                 ScheduleEventType.Homework => JsonSerializer.Deserialize<HomeworkData>(ref reader, options),
-                _ => null
+                _ => SkipValue(ref reader)
             };
+        }
+
+        private static ScheduleEventData SkipValue(ref Utf8JsonReader reader)
+        {
+            reader.Skip();
+            return null;
         }
 
         public override void Write(Utf8JsonWriter writer,
             ScheduleEventData value,
             JsonSerializerOptions options)
         {
-            // The value's runtime type is not passed, so only the members of ScheduleEventData are
+            // The value's runtime type is passed, so the members of the concrete event type are
             // written.
-            JsonSerializer.Serialize(writer, value, options);
+            JsonSerializer.Serialize(writer, value, value.GetType(), options);
         }
 
         private bool IsFinished(int storedDepth, ref Utf8JsonReader reader)
