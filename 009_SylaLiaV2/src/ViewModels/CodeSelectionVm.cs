@@ -57,9 +57,10 @@ namespace SylaLia.V2.ViewModels
                     {
                         Query = query;
 
-                        // Enter picks the first visible match; the filter is throttled, so this
-                        // may read the list filtered by the previous query.
-                        var first = countries?
+                        // Enter picks the first match for this query; the displayed list is
+                        // throttled, so the source is filtered here directly.
+                        var first = source
+                            .Where(CreatePredicate(query))
                             .ToArray()
                             .FirstSafe();
 
