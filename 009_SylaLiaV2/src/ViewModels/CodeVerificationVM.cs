@@ -212,6 +212,7 @@ namespace SylaLia.V2.ViewModels
                       .DisposeWith(Lifetime);
 
             // timer for enabling RequestCode command
+            var countdown = new SerialDisposable().DisposeWith(Lifetime);
             this.WhenAnyValue(p => p.CanReset)
                 .Where(canRequestCode => !canRequestCode)
                 .Subscribe(s =>
@@ -221,7 +222,7 @@ namespace SylaLia.V2.ViewModels
                     // at 10 even as RemainSecondsToVerify drops. The completion handler turns
                     // CanReset back on, which stops further countdowns until the next code
                     // request.
-                    Observable.Interval(TimeSpan.FromSeconds(1))
+                    countdown.Disposable = Observable.Interval(TimeSpan.FromSeconds(1))
                               .ObserveOn(RxApp.TaskpoolScheduler)
                               .Take(RemainSecondsToVerify)
                               .Subscribe(a => RemainSecondsToVerify -= 1, () => CanReset = true);
