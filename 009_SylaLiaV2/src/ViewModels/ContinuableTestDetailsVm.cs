@@ -119,6 +119,11 @@ namespace SylaLia.V2.ViewModels
                         // Select is lazy, so the file saves begin only when Task.WhenAll
                         // enumerates them, after the teacher attachments download finishes.
                         // testFiles is filled only once the test data has loaded.
+                        if (testFiles == null || TeacherAttachments == null)
+                        {
+                            return;
+                        }
+
                         var saveTasks = testFiles.Select(f => fileCacheService.SaveAsync(f, Item, ct));
 
                         if (TeacherAttachments.State != AttachmentState.Cached && TeacherAttachments.HasContent)
@@ -203,7 +208,7 @@ namespace SylaLia.V2.ViewModels
         public ReactiveCommand<Unit, Unit> DownloadTestFilesCommand { get; }
 
         /// <summary>
-        /// Stores the loaded test data, creates the teacher attachments once, marks all-unknown
+        /// Stores the loaded test data, recreates the teacher attachments, marks all-unknown
         /// questions as invalid, and gathers the file list that drives the cache state.
         /// </summary>
         private void ValidateWith(TestData data)
@@ -216,10 +221,9 @@ namespace SylaLia.V2.ViewModels
             Data = data;
             Item.ValidateWith(data);
 
-            // Dispose runs on any existing instance, yet a new one is created only when none
-            // exists.
+            // Any existing instance is disposed and replaced by a new one for this data.
             TeacherAttachments?.Dispose();
-            if (TeacherAttachments == null) TeacherAttachments = commentAttachmentsFactory(data, Item);
+            TeacherAttachments = commentAttachmentsFactory(data, Item);
             
             // Check data received
             var allQuestionsUnknown =
