@@ -106,7 +106,7 @@ namespace SylaLia.Tests
             var graded = new EventGradeData { Mark = 73.6, EventType = ScheduleEventType.Lesson, Grade = "74%" };
             Assert.Equal(0.73, Phone.Do(() => new EventGradeItemVm(graded, null, null, Visits(new List<string>()), null, null)).ScoreProgress);
 
-            // A course: its average rounds, its kinds' averages truncate, a kind without grades has none.
+            // A course: its average and its kinds' averages round, a kind without grades has none.
             var info = new AverageGradesInfo
             {
                 Id = Guid.NewGuid(), Name = "Algebra", Grade = 87.5,
@@ -115,7 +115,7 @@ namespace SylaLia.Tests
             var course = new AverageCourseGradesItemVm((AverageGradesItemModel)info, null);
             Assert.Equal((info.Id, "88"), (course.CourseId, course.AverageGrade));
             Assert.Equal(0.875, course.AverageGradeProgress, 9);
-            Assert.Equal(new[] { (ScheduleEventType.Test, "87%"), (ScheduleEventType.Lesson, (string)null) }, course.Grades.Select(x => (x.ScheduleEventType, x.Grade)));
+            Assert.Equal(new[] { (ScheduleEventType.Test, "88%"), (ScheduleEventType.Lesson, (string)null) }, course.Grades.Select(x => (x.ScheduleEventType, x.Grade)));
         }
 
         [Fact]

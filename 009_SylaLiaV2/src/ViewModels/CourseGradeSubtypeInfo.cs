@@ -13,7 +13,7 @@ namespace SylaLia.V2.ViewModels
             ScheduleEventType = item.Type;
             // With no grade, Grade stays null.
             if (item.Grade.HasValue)
-                Grade = $"{(int)item.Grade.Value:F0}%";
+                Grade = $"{item.Grade.Value:F0}%";
         }
 
         public ScheduleEventType ScheduleEventType { get; }
