@@ -98,15 +98,15 @@ namespace SylaLia.V2.ViewModels.Profile
 
         /// <summary>
         /// The organization lookup runs asynchronously and is attached to the returned vm later, so
-        /// ValidateWith often sees Organization still null and the school fields are not refreshed
-        /// when it arrives.
+        /// ValidateWith often sees Organization still null; the role is validated again when the
+        /// organization arrives, if it is still the current role, so the school fields are refreshed.
         /// </summary>
         private RoleItemVm TransformAndSetOrganization(UserOrganizationRole organizationRole)
         {
             var vm = RoleItemVm.FromRoleInfo(organizationRole);
 
             Observable.FromAsync(() => organizationCache.GetByKeyAsync(organizationRole.OrganizationId))
-                .Subscribe(org => { vm.Organization = org; });
+                .Subscribe(org => { vm.Organization = org; if (RoleId == vm.RoleId) ValidateWith(vm); });
 
             return vm;
         }
