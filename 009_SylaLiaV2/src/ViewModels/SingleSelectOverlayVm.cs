@@ -40,6 +40,7 @@ namespace SylaLia.V2.ViewModels
         [Reactive] private SingleSelectOption SelectedOption { get; set; }
         [Reactive] public IReadOnlyList<SingleSelectOption> Items { get; private set; }
         public IObservable<object> SelectedItemObservable { get; }
+        private bool _assigningItems;
 
         public SingleSelectOverlayVm(Func<Task> hideFunc) : base(hideFunc)
         {
@@ -51,7 +52,9 @@ namespace SylaLia.V2.ViewModels
                 {
                     // The pre-selected option becomes current without emitting a pick. Skip(1)
                     // below ignores each option's initial IsSelected value.
+                    _assigningItems = true;
                     SelectedOption = items.FirstOrDefault(x => x.IsSelected);
+                    _assigningItems = false;
 
                     foreach (var item in items.ToArray())
                     {
@@ -70,10 +73,10 @@ namespace SylaLia.V2.ViewModels
                     }
                 });
 
-            // Every non-default selection, including the pre-selected one at list assignment, is
+            // Every non-default selection, except the pre-selected one at list assignment, is
             // published as its ContextObject and hides the overlay.
             SelectedItemObservable = this.WhenAnyValue(x => x.SelectedOption)
-                                         .Where(x => !x.IsDefault())
+                                         .Where(x => !x.IsDefault() && !_assigningItems)
                                          .Select(x=>x.ContextObject);
 
             SelectedItemObservable
