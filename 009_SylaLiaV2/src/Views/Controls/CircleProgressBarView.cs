@@ -15,8 +15,8 @@ namespace SylaLia.V2.Views.Controls
         const float SweepAngle = 360;
 
         /// <summary>
-        /// The bindable type is float, so values set through the double property get boxed as
-        /// double and cast back to float in the getter.
+        /// The bindable type is float, so values set through the double property are converted
+        /// to float before they are stored.
         /// </summary>
         public static readonly BindableProperty ProgressProperty = BindableProperty.Create(
             propertyName: nameof(Progress),
@@ -29,7 +29,7 @@ namespace SylaLia.V2.Views.Controls
         public double Progress
         {
             get => (float)GetValue(ProgressProperty);
-            set => SetValue(ProgressProperty, value);
+            set => SetValue(ProgressProperty, (float)value);
         }
 
         /// <summary>
@@ -55,9 +55,8 @@ namespace SylaLia.V2.Views.Controls
             var min = Math.Min(info.Width, info.Height);
             var max = Math.Max(info.Width, info.Height);
 
-            // Always shifts along x, so the ring is centred only when the surface is wider than
-            // tall.
-            canvas.Translate((max - min) / 2, 0);
+            // Shifts along the longer side so the ring is centred on the surface.
+            canvas.Translate((info.Width - min) / 2, (info.Height - min) / 2);
 
             canvas.Clear();
 
