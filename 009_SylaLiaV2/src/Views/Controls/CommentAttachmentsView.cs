@@ -44,9 +44,17 @@ namespace SylaLia.V2.Views.Controls
             base.OnBindingContextChanged();
             if(BindingContext is ICommentAttachments vm)
             {
-                // This applies the visibility rule once for a new context. With HideIfNoContent
+                // This applies the visibility rule for a new context, keeping IsVisible bound to
+                // HasContent when HideIfNoContent is true. With HideIfNoContent
                 // false the control stays visible even when there is nothing to show.
-                IsVisible = vm.HasContent || !HideIfNoContent;
+                if (HideIfNoContent)
+                {
+                    SetBinding(IsVisibleProperty, new Binding(nameof(ICommentAttachments.HasContent), BindingMode.OneWay));
+                }
+                else
+                {
+                    IsVisible = true;
+                }
             }
             else
             {
