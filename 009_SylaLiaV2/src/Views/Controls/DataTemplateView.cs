@@ -123,11 +123,15 @@ namespace SylaLia.V2.Views.Controls
 
         private View CreateItemView(object item, DataTemplate dataTemplate)
         {
-            // A null item sets the empty view here, but the view returned below still replaces it
-            // as Content on the main thread.
+            // A null item sets the empty view here and returns it when one is configured, so it
+            // stays as Content on the main thread.
             if(item is null)
             {
                 UpdateEmptyView();
+                if (_emptyView != null)
+                {
+                    return _emptyView;
+                }
             }
 
             if (dataTemplate is DataTemplate template)
