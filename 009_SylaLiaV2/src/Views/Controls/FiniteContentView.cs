@@ -32,11 +32,11 @@ namespace SylaLia.V2.Views.Controls
 		{
 			if (heightConstraint <= 0 || double.IsInfinity(heightConstraint))
 			{
-				return base.OnMeasure(widthConstraint, widthConstraint);
+				return base.OnMeasure(widthConstraint, heightConstraint);
 			}
 
 			var maxHeight = MaxHeight;
-			var so = base.OnMeasure(widthConstraint, widthConstraint);
+			var so = base.OnMeasure(widthConstraint, heightConstraint);
 
 			// Content shorter than MaxHeight is reported one unit taller, so a 120 request becomes
 			// 121. Content of 300 or more is clamped to MaxHeight.
