@@ -18,7 +18,8 @@ namespace SylaLia.V2.Views.Controls
         {
             get => GetValue(ProgressColorsProperty) as GradeItemColor[];
             // The setter validates and sorts, but setting the bindable property directly, for
-            // example through a binding, skips ConfirmItems.
+            // example through a binding, skips ConfirmItems, so the lookup below sorts the stops
+            // itself.
             set => SetValue(ProgressColorsProperty, ConfirmItems(value));
         }
 
@@ -61,13 +62,15 @@ namespace SylaLia.V2.Views.Controls
             var arr = ProgressColors;
             var currentProgress = Progress;
 
-            if (arr == null)
+            if (arr == null || arr.Length == 0)
             {
                 return Color.Black;
             }
 
+            arr = arr.OrderBy(a => a.Progress).ToArray();
+
             // Last stop at or below Progress and first stop at or above it; the interpolation
-            // relies on ProgressColors being sorted ascending, which ConfirmItems ensures.
+            // relies on the stops being sorted ascending.
             var min = arr.Where(a => a.Progress <= currentProgress).LastOrDefault();
             var max = arr.Where(a => a.Progress >= currentProgress).FirstOrDefault();
             // The names are crossed on purpose: the range runs from the upper stop to the lower
@@ -160,10 +163,11 @@ namespace SylaLia.V2.Views.Controls
         {
             var grade = (GradeSpan)bindable;
             var gradeTypesProgressColors = (GradeTypesColors[])newValue;
-            if (!grade.SetProgressColors(gradeTypesProgressColors))
+            if (!grade.SetProgressColors(gradeTypesProgressColors, grade.GradeType)
+                && !grade.SetProgressColors(gradeTypesProgressColors))
             {
-                // Throws when the table has no entry for GradeType.Unknown, which is the type this
-                // handler looks up, or when that entry has no colours.
+                // Throws when the table has no usable entry for the current GradeType and none for
+                // GradeType.Unknown, which this handler falls back to, or when that entry has no colours.
                 throw new ArgumentException("GradeSpan GradeTypesProgressColors not contains Unknown value");
             }
         }
