@@ -56,8 +56,8 @@ namespace SylaLia.V2.Views.Controls
 				var availableSpace = height - miscElementsSize;
 				var delayedContentContainerRowNumber = GetRow(DelayedContentContainer);
 				// Example: height 400 leaves 400 - 146 = 254, so a Size of 300 shrinks to 254. A
-				// height under 146 gives a negative row height.
-				var animationSize = Math.Min(availableSpace, Size);
+				// height under 146 gives a row height of zero.
+				var animationSize = Math.Max(0, Math.Min(availableSpace, Size));
 				RowDefinitions[delayedContentContainerRowNumber].Height = animationSize;
 
 				if (DelayedContentContainer.Content.IsDefault())
