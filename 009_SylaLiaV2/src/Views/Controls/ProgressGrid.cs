@@ -14,8 +14,8 @@ namespace SylaLia.V2.Views.Controls
         {
             get => GetValue(ProgressColorsProperty) as GradeItemColor[];
             // Only this setter validates and sorts the stops. A value set through
-            // ProgressColorsProperty or a binding is stored as given, yet the lookup below expects
-            // stops sorted by Progress.
+            // ProgressColorsProperty or a binding is stored as given, so the lookup below sorts the
+            // stops by Progress itself.
             set => SetValue(ProgressColorsProperty, ConfirmItems(value));
         }
 
@@ -64,10 +64,12 @@ namespace SylaLia.V2.Views.Controls
 
         private static Color GetCurrentColor(GradeItemColor[] colors, double progress)
         {
-            if (colors == null)
+            if (colors == null || colors.Length == 0)
             {
                 return Color.Black;
             }
+
+            colors = colors.OrderBy(a => a.Progress).ToArray();
 
             var fromInfo = colors.Where(a => a.Progress <= progress)?.LastOrDefault();
             var toInfo = colors.Where(a => a.Progress >= progress)?.FirstOrDefault();
