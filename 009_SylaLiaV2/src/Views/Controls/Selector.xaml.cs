@@ -156,6 +156,13 @@ namespace SylaLia.V2.Views.Controls
             Content = grid;
             // Skip(1) drops the Selection view, so titles[i] matches Items[i].
             titles = grid.Children.Skip(1).Select(x => x as Label).ToArray();
+            // Places the highlight on the current index once the grid gives it a size.
+            Selection.SizeChanged += (s, e) => ((View)s).TranslationX =
+                SelectedIndex > 0 && SelectedIndex < titles.Length ? (((View)s).Width + Spacing) * SelectedIndex : 0;
+            if (SelectedIndex >= 0 && SelectedIndex < titles.Length)
+            {
+                titles[SelectedIndex].TextColor = SelectedTitleColor;
+            }
         }
 
         private View CreateViewFor(object item)
@@ -228,9 +235,9 @@ namespace SylaLia.V2.Views.Controls
                 );
             }
 
-            // Both indexes must lie within titles.
-            titles[newIndex].TextColor = SelectedTitleColor;
-            titles[oldIndex].TextColor = UnselectedTitleColor;
+            // Indexes outside titles are skipped. The new title is colored last.
+            if (oldIndex >= 0 && oldIndex < titles.Length) titles[oldIndex].TextColor = UnselectedTitleColor;
+            if (newIndex >= 0 && newIndex < titles.Length) titles[newIndex].TextColor = SelectedTitleColor;
         }
         #endregion
     }
