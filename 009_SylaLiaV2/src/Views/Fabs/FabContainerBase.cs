@@ -144,9 +144,10 @@ namespace SylaLia.V2.Views.Fabs
             if (!(bindable is FabContainerBase fab) || !(newvalue is bool manualActivation))
                 throw new ArgumentException("FabContainerBase ManualActivation misconfiguration");
 
-            // In Combined mode, turning this off calls Deactivate directly, even when an enabled
-            // item would keep the button shown.
+            // In Combined mode, turning this off keeps the button shown while an item can still run.
             if (manualActivation)
+                fab.Activate();
+            else if (fab.ActivationType == FabActivationType.Combined && fab.ItemsCanExecute)
                 fab.Activate();
             else
                 fab.Deactivate();
@@ -228,9 +229,9 @@ namespace SylaLia.V2.Views.Fabs
 
         public override void Activate()
         {
-            // An already active container is left alone, so repeated triggers do not restart the
-            // animation.
-            if (Active)
+            // An already active container with no animation running is left alone, so repeated
+            // triggers do not restart the animation.
+            if (Active && !this.AnimationIsRunning(FabAnimationToken))
                 return;
 
             // Activate re-checks the current state, so a direct call from outside cannot show the
@@ -284,9 +285,8 @@ namespace SylaLia.V2.Views.Fabs
 
         public override void Deactivate()
         {
-            // Deactivate never checks ActivationType, so a manual false hides the button even when
-            // items could still run.
-            if (!Active)
+            // Deactivate never checks ActivationType; the callers decide when to hide.
+            if (!Active && !this.AnimationIsRunning(FabAnimationToken))
                 return;
 
             if (this.AnimationIsRunning(FabAnimationToken))
