@@ -188,6 +188,7 @@ namespace SylaLia.V2.Views.Fabs {
 			// Every change drives Activate or Deactivate directly, in addition to any throttled
 			// subscription wired in SetCommand.
 			if(manualActivation) fabItemBase.Activate();
+			else if(fabItemBase.ActivationType == FabActivationType.Combined && fabItemBase.Command?.CanExecute(fabItemBase.CommandParameter ?? Unit.Default) != false) fabItemBase.Activate();
 			else fabItemBase.Deactivate();
 		}
 
@@ -211,7 +212,7 @@ namespace SylaLia.V2.Views.Fabs {
 			
 			//shared observables
 			var canExecuteChanged = LoggerEx.LogInformation(command.Events().CanExecuteChanged
-				.Select(_ => Command.CanExecute(Unit.Default))
+				.Select(_ => command.CanExecute(Unit.Default))
 				.Throttle(TimeSpan.FromMilliseconds(250))
 				.DistinctUntilChanged()
 				.ObserveOn(RxApp.MainThreadScheduler), x => $"{nameof(FabItemBase)} command can execute changed to \"{x}\"");
