@@ -51,8 +51,8 @@ namespace SylaLia.V2.Views.Fabs {
 		{
             if(HideOnDeactivation)
                 TranslationY = 0;
-			// Buttons rest at partial opacity, not fully transparent, before they are shown again.
-			Opacity = 0.2;
+			// Buttons rest fully transparent before they are shown again.
+			Opacity = 0;
 		}
 
 		/// <summary>
