@@ -221,6 +221,10 @@ namespace SylaLia.V2.Views
                 PanLayer.Children.Clear();
 
             AddPanZones();
+
+            if (_pan != null)
+                foreach (var v in PanLayer.Children)
+                    v.GestureRecognizers.Add(_pan);
         }
 
         void AddPanZones()
@@ -426,7 +430,7 @@ namespace SylaLia.V2.Views
                             {
                                 // Below the smallest anchor the same damping uses the overshoot as
                                 // a share of _minAnchor, and the result never goes under 0. If
-                                // _minAnchor is 0, this share is not a finite number.
+                                // _minAnchor is 0, this share is not a finite number and the result is 0.
                                 newValue = _panStartedAt + p *
                                                Math.Max(0,
                                                         Math.Min(1,
@@ -436,7 +440,7 @@ namespace SylaLia.V2.Views
                                                                       )
                                                                 )
                                                        );
-                                if (newValue < 0)
+                                if (newValue < 0 || double.IsNaN(newValue))
                                     newValue = 0;
                                 
                                 translationEdgeReached = true;
@@ -479,6 +483,7 @@ namespace SylaLia.V2.Views
                 .PanUpdated
                 .Where(a => a.StatusType == GestureStatus.Completed || a.StatusType == GestureStatus.Canceled)
                 .Throttle(TimeSpan.FromMilliseconds(50))
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(async a =>
                            {
                                _panStartedAt = 0;
