@@ -183,7 +183,7 @@ namespace SylaLia.V2.Views
                     return false;
 
                 if (_scrollView != null)
-                    return _scrollViewVisibleContentSize - (_scrollView.ScrollY + _scrollViewVisibleFrame) <= _translationCompensator.Height;
+                    return _scrollViewVisibleContentSize - _scrollView.ScrollY <= _translationCompensator.Height;
 
                 return false;
             }
@@ -207,9 +207,9 @@ namespace SylaLia.V2.Views
                         return false;
 
                     // delta is the scroll distance still left to the bottom, and percent is that
-                    // distance as a share of the whole scrollable height.
+                    // distance as a multiple of the visible frame height.
                     var delta = _scrollViewVisibleContentSize - _scrollView.ScrollY;
-                    var percent = delta / _scrollViewVisibleContentSize;
+                    var percent = delta / _scrollViewVisibleFrame;
                     return percent > _remainScrollFrameToSwipeUpCanExecute;
                 }
 
