@@ -182,7 +182,7 @@ namespace SylaLia.V2.Views
         {
             // A relative tolerance, so near 0 only exact equality passes.
             var tolerance = Math.Max(Math.Abs(first), Math.Abs(second)) * 1E-15;
-            return Math.Abs(first - second) < tolerance;
+            return Math.Abs(first - second) <= tolerance;
         }
 
         private static void SetSafeArea(Thickness safeArea)
