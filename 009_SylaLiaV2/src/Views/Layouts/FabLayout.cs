@@ -34,9 +34,9 @@ namespace SylaLia.V2.Views.Layouts
             }
         }
 
-        protected override void OnChildRemoved(Element child)
+        protected override void OnChildRemoved(Element child, int oldLogicalIndex)
         {
-            base.OnChildRemoved(child);
+            base.OnChildRemoved(child, oldLogicalIndex);
 
             if (child is Fab fab)
             {
