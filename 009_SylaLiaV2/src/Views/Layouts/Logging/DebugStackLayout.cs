@@ -10,7 +10,7 @@ namespace SylaLia.V2.Views.Layouts.Logging
         /// Bindable alias for DebugName. Its OneTime default mode means a binding on it is read
         /// once and later source changes are not picked up.
         /// </summary>
-        public static readonly Xamarin.Forms.BindableProperty DebugNameWireUpProperty = Xamarin.Forms.BindableProperty.Create("DebugNameWireUp", typeof(Xamarin.Forms.View), typeof(DebugStackLayout), default(Xamarin.Forms.View), defaultBindingMode: Xamarin.Forms.BindingMode.OneTime, propertyChanged: OnDebugNameWireUpPropertyChanged);
+        public static readonly Xamarin.Forms.BindableProperty DebugNameWireUpProperty = Xamarin.Forms.BindableProperty.Create("DebugNameWireUp", typeof(string), typeof(DebugStackLayout), default(string), defaultBindingMode: Xamarin.Forms.BindingMode.OneTime, propertyChanged: OnDebugNameWireUpPropertyChanged);
 
         public string DebugNameWireUp
         {
