@@ -195,11 +195,11 @@ namespace SylaLia.V2.Views.Layouts
             inAnim.Add(0, 0.75, animOverlayIn);
             inAnim.Add(0.75, 1, animBackgroundFadeIn);
 
-            // All overlays share one animation token, so starting a new show cancels any running
-            // show or hide, and that one finishes without reaching its end state.
-            if (this.AnimationIsRunning(overlayAnimationToken))
+            // Overlays share one animation token per view, so a show started while this overlay's
+            // hide still runs cancels that hide, which finishes without reaching its end state.
+            if (overlayView.AnimationIsRunning(overlayAnimationToken))
             {
-                this.AbortAnimation(overlayAnimationToken);
+                overlayView.AbortAnimation(overlayAnimationToken);
             }
 
             inAnim?.Commit(overlayView,
@@ -232,6 +232,7 @@ namespace SylaLia.V2.Views.Layouts
                 return;
             }
 
+            var needReleaseBlock = NeedReleaseBlock;
             overlay.ChangeState(OverlayState.Hiding);
             var overlayView = (View)overlay;
             var positionY = overlay.Options.Position switch
@@ -247,7 +248,7 @@ namespace SylaLia.V2.Views.Layouts
                 overlayView.TranslationY, positionY, Easing.CubicOut);
             // Only when this is the last shown overlay does the background fade out, during the
             // first 25% of the animation; otherwise the dimming stays for the overlays still open.
-            var inAnim = NeedReleaseBlock
+            var inAnim = needReleaseBlock
                 ? new Animation
                 {
                     {0, 0.25, new Animation(
