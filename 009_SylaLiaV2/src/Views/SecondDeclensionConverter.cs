@@ -46,8 +46,10 @@ namespace SylaLia.V2.Views
 
       if (actualCulture.Name == "ru")
       {
-        // Chooses the form by the last digit only, so 11, 12 and 21 get the same form as 1, 2 and
-        // 1.
+        // Chooses the form by the last digit, except that values ending in 11 to 14 take the
+        // genitive plural.
+        if (str.EndsWith("11") || str.EndsWith("12") || str.EndsWith("13") || str.EndsWith("14"))
+          return result(Localize.SecondDecPl0);
         if (str.EndsWith("0") || str.EndsWith("5") || str.EndsWith("6") || str.EndsWith("7") || str.EndsWith("8") || str.EndsWith("9"))
           return result(Localize.SecondDecPl0);
         if (str.EndsWith("2") || str.EndsWith("3") || str.EndsWith("4"))
