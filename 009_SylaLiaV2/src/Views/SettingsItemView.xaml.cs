@@ -152,11 +152,11 @@ namespace SylaLia.V2.Views
 
             string text;
 
-            // As with Text, a null caption throws; the default string.Empty leaves the
-            // right-aligned caption empty.
-            if (bindable is SettingsItemView && newvalue is string)
+            // Unlike Text, a null caption is shown as empty; the default string.Empty also leaves
+            // the right-aligned caption empty.
+            if (bindable is SettingsItemView && (newvalue is string || newvalue == null))
             {
-                text = newvalue as string;
+                text = newvalue as string ?? string.Empty;
             }
             else
             {
