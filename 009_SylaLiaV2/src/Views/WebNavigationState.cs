@@ -36,6 +36,8 @@ namespace SylaLia.V2.Views
                 Type = args.NavigationEvent switch
                 {
                     WebNavigationEvent.NewPage => WebNavigationType.Navigating,
+                    WebNavigationEvent.Back => WebNavigationType.Navigating,
+                    WebNavigationEvent.Forward => WebNavigationType.Navigating,
                     WebNavigationEvent.Refresh => WebNavigationType.Navigating,
                     _ => WebNavigationType.Faulted
                 },
