@@ -53,6 +53,7 @@ namespace SylaLia.V2.Views
                         .Select(a => (WebNavigationState) a)
                 )
                 .LogDebug(a => $"Navigating: {a.Type} - {a.Url}")
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(s => State = s)
                 .DisposeWith(activatedLifetime);
 
