@@ -26,14 +26,14 @@ namespace SylaLia.V2.Views.Controls
         }
 
         /// <summary>
-        /// The array has to contain an Unknown entry with colours, since every lookup falls back to
-        /// it; without one, setting the array throws.
+        /// Colours come from the entry for the current GradeType, with the Unknown entry as the
+        /// fallback; setting an array with neither throws.
         /// </summary>
         private static void OnGradeTypesProgressColorsChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var layout = (GradeCircleBarLayout)bindable;
             var colors = (GradeTypesColors[])newValue;
-            var success = layout.SetProgressColors(colors, GradeType.Unknown);
+            var success = layout.SetProgressColors(colors, layout.GradeType);
             if (!success)
                 throw new ArgumentException("GradeCircleBarLayout GradeTypesProgressColors not contains Unknown value");
         }

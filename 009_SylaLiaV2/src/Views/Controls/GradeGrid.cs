@@ -32,9 +32,9 @@ namespace SylaLia.V2.Views.Controls
 			var control = (GradeGrid)bindable;
 			var colors = (GradeTypesColors[])newValue;
 
-			// Only the Unknown entry is required here: a colour set without a non-empty Unknown
-			// entry throws, even if it covers every other type.
-			if (!control.SetProgressColors(colors, GradeType.Unknown))
+			// Colours come from the entry for the current GradeType, falling back to Unknown; a
+			// table without either throws.
+			if (!control.SetProgressColors(colors, control.GradeType))
 			{
 				throw new ArgumentException($"{nameof(GradeGrid)} {nameof(GradeTypesProgressColors)} not contains {nameof(GradeType.Unknown)} value");
 			}
