@@ -358,11 +358,10 @@ namespace SylaLia.V2.Views.Fabs {
         private void SetCommand(ICommand command) {
             WireupCommand();
             
-            // CanExecute is read through the Command property, so it queries the current command,
-            // not necessarily the one passed in. A 250 ms throttle collapses bursts, and
+            // CanExecute is read from the command passed in. A 250 ms throttle collapses bursts, and
             // duplicates are dropped before the result is handled on the UI thread.
             var canExecute = command.Events().CanExecuteChanged
-                .Select(_ => Command.CanExecute(CommandParameter ?? Unit.Default))
+                .Select(_ => command.CanExecute(CommandParameter ?? Unit.Default))
                 .Throttle(TimeSpan.FromMilliseconds(250))
                 .DistinctUntilChanged()
                 .ObserveOn(RxApp.MainThreadScheduler)
