@@ -356,6 +356,7 @@ namespace SylaLia.V2.Views
                 .PanUpdated
                 .Where(a => a.StatusType == GestureStatus.Completed || a.StatusType == GestureStatus.Canceled)
                 .Throttle(TimeSpan.FromMilliseconds(50))
+                .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(async a =>
                 {
                     _panStartedAt = 0;

@@ -105,6 +105,7 @@ namespace SylaLia.V2.Views.Layouts
             .PanUpdated
             .Where(a => LayoutEx.IsFinished(a.StatusType))
             .Throttle(TimeSpan.FromMilliseconds(50))
+            .ObserveOn(RxApp.MainThreadScheduler)
             .Subscribe(async a =>
             {
                // After a gesture ends without triggering an action, the overlay springs back to
