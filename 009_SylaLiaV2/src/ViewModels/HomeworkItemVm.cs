@@ -98,5 +98,11 @@ namespace SylaLia.V2.ViewModels
         /// With Id 5 the prefix reads "hw5".
         /// </summary>
         public string FilePrefix => $"hw{Id}";
+
+        public override void Dispose()
+        {
+            timeManager.Dispose();
+            base.Dispose();
+        }
     }
 }

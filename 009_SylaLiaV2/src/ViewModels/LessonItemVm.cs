@@ -89,5 +89,11 @@ namespace SylaLia.V2.ViewModels
             TimeState != ScheduleTimeState.Started && TimeState != ScheduleTimeState.IsEnding
                 ? TimeSpan.Zero
                 : TimeSpan.FromSeconds(ParticipateInterval.TotalSeconds - TimeInfo.PassedPeriodFromStart.TotalSeconds);
+
+        public override void Dispose()
+        {
+            timeManager.Dispose();
+            base.Dispose();
+        }
     }
 }
