@@ -309,10 +309,8 @@ namespace SylaLia.V2.ViewModels
             if (!data.HomeworkCommentAttachments.IsDefault())
             {
                 HomeworkAttachments?.Dispose();
-                // The homework attachments are created only once. The ??= pattern keeps the
-                // existing instance, so the dispose call above would leave a disposed object in
-                // place whenever one already exists.
-                _ = HomeworkAttachments ?? (HomeworkAttachments = commentAttachmentsFactory(data.HomeworkCommentAttachments, Item));
+                // The old instance is disposed and replaced by one for this data.
+                HomeworkAttachments = commentAttachmentsFactory(data.HomeworkCommentAttachments, Item);
             }
         }
     }
