@@ -35,6 +35,9 @@ namespace SylaLia.Tests
             var validated = await auth.ValidateCode(CampusServer.Phone, code);
             token = TokenInfo.Create(validated.Data.Token);
             Assert.Equal(TokenType.PreAuth, token.Type);
+            // A route that needs a role token is not sent with the sign-in token; one that takes no token still is.
+            Assert.IsType<TokenException>((await Assert.ThrowsAnyAsync<Exception>(() => Api<IUsersService>().GetStudent())).InnerException);
+            await auth.RequestCode(CampusServer.Phone);
 
             var roles = await Api<IUsersService>().GetUserRoles();
             var student = roles.Data.Convert().First(x => x.RoleType == UserRoleType.Student);
