@@ -6,6 +6,7 @@ using SylaLia.V2;
 using SylaLia.V2.Services;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views;
+using SylaLia.V2.Views.Controls;
 using Xamarin.Forms;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
@@ -168,6 +169,14 @@ namespace SylaLia.Tests
             {
                 Store.Current.FailingPath = null;
             }
+        }
+
+        [Fact]
+        public void HomesLoadingViewLaysOutInASpaceShorterThanItsFixedRows()
+        {
+            // As Home declares it, squeezed (by the keyboard, say) under the 146 its fixed rows take.
+            Assert.Null(Phone.Do(() => Record.Exception(() =>
+                new LoadingView { Size = 256, AnimationSource = typeof(CombinedLoadingAnimation) }.Layout(new Rectangle(0, 0, 300, 100)))));
         }
 
         [Fact]

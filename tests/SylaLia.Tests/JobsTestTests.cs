@@ -11,6 +11,7 @@ using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Models.Test;
 using SylaLia.V2.Services.ExpiredUploader;
 using SylaLia.V2.Services.ItemsCache;
+using SylaLia.V2.Services.PlatformServices;
 using SylaLia.V2.ViewModels;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
@@ -285,6 +286,25 @@ namespace SylaLia.Tests
             Assert.NotNull(await cache.GetByKeyAsync(Quiz));
             await cache.Remove(Quiz);
             Phone.Command("back");
+        }
+
+        [Fact]
+        public void ALoadingDialogHiddenAfterTwoDelayedShowsStaysHidden()
+        {
+            // As the results page shows it: delayed, around a request; asked twice before the delay runs out, then hidden.
+            var dialog = Phone.Do(() => CompositionRoot.Resolve<ILoadingDialog>());
+            try
+            {
+                Phone.Do(() => { dialog.Show(100); dialog.Show(100); dialog.Hide(); return 0; });
+                // Well past both delays, the dialog has not come up.
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                while (watch.ElapsedMilliseconds < 600 && !Phone.Do(() => dialog.IsShowing)) System.Threading.Thread.Sleep(50);
+                Assert.False(Phone.Do(() => dialog.IsShowing));
+            }
+            finally
+            {
+                Phone.Do(() => { dialog.Hide(); return 0; });
+            }
         }
 
         [Fact]
