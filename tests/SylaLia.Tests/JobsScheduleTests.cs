@@ -253,6 +253,39 @@ namespace SylaLia.Tests
             }
         }
 
+        [Fact]
+        public void AnIntervalSourceThatCompletesLeavesLaterIntervalsReportingTheirLoading()
+        {
+            Home();
+            var repository = CompositionRoot.Resolve<IItemsRepository<Guid, ScheduleEventData>>();
+            var reports = new System.Collections.Concurrent.ConcurrentQueue<IntervalLoadingStateChangedArgs>();
+            var first = new DateTimeInterval(new DateTimeOffset(2001, 3, 5, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2001, 3, 6, 0, 0, 0, TimeSpan.Zero));
+            var second = new DateTimeInterval(new DateTimeOffset(2001, 4, 9, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2001, 4, 10, 0, 0, 0, TimeSpan.Zero));
+            bool Loaded(DateTimeInterval interval) => reports.Any(x => interval.Equals(x.Interval) && x.State != IntervalLoadingState.Loading);
+
+            using (repository.IntervalLoadingStateChanged.Subscribe(reports.Enqueue))
+            using (repository.AddInterval(Observable.Return(first)))
+            {
+                // The first source completes at once; once its loading ends, another interval still gets its states.
+                Until(() => Loaded(first));
+                using (repository.AddInterval(Observable.Return(second)))
+                {
+                    Until(() => Loaded(second));
+                }
+            }
+        }
+
+        [Fact]
+        public void RemovingTheLastIntervalSourceLeavesNoIntervals()
+        {
+            var intervals = new IntervalCollection();
+            var source = Observable.Return(new DateTimeInterval(new DateTimeOffset(2001, 3, 5, 0, 0, 0, TimeSpan.Zero), new DateTimeOffset(2001, 3, 6, 0, 0, 0, TimeSpan.Zero)));
+            intervals.Add(source);
+            Until(() => intervals.Current.Count() == 1);
+            intervals.Remove(source);
+            Until(() => !intervals.Current.Any());
+        }
+
         /// <summary>Taps the option of the filter's open list that has this name.</summary>
         private static void TapOption(string name)
         {
