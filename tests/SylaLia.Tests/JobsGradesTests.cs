@@ -17,6 +17,8 @@ using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Services.DialogService;
 using SylaLia.V2.Services.Schedule;
 using SylaLia.V2.ViewModels;
+using SylaLia.V2.Views.Controls;
+using Xamarin.Forms;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
 
@@ -70,6 +72,27 @@ namespace SylaLia.Tests
             Assert.DoesNotMatch("Vocabulary quiz", screen);
             Phone.Command("back");
             Phone.Command("back");
+        }
+
+        [Fact]
+        public void TheTabSelectorShowsATabChosenBeforeLayoutAndKeepsItWhenTappedAgain()
+        {
+            // As SubjectGradesPage does: the last tab is chosen before the selector has its size.
+            var selector = Phone.Do(() => new Selector { Padding = 0, Items = new object[] { "A", "B", "C" }, SelectedIndex = 2, SelectedTitleColor = Color.Red, UnselectedTitleColor = Color.Gray });
+            Label Third() => (Label)((Grid)selector.Content).Children[3];
+            Phone.Do(() =>
+            {
+                // As the platform does: the selector builds its tabs once it has its size, then its renderers lay them out.
+                selector.Layout(new Rectangle(0, 0, 300, 40));
+                foreach (var view in new VisualElement[] { selector, (Grid)selector.Content }.Concat(((Grid)selector.Content).Children)) view.IsPlatformEnabled = true;
+                selector.ForceLayout();
+                return true;
+            });
+            Assert.Equal(Color.Red, Phone.Do(() => Third().TextColor));
+            Until(() => ((Grid)selector.Content).Children[0].TranslationX > 0);
+
+            Phone.Do(() => { ((TapGestureRecognizer)Third().GestureRecognizers[0]).Command.Execute(null); return true; });
+            Assert.Equal(Color.Red, Phone.Do(() => Third().TextColor));
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using SylaLia.V2.Services;
 using SylaLia.V2.Services.ItemsCache;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.Views;
+using Xamarin.Forms;
 using Xamarin.Essentials.Host;
 using Xunit;
 using Xunit.Sdk;
@@ -79,6 +80,22 @@ namespace SylaLia.Tests
             WaitFor("^== LessonVcsPage");
             WaitFor("web https://conference.example:443/algebra-7b-discriminant#userInfo.displayName=%22Olena%20Kovalenko%22$");
             Until(() => Phone.Do(() => (Phone.Screen.TopPage as LessonVcsPage)?.ViewModel?.State) == VcsState.Connected, "the call is connected");
+
+            // Back inside the call's web view (the Forward case is the same) is a navigation, not a failure.
+            VcsState State() => Phone.Do(() => ((LessonVcsPage)Phone.Screen.TopPage).ViewModel.State);
+            void Browse(bool navigated) => Phone.Do(() =>
+            {
+                var web = (WebView)((LessonVcsPage)Phone.Screen.TopPage).FindByName<WebStatefulViewBase>("WebView").Content;
+                var source = (UrlWebViewSource)web.Source;
+                if (navigated) ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.Back, source, source.Url, WebNavigationResult.Success));
+                else ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.Back, source, source.Url));
+                return true;
+            });
+            Browse(navigated: false);
+            Until(() => State() != VcsState.Connected, "the call follows the back navigation");
+            Assert.Equal(VcsState.Connecting, State());
+            Browse(navigated: true);
+            Until(() => State() == VcsState.Connected, "the call is connected again");
 
             Tap("LeaveCircuit");
             Tap("button \"Yes\"");
