@@ -17,6 +17,8 @@ using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Services.DialogService;
 using SylaLia.V2.Services.Schedule;
 using SylaLia.V2.ViewModels;
+using SylaLia.V2.Views.Controls;
+using Xamarin.Forms;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
 
@@ -73,6 +75,27 @@ namespace SylaLia.Tests
         }
 
         [Fact]
+        public void TheTabSelectorShowsATabChosenBeforeLayoutAndKeepsItWhenTappedAgain()
+        {
+            // As SubjectGradesPage does: the last tab is chosen before the selector has its size.
+            var selector = Phone.Do(() => new Selector { Padding = 0, Items = new object[] { "A", "B", "C" }, SelectedIndex = 2, SelectedTitleColor = Color.Red, UnselectedTitleColor = Color.Gray });
+            Label Third() => (Label)((Grid)selector.Content).Children[3];
+            Phone.Do(() =>
+            {
+                // As the platform does: the selector builds its tabs once it has its size, then its renderers lay them out.
+                selector.Layout(new Rectangle(0, 0, 300, 40));
+                foreach (var view in new VisualElement[] { selector, (Grid)selector.Content }.Concat(((Grid)selector.Content).Children)) view.IsPlatformEnabled = true;
+                selector.ForceLayout();
+                return true;
+            });
+            Assert.Equal(Color.Red, Phone.Do(() => Third().TextColor));
+            Until(() => ((Grid)selector.Content).Children[0].TranslationX > 0);
+
+            Phone.Do(() => { ((TapGestureRecognizer)Third().GestureRecognizers[0]).Command.Execute(null); return true; });
+            Assert.Equal(Color.Red, Phone.Do(() => Third().TextColor));
+        }
+
+        [Fact]
         public void AGradedTestOpensItsResultsAndAGradedHomeworkItsDetails()
         {
             OpenCourse("Algebra");
@@ -106,7 +129,7 @@ namespace SylaLia.Tests
             var graded = new EventGradeData { Mark = 73.6, EventType = ScheduleEventType.Lesson, Grade = "74%" };
             Assert.Equal(0.73, Phone.Do(() => new EventGradeItemVm(graded, null, null, Visits(new List<string>()), null, null)).ScoreProgress);
 
-            // A course: its average rounds, its kinds' averages truncate, a kind without grades has none.
+            // A course: its average and its kinds' averages round, a kind without grades has none.
             var info = new AverageGradesInfo
             {
                 Id = Guid.NewGuid(), Name = "Algebra", Grade = 87.5,
@@ -115,7 +138,7 @@ namespace SylaLia.Tests
             var course = new AverageCourseGradesItemVm((AverageGradesItemModel)info, null);
             Assert.Equal((info.Id, "88"), (course.CourseId, course.AverageGrade));
             Assert.Equal(0.875, course.AverageGradeProgress, 9);
-            Assert.Equal(new[] { (ScheduleEventType.Test, "87%"), (ScheduleEventType.Lesson, (string)null) }, course.Grades.Select(x => (x.ScheduleEventType, x.Grade)));
+            Assert.Equal(new[] { (ScheduleEventType.Test, "88%"), (ScheduleEventType.Lesson, (string)null) }, course.Grades.Select(x => (x.ScheduleEventType, x.Grade)));
         }
 
         [Fact]
