@@ -109,7 +109,7 @@ namespace PhoneHost
     /// <summary>The loading dialog the screen shows over the page while it is up.</summary>
     public class PlatformLoadingDialog : LoadingDialog
     {
-        public string ShownText => IsShowing ? сurrentText ?? "" : null;
+        public string ShownText => IsShowing ? currentText ?? "" : null;
     }
 
     public class NotificationsCleaner : INotificationsCleaner

@@ -90,7 +90,7 @@ namespace SylaLia.V2.ViewModels
             AppliedState = plain.AppliedState;
         }
 
-        bool СanParticipate(ParticipateState state)
+        bool CanParticipate(ParticipateState state)
         {
             switch (state)
             {

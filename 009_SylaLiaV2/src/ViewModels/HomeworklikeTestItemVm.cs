@@ -68,6 +68,6 @@ namespace SylaLia.V2.ViewModels
                     ? remainInterval
                     : TimeSpan.Zero;
 
-        protected override bool @СanJoinWithTimeState(ScheduleTimeState timeState) => timeState.IsInCanJoinPeriod();
+        protected override bool CanJoinWithTimeState(ScheduleTimeState timeState) => timeState.IsInCanJoinPeriod();
     }
 }

@@ -74,6 +74,6 @@ namespace SylaLia.V2.ViewModels
         /// </summary>
         protected override bool CanJoinWithSubmitState(SubmitState submitState) => true;
 
-        protected override bool @СanJoinWithTimeState(ScheduleTimeState timeState) => timeState.IsInCanJoinPeriod();
+        protected override bool CanJoinWithTimeState(ScheduleTimeState timeState) => timeState.IsInCanJoinPeriod();
     }
 }

@@ -124,7 +124,7 @@ namespace SylaLia.V2.ViewModels
             return test;
         }
 
-        public async Task Сlear()
+        public async Task Clear()
         {
             await testCache
                 .Remove(test.Id);

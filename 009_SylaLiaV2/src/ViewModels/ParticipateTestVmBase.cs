@@ -373,7 +373,7 @@ namespace SylaLia.V2.ViewModels
                 // no response comes back, Guid.Empty is returned to the caller.
                 if (error != ErrorCodes.Unknown)
                 {
-                    await cacheSync.Сlear();
+                    await cacheSync.Clear();
                 }
 
                 if (!errorHandler.IsDefault())
@@ -387,7 +387,7 @@ namespace SylaLia.V2.ViewModels
                 return Guid.Empty;
             }
 
-            await cacheSync.Сlear();
+            await cacheSync.Clear();
 
             return response.Id;
         }

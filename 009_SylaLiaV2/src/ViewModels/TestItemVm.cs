@@ -81,7 +81,7 @@ namespace SylaLia.V2.ViewModels
             CanJoinObservable =
                 this
                     .WhenAnyValue(x => x.TimeState)
-                    .CombineLatest(statusData, СanParticipate)
+                    .CombineLatest(statusData, CanParticipate)
                     .LogInformation(x => $"Test {Name} CanJoin changed to \"{x}\"")
                     .DistinctUntilChanged()
                     .Replay(1);
@@ -106,9 +106,9 @@ namespace SylaLia.V2.ViewModels
         /// Joining needs valid, ready status data, a participate state that allows it, an untouched
         /// submission, and either the join window or an in-progress attempt that can be continued.
         /// </summary>
-        private bool СanParticipate(ScheduleTimeState timeState, TestStatusVm status)
+        private bool CanParticipate(ScheduleTimeState timeState, TestStatusVm status)
         {
-            Logger.Information("СanParticipate: TimeState - {TimeState}, Status - {Status}", timeState, status);
+            Logger.Information("CanParticipate: TimeState - {TimeState}, Status - {Status}", timeState, status);
 
             if (status.InvalidData || !status.CacheState.IsReady())
             {
@@ -117,7 +117,7 @@ namespace SylaLia.V2.ViewModels
 
             return status.ParticipateState.CanParticipate(Type.Is(CommonScheduleType.Mock)) &&
                    CanJoinWithSubmitState(status.SubmitState) &&
-                   (СanJoinWithTimeState(timeState) || status.ParticipateState == ParticipateState.CanContinue);
+                   (CanJoinWithTimeState(timeState) || status.ParticipateState == ParticipateState.CanContinue);
         }
 
         protected virtual bool CanJoinWithSubmitState(SubmitState submitState)
@@ -125,7 +125,7 @@ namespace SylaLia.V2.ViewModels
             return submitState == SubmitState.Intact;
         }
 
-        protected virtual bool СanJoinWithTimeState(ScheduleTimeState timeState)
+        protected virtual bool CanJoinWithTimeState(ScheduleTimeState timeState)
         {
             return timeState.IsInCanJoinPeriod();
         }

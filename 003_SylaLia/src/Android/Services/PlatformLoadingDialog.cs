@@ -13,7 +13,7 @@ namespace SylaLia.Android.Services
             base.Refresh();
             if (IsShowing)
             {
-                AndHUD.Shared.Show(MainActivity.CurrentActivity, сurrentText, -1, MaskType.Black);
+                AndHUD.Shared.Show(MainActivity.CurrentActivity, currentText, -1, MaskType.Black);
             }
             else
             {

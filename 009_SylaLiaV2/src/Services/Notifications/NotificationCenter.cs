@@ -30,7 +30,7 @@ namespace SylaLia.V2.Services.Notifications
         private readonly ILogger logger;
         private readonly IIntentManager intentManager;
         private readonly Func<PushNotificationData, NotificationLastOverlayVm> overlayVmFactory;
-        private readonly INotificationsCleaner сleaner;
+        private readonly INotificationsCleaner cleaner;
         private readonly IAccountService accountService;
         private readonly IItemsRepository<Guid, PushNotificationData> repository;
         private readonly IOverlayPresenter overlayPresenter;
@@ -49,7 +49,7 @@ namespace SylaLia.V2.Services.Notifications
             IAccountService accountService,
             Func<PushNotificationData, NotificationLastOverlayVm> overlayVmFactory,
             IItemsRepository<Guid, PushNotificationData> repository,
-            INotificationsCleaner сleaner,
+            INotificationsCleaner cleaner,
             IOverlayPresenter overlayPresenter,
             IAppTrackingService trackingService,
             Func<IPeriodicContainer> periodicContainer)
@@ -60,7 +60,7 @@ namespace SylaLia.V2.Services.Notifications
             this.overlayVmFactory = overlayVmFactory;
             this.overlayPresenter = overlayPresenter;
             this.accountService = accountService;
-            this.сleaner = сleaner;
+            this.cleaner = cleaner;
             
             // Every 30 seconds the dedupe list is emptied, so an id that arrives again after a
             // clear is handled a second time. The lock keeps the clear from racing the add in
@@ -339,7 +339,7 @@ namespace SylaLia.V2.Services.Notifications
         {
             OneSignal.Current.DeleteTags(new[] {UserIdTag, GroupTag});
             OneSignal.Current.RemoveExternalUserId(r => { });
-			сleaner.ClearAll();
+			cleaner.ClearAll();
             readySubject.OnNext(false);
             return Task.FromResult(0);
         }

@@ -14,7 +14,7 @@ namespace SylaLia.V2.Services.PlatformServices
         /// not shown.
         /// </summary>
         private bool changedtext = true;
-        protected string сurrentText;
+        protected string currentText;
         private string text;
 
         private IDisposable loadingShowDelay;
@@ -35,7 +35,7 @@ namespace SylaLia.V2.Services.PlatformServices
 
                 if (IsShowing)
                 {
-                    сurrentText = value;
+                    currentText = value;
                     Refresh();
                 }
             }
@@ -77,7 +77,7 @@ namespace SylaLia.V2.Services.PlatformServices
         public void Show()
         {
             changedtext = true;
-            сurrentText = Text;
+            currentText = Text;
             IsShowing = true;
             Refresh();
         }
@@ -85,7 +85,7 @@ namespace SylaLia.V2.Services.PlatformServices
         public void Show(String text)
         {
             changedtext = false;
-            сurrentText = text;
+            currentText = text;
             IsShowing = true;
             Refresh();
         }

@@ -26,7 +26,7 @@ namespace SylaLia.V2.ViewModels.Notifications
             IItemsRepository<Guid, PushNotificationData> repository,
             Func<DateTimeInterval, IPushNotificationsIntervalSource> sourceFactory,
             NotificationCenter notificationCenter,
-            INotificationsCleaner сleaner,
+            INotificationsCleaner cleaner,
             IIntentManager intentManager)
         {
             this.WhenActivated(d =>
@@ -72,7 +72,7 @@ namespace SylaLia.V2.ViewModels.Notifications
                         // The repository is wiped before the cleaner runs, so the list is empty
                         // even if clearing fails.
                         await repository.Wipe();
-                        сleaner.ClearAll();
+                        cleaner.ClearAll();
                     },
                     items.HasItems.ObserveOn(RxApp.MainThreadScheduler));
 
