@@ -338,22 +338,22 @@ namespace SylaLia.V2.Views.Layouts
         private void RemoveOverlay(IBaseOverlay overlay)
         {
             // Every child of the same exact type is removed, together with its pan layer.
-            var whoameeng = Children.Where(o => o.GetType() == overlay.GetType()).ToArray();
-            if (whoameeng.IsNullOrEmpty())
+            var sameTypeChildren = Children.Where(o => o.GetType() == overlay.GetType()).ToArray();
+            if (sameTypeChildren.IsNullOrEmpty())
             {
                 return;
             }
-            foreach (var ovvy in whoameeng)
+            foreach (var child in sameTypeChildren)
             {
-                var ovvy1 = (IBaseOverlay) ovvy;
-                if (!((IBaseOverlay) ovvy1).PanLayer.IsDefault())
+                var childOverlay = (IBaseOverlay) child;
+                if (!childOverlay.PanLayer.IsDefault())
                 {
                     Log.Logger.Debug("overlay.PanLayer is removing");
-                    Children.Remove(((IBaseOverlay) ovvy1).PanLayer);
+                    Children.Remove(childOverlay.PanLayer);
                 }
 
                 Log.Logger.Debug("overlay view is removing");
-                Children.Remove(ovvy);
+                Children.Remove(child);
             }
         }
 
