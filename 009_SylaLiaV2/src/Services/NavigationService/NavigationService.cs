@@ -106,9 +106,8 @@ namespace SylaLia.V2.Services.NavigationService
                    {
                        var app = Xamarin.Forms.Application.Current;
                        NavigationPage rootPage = new NavigationPage(page as Page);
-                       var rrr = rootPage as Page;
                        app.MainPage = rootPage;
-                       return rrr;
+                       return rootPage;
                    });
                 }
 
