@@ -65,7 +65,7 @@ namespace SylaLia.V2.Views.Layouts
             Children.Add(fab);
         }
 
-        public void Removeb(Fab fab)
+        public void Remove(Fab fab)
         {
             Children.Remove(fab);
         }
