@@ -55,7 +55,7 @@ namespace SylaLia.V2.Services
 
             // Collects request outcomes in 2-second windows and drops empty windows, so a quiet
             // period keeps the last verdict instead of resetting it.
-            var issuenConnectivityObservable = successSubject.Buffer(TimeSpan.FromSeconds(2))
+            var recentRequestsObservable = successSubject.Buffer(TimeSpan.FromSeconds(2))
                 .Where(x => x.NotNullAndAny())
                 .StartWith(new List<bool>());
 
@@ -63,7 +63,7 @@ namespace SylaLia.V2.Services
             // in the window marks the connection Unstable, e.g. [true, false, true] gives
             // Unstable.
             Connectivity = simpleConnectivityObservable
-                .CombineLatest(issuenConnectivityObservable,
+                .CombineLatest(recentRequestsObservable,
                     (connectivity, recentRequests) =>
                     {
                         if (recentRequests.IsNullOrEmpty())
