@@ -72,14 +72,12 @@ namespace SylaLia.V2.Views.Layouts.Logging
 
         protected override SizeRequest OnSizeRequest(double widthConstraint, double heightConstraint)
         {
-            var result = base.OnSizeRequest(widthConstraint, heightConstraint);
-            return result;
+            return base.OnSizeRequest(widthConstraint, heightConstraint);
         }
 
         protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
         {
-            var result = base.OnMeasure(widthConstraint, heightConstraint);
-            return result;
+            return base.OnMeasure(widthConstraint, heightConstraint);
         }
 
         protected override void OnSizeAllocated(double width, double height)
@@ -138,14 +136,12 @@ namespace SylaLia.V2.Views.Layouts.Logging
 
         protected override bool ShouldInvalidateOnChildAdded(View child)
         {
-            var result = base.ShouldInvalidateOnChildAdded(child);
-            return result;
+            return base.ShouldInvalidateOnChildAdded(child);
         }
 
         protected override bool ShouldInvalidateOnChildRemoved(View child)
         {
-            var result = base.ShouldInvalidateOnChildRemoved(child);
-            return result;
+            return base.ShouldInvalidateOnChildRemoved(child);
         }
 
         protected override void OnPropertyChanged(string propertyName = null)
