@@ -84,7 +84,7 @@ namespace SylaLia.V2.Views
             submitOfflineFab.SetValue(FabControlBase.PositionProperty, FabPosition.Right);
             submitOfflineFab.SetValue(FabControlBase.ActivationTypeProperty, FabActivationType.CommandCanExecute);
             submitOfflineFab.SetBinding(FabControlBase.CommandProperty, new Binding("SubmitOfflineCommand"));
-            submitOfflineFab.SetValue(FabControl.IconGlyphProperty, (CampusIcon)59545);
+            submitOfflineFab.SetValue(FabControl.IconGlyphProperty, CampusIcon.CheckCircuit);
             submitOfflineFab.Color = StaticResource<Color>("ButtonColor");
             submitOfflineFab.TintColor = StaticResource<Color>("PrimaryTextColor");
             this.Fabs.Add(submitOfflineFab);
@@ -93,7 +93,7 @@ namespace SylaLia.V2.Views
             submitFab.SetValue(FabControlBase.PositionProperty, FabPosition.Right);
             submitFab.SetValue(FabControlBase.ActivationTypeProperty, FabActivationType.CommandCanExecute);
             submitFab.SetBinding(FabControlBase.CommandProperty, new Binding("ShowSubmitHomeworkOverlayCommand"));
-            submitFab.SetValue(FabControl.IconGlyphProperty, (CampusIcon)59534);
+            submitFab.SetValue(FabControl.IconGlyphProperty, CampusIcon.Attach);
             submitFab.Color = StaticResource<Color>("ButtonColor");
             submitFab.TintColor = StaticResource<Color>("PrimaryTextColor");
             this.Fabs.Add(submitFab);
@@ -129,7 +129,7 @@ namespace SylaLia.V2.Views
                 VerticalOptions = LayoutOptions.Start
             };
             evaluatingIcon.SetValue(CampusImage.SizeProperty, 17d);
-            evaluatingIcon.SetValue(CampusImage.IconProperty, (CampusIcon)59577);
+            evaluatingIcon.SetValue(CampusImage.IconProperty, CampusIcon.ClockCircuit);
             evaluatingIcon.Color = StaticResource<Color>("SecondaryTextColor");
             var evaluatingTrigger = new DataTrigger(typeof(ContentView)) { Binding = new Binding("IsEvaluating"), Value = "True" };
             evaluatingTrigger.Setters.Add(new Setter { Property = ContentView.ContentProperty, Value = evaluatingIcon });
