@@ -58,7 +58,7 @@ namespace SylaLia.V2.ViewModels
 			this.LoadPastItemsCommand = ReactiveCommand.CreateFromTask(async () =>
 			{
 				var newBeginBoundary = await this.RequestAsync(() =>
-						scheduleService.GetBoundary(this.source.Interval.BeginTime, 20, false, this.Filter.Type, this.Filter.SubjectIds, this.Filter.TeacherIds))
+						scheduleService.GetBoundary(this.source.Interval.BeginTime, Constants.ListScrollPageLimit, false, this.Filter.Type, this.Filter.SubjectIds, this.Filter.TeacherIds))
 					.ConfigureAwait(false);
 
 				// A boundary not earlier than the current begin means nothing older exists, so
@@ -82,7 +82,7 @@ namespace SylaLia.V2.ViewModels
 			this.LoadFutureItemsCommand = ReactiveCommand.CreateFromTask(async () =>
 			{
 				var newEndBoundary = await this.RequestAsync(() =>
-						scheduleService.GetBoundary(this.source.Interval.EndTime, 20, true, this.Filter.Type, this.Filter.SubjectIds, this.Filter.TeacherIds))
+						scheduleService.GetBoundary(this.source.Interval.EndTime, Constants.ListScrollPageLimit, true, this.Filter.Type, this.Filter.SubjectIds, this.Filter.TeacherIds))
 					.ConfigureAwait(false);
 
 				// A default result never disables future scrolling; only a real boundary at or
