@@ -198,9 +198,9 @@ namespace SylaLia.V2.Views
         /// <summary>
         /// Multiplies by density, so the result is in pixels for a dp input.
         /// </summary>
-        public static float PixelsToDp(this float pixels)
+        public static float DpToPixels(this float dp)
         {
-            return pixels * (float)DeviceDisplay.MainDisplayInfo.Density;
+            return dp * (float)DeviceDisplay.MainDisplayInfo.Density;
         }
     }
 }

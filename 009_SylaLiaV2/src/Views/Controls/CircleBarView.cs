@@ -139,7 +139,7 @@ namespace SylaLia.V2.Views.Controls
         /// </summary>
         private void DrawProgressCircle(SKImageInfo info, SKCanvas canvas)
         {
-            var strokeWidth = LayoutEx.PixelsToDp(StrokeWidth);
+            var strokeWidth = LayoutEx.DpToPixels(StrokeWidth);
             var start = startAngle;
             var min = Math.Min(info.Width, info.Height);
             var rect = new SKRect(strokeWidth, strokeWidth, min - strokeWidth, min - strokeWidth);
