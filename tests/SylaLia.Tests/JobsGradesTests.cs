@@ -24,7 +24,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>Grades: the course averages, a subject's grades, a graded event, and the grade rules under them (issue 17).</summary>
+    /// <summary>Grades: the course averages, a subject's grades, a graded event, and the grade rules under them.</summary>
     [Collection("Grades")]
     public class JobsGradesTests
     {

@@ -13,7 +13,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>The country dial code, role selection (issue 11), and Home, its widgets, header and menu (issue 12).</summary>
+    /// <summary>The country dial code, role selection, and Home, its widgets, header and menu.</summary>
     [Collection("2 Jobs home")]
     public class JobsHomeTests
     {

@@ -15,7 +15,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>Homework details, submit, resubmit and the offline submit, and the rules under them (issue 16).</summary>
+    /// <summary>Homework details, submit, resubmit and the offline submit, and the rules under them.</summary>
     [Collection("Homework")]
     public class JobsHomeworkTests
     {

@@ -20,7 +20,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>Lesson details, their attachments and the lesson's video call, from Home (issue 14).</summary>
+    /// <summary>Lesson details, their attachments and the lesson's video call, from Home.</summary>
     [Collection("Jobs lesson")]
     public class JobsLessonTests
     {

@@ -20,7 +20,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>The rest of login (issue 11): resend, legal links, log sharing, a returning user, a 401.</summary>
+    /// <summary>The rest of login: resend, legal links, log sharing, a returning user, a 401.</summary>
     [Collection("2 Jobs login")]
     public class JobsLoginTests
     {

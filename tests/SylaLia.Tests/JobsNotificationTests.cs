@@ -21,7 +21,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>Push notifications and the notifications list (issue 18).</summary>
+    /// <summary>Push notifications and the notifications list.</summary>
     public class JobsNotificationTests
     {
         private const string UserId = "10000000-0000-4000-8000-000000000001";

@@ -24,7 +24,7 @@ using static SylaLia.Tests.PhoneSession;
 namespace SylaLia.Tests
 {
     /// <summary>
-    /// Profile, settings, privacy, data and storage, logout (issue 19). The class runs last ("Z Logout"): its logout
+    /// Profile, settings, privacy, data and storage, logout. The class runs last ("Z Logout"): its logout
     /// leaves the phone stage, and Home() signs in again for the next test.
     /// </summary>
     [Collection("Z Logout")]

@@ -22,7 +22,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>The schedule, lessons, tests and homework lists, their filter and calendar, and the rules under them (issue 13).</summary>
+    /// <summary>The schedule, lessons, tests and homework lists, their filter and calendar, and the rules under them.</summary>
     [Collection("Schedule")]
     public class JobsScheduleTests
     {

@@ -18,7 +18,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>Tests: details, join, answer, finish, results and the upload of unsent tests, and the rules under them (issue 15).</summary>
+    /// <summary>Tests: details, join, answer, finish, results and the upload of unsent tests, and the rules under them.</summary>
     [Collection("Tests")]
     public class JobsTestTests
     {

@@ -3,7 +3,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>Login by phone and SMS code, from the app's first page (issue 11).</summary>
+    /// <summary>Login by phone and SMS code, from the app's first page.</summary>
     [Collection("1 Login")]
     public class LoginTests
     {

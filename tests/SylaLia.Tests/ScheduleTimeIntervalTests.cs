@@ -7,7 +7,7 @@ using static SylaLia.Tests.PhoneSession;
 
 namespace SylaLia.Tests
 {
-    /// <summary>An event card's time label (issue 24).</summary>
+    /// <summary>An event card's time label.</summary>
     public class ScheduleTimeIntervalTests
     {
         [Fact]
