@@ -1,4 +1,4 @@
-// Stand-in for the Android head's platform services (003_SylaLia Droid/Android Services): this machine's versions of
+// Stand-in for the Android head's platform services (SylaLia.Android Droid/Android Services): this machine's versions of
 // what RegisterPlatformServices registers, used by the phone host.
 using System;
 using System.Collections.Generic;
