@@ -175,7 +175,7 @@ namespace SylaLia.V2.ViewModels
                         }
                     },
                     () => { },
-                    RxApp.TaskpoolScheduler);
+                    RxApp.TaskpoolScheduler).DisposeWith(d);
 
                 Item.UpdateStatus();
 

@@ -174,7 +174,9 @@ public class TestDetailsVm : FactoryVm
             if (!Data.IsDefault())
                 return;
 
-            initHelper.Setup(GetData, UpdateData, () => { }, RxApp.TaskpoolScheduler);
+            // The load ends with the activation, so data arriving after the page has left is not
+            // applied to its disposed scope; the next activation loads it again.
+            initHelper.Setup(GetData, UpdateData, () => { }, RxApp.TaskpoolScheduler).DisposeWith(d);
         });
     }
 
