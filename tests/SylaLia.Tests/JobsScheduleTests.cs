@@ -17,6 +17,7 @@ using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Services;
 using SylaLia.V2.Services.ItemsCache;
 using SylaLia.V2.ViewModels;
+using SylaLia.V2.Views;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
 
@@ -128,6 +129,23 @@ namespace SylaLia.Tests
             Tap("button \"Apply\"");
             WaitWithout("text \"Algebra online: the discriminant\"", "Choose a type");
             Assert.Matches("text \"Vocabulary quiz: the town\"", Show());
+            Phone.Command("back");
+        }
+
+        [Fact]
+        public void TheFilterOpenedAgainWhileItSlidesOutStaysOpen()
+        {
+            Home();
+            OpenFromHome(Row + "text \"Schedule\"$", "ScheduleEventsListPage");
+            Tap("TouchableIconControl Filter");
+            WaitFor("button \"Reset\"");
+            Tap("button \"Apply\"");
+            // Opened again at once, while it still slides out: the list shows the same overlay again.
+            Phone.Do(() => ((ScheduleEventsListPage)Phone.Screen.TopPage).ViewModel.ShowFilterCommand.Execute().Subscribe());
+            WaitFor("button \"Reset\"");
+            // The hide before it ends after its slide, and must not take the overlay away.
+            for (var i = 0; i < 10; i++, Thread.Sleep(100)) Assert.Matches("button \"Reset\"", Show());
+            Tap("button \"Apply\"");
             Phone.Command("back");
         }
 

@@ -111,8 +111,9 @@ namespace SylaLia.V2.Views.Layouts
             await AnimateOverlayHide(overlay);
             Log.Logger.Debug("overlay.RemoveOnHide = {Value}", overlay.RemoveOnHide);
             // An overlay with RemoveOnHide = false stays in Children, hidden, and Show later
-            // animates it in again without a fresh measure.
-            if (overlay.RemoveOnHide)
+            // animates it in again without a fresh measure; one shown again while it slid out
+            // stays too.
+            if (overlay.RemoveOnHide && !overlay.IsShown())
             {
                 RemoveOverlay(overlay);
             }
