@@ -39,7 +39,7 @@ namespace SylaLia.Android.Renderers
             return new PermissionsWebChromeClient(conferenceEnded: () =>
             {
                 Serilog.Log.Logger.Information("ConsoleMessage 'conference:disconnect' received");
-            });
+            }, pageUrl: () => (Element?.Source as global::Xamarin.Forms.UrlWebViewSource)?.Url);
         }
 
         protected override void Dispose(bool disposing)
@@ -60,15 +60,26 @@ namespace SylaLia.Android.Renderers
     public class PermissionsWebChromeClient : FormsWebChromeClient
     {
         private readonly System.Action conferenceEnded;
+        private readonly System.Func<string> pageUrl;
 
-        public PermissionsWebChromeClient(System.Action conferenceEnded)
+        public PermissionsWebChromeClient(System.Action conferenceEnded, System.Func<string> pageUrl)
         {
             this.conferenceEnded = conferenceEnded;
+            this.pageUrl = pageUrl;
         }
 
+        /// <summary>
+        /// Grants the requested resources only to the host of the page the app loaded; any other
+        /// origin is denied.
+        /// </summary>
         public override void OnPermissionRequest(PermissionRequest request)
         {
-            request.Grant(request.GetResources());
+            var url = pageUrl();
+            var host = url == null ? null : global::Android.Net.Uri.Parse(url)?.Host;
+            if (host != null && request.Origin?.Host == host)
+                request.Grant(request.GetResources());
+            else
+                request.Deny();
         }
 
         protected override void Dispose(bool disposing)
