@@ -34,10 +34,13 @@ namespace SylaLia.Tests
         [Fact]
         public void LessonDetailsShowTheLessonItsGradeAndTheTeachersComment()
         {
+            // A main thread whose UI culture has drifted from the app's gets the app's back when a list lays out its items.
+            Phone.Do(() => Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo("fr-FR"));
             OpenLesson("Lab: the pendulum");
             WaitFor("text \"Measuring g with a pendulum\"");
             WaitFor("text \"Pendulum lab.pdf\"");
             WaitFor("text \"92%\"");
+            Assert.Equal(CompositionRoot.Resolve<ILocaleService>().AppCulture.Name, Phone.Do(() => Thread.CurrentThread.CurrentUICulture.Name));
 
             Tap("text \"Teacher's comment\"");
             WaitFor("text \"Accurate measurements.\"");

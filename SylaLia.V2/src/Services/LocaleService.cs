@@ -114,12 +114,12 @@ namespace SylaLia.V2.Services
         }
 
         /// <summary>
-        /// Applies AppCulture to the given thread only when the thread's UI culture name already
-        /// matches it; a thread with any other UI culture is left unchanged.
+        /// Applies AppCulture to the given thread when the thread's UI culture name differs from
+        /// it; a thread that already matches is left unchanged.
         /// </summary>
         public void VerifyUICulture(Thread thread)
         {
-            if (!thread.CurrentUICulture.Name.Equals(AppCulture.Name))
+            if (thread.CurrentUICulture.Name.Equals(AppCulture.Name))
             {
                 return;
             }
