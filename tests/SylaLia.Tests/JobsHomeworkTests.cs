@@ -1,15 +1,22 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.API.V2.RestClient.Services;
 using SylaLia.V2;
+using SylaLia.V2.Models;
+using SylaLia.V2.Models.Cache;
 using SylaLia.V2.Models.Schedule;
+using SylaLia.V2.Services;
+using SylaLia.V2.Services.FileUpload;
 using SylaLia.V2.ViewModels;
+using SylaLia.V2.ViewModels.Attachments;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
 
@@ -135,6 +142,8 @@ namespace SylaLia.Tests
             Assert.Equal((SubmitState.CanSubmit, AppliedState.Intact, false), After(AppliedHomeworkStatus.Unknown));
             // Submitted and not yet checked: evaluating, nothing more to submit.
             Assert.Equal((SubmitState.Submitted, AppliedState.Intact, false), After(AppliedHomeworkStatus.Submitted));
+            // A cancelled submission can be submitted again.
+            Assert.Equal((SubmitState.CanSubmit, AppliedState.Intact, false), After(AppliedHomeworkStatus.Cancelled));
             Assert.Equal((SubmitState.CanResubmit, AppliedState.MustReDo, false), After(AppliedHomeworkStatus.MustReDo));
             Assert.Equal((SubmitState.Submitted, AppliedState.CheckedByTeacher, false), After(AppliedHomeworkStatus.CheckedByTeacher));
         }
@@ -210,6 +219,37 @@ namespace SylaLia.Tests
             for (var i = 0; i < 50 && Regex.IsMatch(screen, pattern); i++, screen = Show()) Thread.Sleep(200);
             Assert.DoesNotMatch(pattern, screen);
             return screen;
+        }
+
+        [Fact]
+        public void AnUploadedAttachmentWhoseSaveFailedIsSavedOnTapAndCountsBesideAFailedOne()
+        {
+            Home();
+            var saves = 0;
+            var cache = Fake<IFileCacheService>.Of((m, a) => m.Name == nameof(IFileCacheService.SaveLocalAsync)
+                ? Task.FromResult(++saves == 1 ? FileCacheStatus.Cancelled : FileCacheStatus.Done)
+                : Fake<object>.Default(m));
+            // A file named "fails" is refused by the upload; any other is stored under a new id.
+            var upload = Fake<IFileUploadService>.Of((m, a) => ((StoredFileInfo)a[0]).OriginalFilename == "fails"
+                ? Task.FromResult((FileUploadStatus.Error, (ExtendedFileInfo)null))
+                : Task.FromResult((FileUploadStatus.Done, new ExtendedFileInfo { Id = Guid.NewGuid() })));
+            var picked = new ReplaySubject<StoredFileInfoStream>();
+            var creator = Fake<IAttachmentCreator>.Of((m, _) => m.Name == "get_ResultObservable" ? picked : Fake<object>.Default(m));
+            var attachments = Phone.Do(() => new SubmitAttachmentsVm(null, null,
+                (stream, info) => new SubmitAttachmentVm(stream, info, upload, cache), null, _ => creator));
+
+            // Uploaded, but its local save is cancelled: a tap saves it again.
+            picked.OnNext(new StoredFileInfoStream { OriginalFilename = "saved" });
+            Until(() => attachments.Attachments.SingleOrDefault()?.State == SubmitAttachmentState.Submitted);
+            var saved = attachments.Attachments.Single();
+            Phone.Do(() => saved.ItemTappedCommand.Execute().Subscribe());
+            Until(() => saved.State == SubmitAttachmentState.Cached);
+
+            // Beside one whose upload failed, the whole reads as Intact, yet the list still has items.
+            picked.OnNext(new StoredFileInfoStream { OriginalFilename = "fails" });
+            Until(() => attachments.Attachments.Count == 2 && attachments.Attachments[1].State == SubmitAttachmentState.SubmitError);
+            Until(() => attachments.State == SubmitAttachmentState.Intact);
+            Assert.True(attachments.HasItems);
         }
 
         /// <summary>Adds an attachment the given way and waits until it is uploaded (its size shows).</summary>

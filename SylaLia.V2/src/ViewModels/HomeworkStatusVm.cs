@@ -33,15 +33,15 @@ namespace SylaLia.V2.ViewModels
             {
                 default:
                     return;
-                // No submission yet: the homework can be submitted.
+                // No submission yet, or a cancelled one: the homework can be submitted.
                 case AppliedHomeworkStatus.Unknown:
+                case AppliedHomeworkStatus.Cancelled:
                     SubmitState = SubmitState.CanSubmit;
                     AppliedState = AppliedState.Intact;
                     IsDiscarded = false;
                     return;
-                // Submitted and Cancelled leave IsDiscarded as it was, unlike the other handled cases.
+                // Submitted leaves IsDiscarded as it was, unlike the other handled cases.
                 case AppliedHomeworkStatus.Submitted:
-                case AppliedHomeworkStatus.Cancelled:
                     SubmitState = SubmitState.Submitted;
                     AppliedState = AppliedState.Intact;
                     return;

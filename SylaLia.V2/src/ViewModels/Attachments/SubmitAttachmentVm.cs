@@ -136,25 +136,24 @@ namespace SylaLia.V2.ViewModels.Attachments
             ItemTappedCommand = ReactiveCommand
                 .CreateFromTask(async () =>
                 {
-                    // Intact and SubmitError retry the upload. Submitted and Cached open the file.
-                    // Submitting and Saving ignore the tap.
+                    // Intact and SubmitError retry the upload, and Submitted retries the local save.
+                    // Cached opens the file. Submitting and Saving ignore the tap.
                     if (State == SubmitAttachmentState.Intact 
-                        || State == SubmitAttachmentState.SubmitError)
+                        || State == SubmitAttachmentState.SubmitError
+                        || State == SubmitAttachmentState.Submitted)
                     {
                         await SubmitCommand.Execute();
                         return;
                     }
 
-                    if (State == SubmitAttachmentState.Submitted 
-                        || State == SubmitAttachmentState.Cached)
+                    if (State == SubmitAttachmentState.Cached)
                     {
                         await OpenCommand.Execute();
                         return;
                     }
                 });
 
-            // A file can only be opened once it is Cached. A Submitted file whose local save
-            // failed still maps to OpenCommand, but canOpen blocks it.
+            // A file can only be opened once it is Cached.
             var canOpen = this
                 .WhenAnyValue(p => p.State)
                 .Select(s => s == SubmitAttachmentState.Cached)

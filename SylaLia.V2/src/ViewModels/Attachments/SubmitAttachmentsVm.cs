@@ -116,16 +116,10 @@ namespace SylaLia.V2.ViewModels.Attachments
 
         public ReadOnlyObservableCollection<SubmitAttachmentVm> Attachments => attachments;
 
-        /// <summary>
-        /// Checking Intact first skips taking the lock when the overall state already says there is
-        /// nothing to report.
-        /// </summary>
         public bool HasItems
         {
             get
             {
-                if (State == SubmitAttachmentState.Intact)
-                    return false;
                 lock (((ICollection)attachmentsSource).SyncRoot)
                 {
                     return attachmentsSource.NotNullAndAny();
