@@ -6,13 +6,20 @@ using Campus.API.V2.RestClient.DTOs;
 using Campus.API.V2.RestClient.DTOs.Schedule;
 using Campus.API.V2.RestClient.Services;
 using SylaLia.V2;
+using SylaLia.V2.Models.Cache;
 using SylaLia.V2.Models.Classroom;
 using SylaLia.V2.Models.Schedule;
 using SylaLia.V2.Models.Test;
+using SylaLia.V2.Services;
 using SylaLia.V2.Services.ExpiredUploader;
 using SylaLia.V2.Services.ItemsCache;
 using SylaLia.V2.Services.PlatformServices;
 using SylaLia.V2.ViewModels;
+using SylaLia.V2.ViewModels.Attachments;
+using SylaLia.V2.Views;
+using SylaLia.V2.Views.Controls;
+using SylaLia.V2.Views.ItemTemplates.Attachments;
+using Xamarin.Forms;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
 
@@ -286,6 +293,57 @@ namespace SylaLia.Tests
             Assert.NotNull(await cache.GetByKeyAsync(Quiz));
             await cache.Remove(Quiz);
             Phone.Command("back");
+        }
+
+        [Fact]
+        public void AQuestionsImageCarouselTakesTheHeightOfTheImagesItIsGivenNow()
+        {
+            Home();
+            // An image is in the file cache once its ratio is known.
+            var ratios = new System.Collections.Generic.Dictionary<Guid, double>();
+            var cache = Fake<IFileCacheService>.Of((m, a) => m.Name switch
+            {
+                nameof(IFileCacheService.CheckIfCachedAndValid) => Task.FromResult(ratios.ContainsKey(((ExtendedFileInfo)a[0]).Id)),
+                nameof(IFileCacheService.SaveAsync) => Task.FromResult(FileCacheStatus.Done),
+                nameof(IFileCacheService.Get) => Task.FromResult(new CachedFileInfo { Id = (Guid)a[0], AspectRatio = ratios[(Guid)a[0]] }),
+                _ => Fake<object>.Default(m),
+            });
+            AttachmentVm Image(double? ratio)
+            {
+                var id = Guid.NewGuid();
+                if (ratio != null) ratios[id] = ratio.Value;
+                var image = Phone.Do(() => new AttachmentVm(new ExtendedFileInfo { Id = id }, null, cache));
+                Until(() => ratio == null || image.FileInfo?.AspectRatio == ratio);
+                return image;
+            }
+
+            System.Collections.Generic.ICollection<AttachmentVm> Images(params AttachmentVm[] images) => images.ToList().AsReadOnly();
+            double HeightFor(double ratio) => LayoutEx.QuestionImageWidth / ratio;
+            var tall = Image(0.5);
+            var wide = Image(2);
+            var loading = Image(null);
+
+            // Images whose sizes are known already set the height, and the carousel follows.
+            var view = Phone.Do(() => new ImagesCarouselDelayedView { Images = Images(tall, loading) });
+            Until(() => view.HeightRequest == HeightFor(0.5));
+            Until(() => view.Content is ImagesCarouselView);
+
+            // Other images take over the height; an image of the ones before that loads later no longer moves it.
+            Phone.Do(() => view.Images = Images(wide));
+            Until(() => view.HeightRequest == HeightFor(2));
+            ratios[loading.Id] = 0.25;
+            Phone.Do(() => loading.SaveCommand.Execute().Subscribe());
+            Until(() => loading.FileInfo?.AspectRatio == 0.25);
+
+            // Emptied before its carousel came: the spinner stays.
+            Phone.Do(() =>
+            {
+                view.Images = Images(tall);
+                return view.Images = Images();
+            });
+            System.Threading.Thread.Sleep(2000);
+            Assert.True(Phone.Do(() => view.Content is ActivityIndicator));
+            Assert.Equal(HeightFor(2), Phone.Do(() => view.HeightRequest));
         }
 
         [Fact]

@@ -19,6 +19,7 @@ namespace SylaLia.V2.Views.Controls
         private const double MinAspectRatio = 0.1; //Минимальный коэффициент соотношения сторон изображения.
 
         private IDisposable timerDisposable;
+        private IDisposable imagesDisposable;
         private ActivityIndicator indicator;
         private static TimeSpan delay;
         
@@ -85,19 +86,22 @@ namespace SylaLia.V2.Views.Controls
         private void Subscribe(ICollection<AttachmentVm> imageAttachments)
         {
             // Shows the spinner again whenever the collection is replaced; a null or empty
-            // collection leaves it showing.
+            // collection leaves it showing. The previous collection's height updates and pending
+            // carousel are dropped.
             Content = indicator;
+            imagesDisposable?.Dispose();
+            timerDisposable?.Dispose();
 
             if (imageAttachments.IsNullOrEmpty())
             {
                 return;
             }
 
-            // Only later FileInfo changes with a non-default value count, and changes within 50 ms
-            // of each other are merged into one height update.
-            imageAttachments
+            // FileInfo values, the current ones included, count when they are not default, and
+            // changes within 50 ms of each other are merged into one height update.
+            imagesDisposable = imageAttachments
                 .AsObservableChangeSet()
-                .WhenPropertyChanged(a => a.FileInfo, notifyOnInitialValue: false)
+                .WhenPropertyChanged(a => a.FileInfo, notifyOnInitialValue: true)
                 .Where(pv => !pv.Value.IsDefault())
                 .Throttle(TimeSpan.FromMilliseconds(50))
                 .ObserveOn(RxApp.MainThreadScheduler)
@@ -115,7 +119,6 @@ namespace SylaLia.V2.Views.Controls
                     HeightRequest = LayoutEx.QuestionImageWidth / height;
                 });
 
-            timerDisposable?.Dispose();
             // The carousel replaces the spinner only after the device-dependent delay, by which
             // time the height should already be known.
             timerDisposable = Observable.Timer(delay)
