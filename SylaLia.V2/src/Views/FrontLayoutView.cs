@@ -192,14 +192,15 @@ namespace SylaLia.V2.Views
         /// <summary>
         /// For a CollectionView, swipe-up is allowed while more than _lastItemsThreshold items
         /// remain past the last visible one. With 40 items and last visible index 30, 40 - 31 = 9
-        /// &gt; 5 gives true; at index 35, 4 remain and it gives false.
+        /// &gt; 5 gives true; at index 35, 4 remain and it gives false. A count that is not tracked
+        /// (-1, or 0 for a source that is not observable) gives false.
         /// </summary>
         public bool SwipeUpCanExecute
         {
             get
             {
                 if (_collectionView != null)
-                    return Math.Abs(_collectionViewItemsCount - (_lastVisibleItemIndex + 1)) > _lastItemsThreshold;
+                    return _collectionViewItemsCount - (_lastVisibleItemIndex + 1) > _lastItemsThreshold;
 
                 if (_scrollView != null)
                 {
