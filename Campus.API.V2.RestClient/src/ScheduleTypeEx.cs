@@ -123,8 +123,7 @@ namespace Campus.API.V2.RestClient
         }
 
         /// <summary>
-        /// The guard tests the Homework flag, not a lesson flag, so a lesson-only code returns null
-        /// here.
+        /// A code without the Lesson flag returns null.
         /// </summary>
         public static LessonType[] ToLessonTypes(this CommonScheduleType type)
         {

@@ -369,8 +369,9 @@ namespace SylaLia.V2.ViewModels
 
             var response = await RequestAsync(() => testService.Submit(request), async error =>
             {
-                // The local cache is cleared on any error. It is also cleared after success. When
-                // no response comes back, Guid.Empty is returned to the caller.
+                // The local cache is cleared on an error the server reports, but kept when no error
+                // code comes back (a network failure), so the answers can be submitted again. It is
+                // also cleared after success. On any error, Guid.Empty is returned to the caller.
                 if (error != ErrorCodes.Unknown)
                 {
                     await cacheSync.Clear();
