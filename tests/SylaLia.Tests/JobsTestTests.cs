@@ -300,7 +300,7 @@ namespace SylaLia.Tests
         {
             Home();
             // An image is in the file cache once its ratio is known.
-            var ratios = new System.Collections.Generic.Dictionary<Guid, double>();
+            var ratios = new System.Collections.Concurrent.ConcurrentDictionary<Guid, double>();
             var cache = Fake<IFileCacheService>.Of((m, a) => m.Name switch
             {
                 nameof(IFileCacheService.CheckIfCachedAndValid) => Task.FromResult(ratios.ContainsKey(((ExtendedFileInfo)a[0]).Id)),
