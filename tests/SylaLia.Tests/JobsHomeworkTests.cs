@@ -17,6 +17,8 @@ using SylaLia.V2.Services;
 using SylaLia.V2.Services.FileUpload;
 using SylaLia.V2.ViewModels;
 using SylaLia.V2.ViewModels.Attachments;
+using SylaLia.V2.Views;
+using Xamarin.Forms;
 using Xunit;
 using static SylaLia.Tests.PhoneSession;
 
@@ -101,7 +103,11 @@ namespace SylaLia.Tests
         {
             OpenHomework("Stage 2: write the descriptions");
             WaitFor("text \"Remake\"");
+            // The page takes the submit's result once the overlay has opened, as a user sees it settle.
+            var opened = Phone.Do(() => ((HomeworkProcessingPage)((NavigationPage)Application.Current.MainPage).CurrentPage).ViewModel
+                .ShowResubmitHomeworkOverlayCommand.FirstAsync().ToTask());
             Tap("button \"Resubmit\"");
+            Assert.True(opened.Wait(TimeSpan.FromSeconds(30)));
             WaitFor("button \"Submit\" \\(disabled\\)");
             AddAttachment("Gallery", "_A1_.*\\.jpg");
             Tap("button \"Submit\"$");
